@@ -371,7 +371,7 @@ public partial class Customization_Import_F005 : BasePage
         public DeducteeRowValues BuildDeductorRow(DeductorMatch b)
         {
             var page = RowParser.Page;
-            var rowText = b.DedMatch.BranchMatch.RowText;
+            var rowText = b.DedMatch.BranchMatch.DetailMatch;
             var dist = rowText.dist;
             string pan = dist.Pan.Trim();
             bool panPlaceholder = pan == "PANAPPLIED" || pan == "PANINVALID" || pan == "PANNOTAVBL";

@@ -516,7 +516,7 @@ public partial class Customization_Import_F005 : BasePage
 
                                        Others20 = nullDate,
 
-                                       SerialNumber = GetDeducteeSerialNo((int)all.FormType, deducteId.Field<int>("DEDUCTEEID")),
+                                       SerialNumber = GetDedSNo(dedSrno.SerialNo, all.BranchCode, true, (int)all.FormType),
 
                                        BranchSerialNo = 0,
 

@@ -23,7 +23,7 @@ using Jalsano.TDS.BusinessObjects.Form15GH;
 /// <summary>
 /// Summary description for Customization_Import_F005.
 /// </summary>
-public partial class Customization_Import_F005 : Jalsano.TDS.BusinessLayer.Web.BasePage
+public partial class Customization_Import_F005 : BasePage
 {
     // Part of CR - 5429
     private bool ImportForm15GH(List<Jalsano.TDS.BusinessObjects.ErrorList> errorList, string path)

@@ -128,7 +128,7 @@ public partial class Customization_Import_F005 : BasePage
 
                 foreach (var nonDeductor in matchingRecords)
                 {
-                    if (!errorList.Exists(err => err.ErrorRow == nonDeductor.lineNo))
+                    if (!errorList.Exists(err => err.RowNo == nonDeductor.lineNo))
                     {
                         hasError = true;
                         errorList.Add(CreateError(nonDeductor.lineNo, 0, "Records found for section 92B in Branch Code (" + nonDeductor.BranchCode + ") for the selected month."));

@@ -25,7 +25,7 @@ using Jalsano.TDS.BusinessObjects.Customization;
 using Jalsano.TDS.DataObjects;
 using Jalsano.TDS.Facade;
 
-public partial class Customization_Import_F005 : Jalsano.TDS.UI.WebClient.BasePage
+public partial class Customization_Import_F005 : BasePage
 {
     string filePath = string.Empty;
     string filePathF15GH = string.Empty;

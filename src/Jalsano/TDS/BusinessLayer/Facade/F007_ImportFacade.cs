@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Jalsano.Framework;
+using Jalsano.TDS.BusinessObjects;
+using Jalsano.TDS.DataLayer.DataObjects;
+
+namespace Jalsano.TDS.BusinessLayer.Facade
+{
+    public class F007_ImportFacade
+    {
+        public List<CountryCode> GetAllBankCountryCode()
+        {
+            throw new NotImplementedException("J2");
+        }
+
+        public DataTable GetCINTable(string challanIDs)
+        {
+            throw new NotImplementedException("J9");
+        }
+
+        public bool UpdateCINDetails(DataTable challans, string challanIDs)
+        {
+            throw new NotImplementedException("J9");
+        }
+
+        public bool UpdateTDSAmount()
+        {
+            throw new NotImplementedException("J10");
+        }
+    }
+}
