@@ -100,7 +100,7 @@ public sealed class PageSession : IDisposable
     /// </summary>
     public List<string> Alerts
     {
-        get { return Regex.Matches(Html, "alert\\('((?:[^'\\\\]|\\\\.)*)'\\);").Select(m => Regex.Unescape(m.Groups[1].Value)).ToList(); }
+        get { return Regex.Matches(Html, "alert\\('((?:[^'\\\\]|\\\\.)*)'\\);").Select(m => Regex.Replace(m.Groups[1].Value, "\\\\(.)", c => c.Groups[1].Value == "n" ? "\n" : c.Groups[1].Value)).ToList(); }
     }
 
     public bool IsChecked(string radio)

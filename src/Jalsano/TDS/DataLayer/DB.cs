@@ -131,7 +131,10 @@ namespace Jalsano.TDS.DataLayer.DataObjects
             }
         }
 
-        private static object ToText(object value)
+        /// <summary>
+        /// The text that BulkInsert writes for a value.
+        /// </summary>
+        public static object ToText(object value)
         {
             if (value == null || value == DBNull.Value)
                 return DBNull.Value;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.DataLayer.DataObjects;
@@ -9,19 +10,37 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class CompanyFacade
     {
+        private const string SelectBranches = "SELECT BRANCHID, BRANCHCODE, BRANCHNAME, PAN, ADDRESS1, ADDRESS2, ADDRESS3, ADDRESS4, CITY FROM COMPANYBRANCH";
+
         public CompanyBranch GetCompanyBranch(int branchID)
         {
-            throw new NotImplementedException("J1");
+            return ToBranches(DB.ExecuteDataTable(SelectBranches + " WHERE BRANCHID = @p0", branchID)).FirstOrDefault() ?? new CompanyBranch();
         }
 
         public List<CompanyBranch> GetCompanyBranchesDetail()
         {
-            throw new NotImplementedException("J2");
+            return ToBranches(DB.ExecuteDataTable(SelectBranches + " ORDER BY BRANCHID"));
         }
 
         public List<UserBranch> GetAllBranchesForImport()
         {
-            throw new NotImplementedException("J8");
+            return GetCompanyBranchesDetail().Select(branch => new UserBranch { BranchID = branch.ID, BranchCode = branch.Code }).ToList();
+        }
+
+        private static List<CompanyBranch> ToBranches(DataTable table)
+        {
+            return table.AsEnumerable().Select(row => new CompanyBranch
+            {
+                ID = row.Field<int>("BRANCHID"),
+                Code = row.Field<string>("BRANCHCODE"),
+                Name = row.Field<string>("BRANCHNAME"),
+                PAN = row.Field<string>("PAN"),
+                Address1 = row.Field<string>("ADDRESS1"),
+                Address2 = row.Field<string>("ADDRESS2"),
+                Address3 = row.Field<string>("ADDRESS3"),
+                Address4 = row.Field<string>("ADDRESS4"),
+                City = row.Field<string>("CITY")
+            }).ToList();
         }
     }
 }

@@ -10,9 +10,13 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class F005_ImportFacade
     {
+        /// <summary>
+        /// Ends the branch's current import request, before a new one is made.
+        /// </summary>
         public bool UpdateCurReqForNew(int branchID)
         {
-            throw new NotImplementedException("J2");
+            DB.ExecuteNonQuery("UPDATE IMPORTSTATUS SET ISREQUESTACTIVE = false WHERE BRANCHID = @p0 AND ISREQUESTACTIVE", branchID);
+            return true;
         }
 
         /// <summary>
@@ -39,12 +43,29 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 
         public bool SaveImportStatusDetail(ImportStatus importStatus)
         {
-            throw new NotImplementedException("J2");
+            DB.ExecuteNonQuery("INSERT INTO IMPORTSTATUS (BRANCHID, MONTHID, ISVALID, ISREQUESTACTIVE, QUEUEID, CURSTATUS, RECCOUNT) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
+                importStatus.BranchID, importStatus.MonthId, importStatus.IsValid, importStatus.IsRequestActive, importStatus.QueueId, importStatus.CurStatus, importStatus.RecCount);
+            return true;
         }
 
+        /// <summary>
+        /// Serial numbers of the saved deductions that the given ones are: 1 for those whose payment is negative,
+        /// 2 for those whose payment is below the tax deducted.
+        /// </summary>
         public Dictionary<string, int> GetDeductionSerNo(List<NICBDeduction> deductions)
         {
-            throw new NotImplementedException("J2");
+            Dictionary<string, int> serialNumbers = new Dictionary<string, int>();
+            foreach (NICBDeduction deduction in deductions)
+            {
+                DataTable found = DB.ExecuteDataTable(
+                    "SELECT D.SERIALNO FROM DEDUCTIONDETAIL D JOIN DEDUCTEE E ON E.DEDUCTEEID = D.DEDUCTEECODE " +
+                    "WHERE E.BRANCHID = @p0 AND upper(E.REFERENCENO) = upper(@p1) AND D.FORMTYPE = @p2 AND D.QUARTER = @p3 " +
+                    "AND D.PAYMENTMADE = @p4 AND D.PAYMENTDATE = @p5 ORDER BY D.DEDUCTIONID",
+                    deduction.BranchId, deduction.CustomerID ?? string.Empty, (int)deduction.FormType, (int)deduction.Quarter, DB.ToText(deduction.PaymentMade), DB.ToText(deduction.PaymentDate));
+                foreach (DataRow row in found.Rows)
+                    serialNumbers[row.Field<string>("SERIALNO")] = deduction.PaymentMade < 0 ? 1 : 2;
+            }
+            return serialNumbers;
         }
 
         public DataTable GetExistingDeductees(int branchID, string referenceNos)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.DataLayer.DataObjects;
@@ -11,7 +12,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
     {
         public List<CountryCode> GetAllBankCountryCode()
         {
-            throw new NotImplementedException("J2");
+            return DB.ExecuteDataTable("SELECT COUNTRYID, BANKCOUNTRYCODE FROM BANKCOUNTRYCODE ORDER BY BANKCOUNTRYCODE").AsEnumerable()
+                .Select(row => new CountryCode { CountryID = row.Field<int>("COUNTRYID"), BankCountryCode = row.Field<string>("BANKCOUNTRYCODE") })
+                .ToList();
         }
 
         public DataTable GetCINTable(string challanIDs)
