@@ -8,6 +8,12 @@ PORT=${PORT:-8080}
 FCGI_PORT=${FCGI_PORT:-9000}
 RUN="$ROOT/.run"
 mkdir -p "$RUN"
+# The database, its owner and password, as the connection string of Web.config names them.
+CONNECTION=$(grep -o 'name="System.Data.SqlClient" connectionString="[^"]*"' "$ROOT/src/Web.config")
+setting() { echo "$CONNECTION" | grep -o "$1=[^;\"]*" | cut -d= -f2; }
+DB_NAME=$(setting Database)
+DB_USER=$(setting "User ID")
+DB_PASSWORD=$(setting Password)
 
 dotnet build "$ROOT/Import_F005.csproj" -nologo -v quiet
 
@@ -16,15 +22,15 @@ dotnet build "$ROOT/Import_F005.csproj" -nologo -v quiet
 read -r PG_VERSION PG_CLUSTER < <(pg_lsclusters -h | awk 'NR==1 {print $1, $2}')
 pg_ctlcluster "$PG_VERSION" "$PG_CLUSTER" start 2>/dev/null || true
 psql_admin() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
-if [ -z "$(psql_admin -c "SELECT 1 FROM pg_roles WHERE rolname = 'importf005'")" ]; then
-    psql_admin -c "CREATE ROLE importf005 LOGIN PASSWORD 'importf005'"
+if [ -z "$(psql_admin -c "SELECT 1 FROM pg_roles WHERE rolname = '$DB_USER'")" ]; then
+    psql_admin -c "CREATE ROLE $DB_USER LOGIN PASSWORD '$DB_PASSWORD'"
 fi
 SCHEMA_SUM=$(sha256sum "$ROOT/db/schema.sql" | cut -c1-64)
-if [ "$(psql_admin -c "SELECT shobj_description(oid, 'pg_database') FROM pg_database WHERE datname = 'importf005'")" != "$SCHEMA_SUM" ]; then
-    psql_admin -c "DROP DATABASE IF EXISTS importf005 WITH (FORCE)"
-    psql_admin -c "CREATE DATABASE importf005 OWNER importf005"
-    psql_admin -c "COMMENT ON DATABASE importf005 IS '$SCHEMA_SUM'"
-    PGPASSWORD=importf005 psql -h 127.0.0.1 -U importf005 -d importf005 -v ON_ERROR_STOP=1 -q -f "$ROOT/db/schema.sql"
+if [ "$(psql_admin -c "SELECT shobj_description(oid, 'pg_database') FROM pg_database WHERE datname = '$DB_NAME'")" != "$SCHEMA_SUM" ]; then
+    psql_admin -c "DROP DATABASE IF EXISTS $DB_NAME WITH (FORCE)"
+    psql_admin -c "CREATE DATABASE $DB_NAME OWNER $DB_USER"
+    psql_admin -c "COMMENT ON DATABASE $DB_NAME IS '$SCHEMA_SUM'"
+    PGPASSWORD=$DB_PASSWORD psql -h 127.0.0.1 -U "$DB_USER" -d "$DB_NAME" -v ON_ERROR_STOP=1 -q -f "$ROOT/db/schema.sql"
 fi
 
 # The MSMQ stand-in's private queue that Web.config names.
