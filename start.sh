@@ -20,7 +20,7 @@ dotnet build "$ROOT/Import_F005.csproj" -nologo -v quiet
 # PostgreSQL: start the cluster, then create the role, and the database with its schema when absent or when
 # db/schema.sql has changed since the database was made (the database's comment keeps the schema's checksum).
 read -r PG_VERSION PG_CLUSTER < <(pg_lsclusters -h | awk 'NR==1 {print $1, $2}')
-pg_ctlcluster "$PG_VERSION" "$PG_CLUSTER" start 2>/dev/null || true
+pg_ctlcluster "$PG_VERSION" "$PG_CLUSTER" start > /dev/null 2>&1 || true
 psql_admin() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
 if [ -z "$(psql_admin -c "SELECT 1 FROM pg_roles WHERE rolname = '$DB_USER'")" ]; then
     psql_admin -c "CREATE ROLE $DB_USER LOGIN PASSWORD '$DB_PASSWORD'"
@@ -59,6 +59,9 @@ http {
     server {
         listen 127.0.0.1:$PORT;
         root $ROOT/src;
+        # The page's links to its reports are app-relative with Windows separators ("~\UserFiles\..."), which
+        # Mono renders as they are; a browser asks for them as ".../~/UserFiles/...".
+        rewrite ^.*/~/(.*)\$ /\$1;
         location / {
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";

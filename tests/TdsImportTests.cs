@@ -2,7 +2,7 @@ public class TdsImportTests
 {
     private static string[] Line(string customerID, string pan, string amount, string tax)
     {
-        return new[] { "^194A", "2", pan, "Customer " + customerID, "Flat 1", "Main Road", "", "", "Mumbai", "27", "400001", amount, "15/05/2025", "10", "Y", tax, "15/05/2025", "20/05/2025", "0510001", "12345", "07/06/2025", customerID, "", "", "" };
+        return new[] { "|194A", "2", pan, "Customer " + customerID, "Flat 1", "Main Road", "", "", "Mumbai", "27", "400001", amount, "15/05/2025", "10", "Y", tax, "15/05/2025", "20/05/2025", "0510001", "12345", "07/06/2025", customerID, "", "", "" };
     }
 
     public TdsImportTests()

@@ -36,6 +36,15 @@ public static class TestData
         return System.Text.Encoding.ASCII.GetBytes(string.Join("\r\n", lines.Select(fields => string.Join("||", fields))));
     }
 
+    /// <summary>
+    /// The lines of today's daily import summary, their runs of spaces made one.
+    /// </summary>
+    public static string[] Summary()
+    {
+        string summary = File.ReadAllText(Path.Combine(Site.KBImport, "DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt"));
+        return summary.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(line => System.Text.RegularExpressions.Regex.Replace(line.Trim(), "\\s+", " ")).ToArray();
+    }
+
     public static byte[] Zip(params (string Name, byte[] Content)[] files)
     {
         using MemoryStream stream = new MemoryStream();

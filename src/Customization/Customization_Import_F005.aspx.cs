@@ -324,7 +324,7 @@ public partial class Customization_Import_F005 : BasePage
                                     DEDUCTEECODE = deducteId.Field<Int32>("DEDUCTEEID"),
                                     ASSESSMENTYEAR = 1,
                                     FINANCIALPERIOD = 1,
-                                    SERIALNO = dedSrno.SerialNo,
+                                    SERIALNO = GetDedSNo(dedSrno.SerialNo, dedSrno.BranchCode, true, dedSrno.FormId),
                                     FORMTYPE = Convert.ToInt32(all.DeducteeCode).Equals(19) ? Convert.ToInt32(1) : Convert.ToInt32(all.FormType),
                                     QUARTER = quarter,
                                     NATUREOFPAYMENT = 0,

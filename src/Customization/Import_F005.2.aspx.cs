@@ -1135,7 +1135,7 @@ public partial class Customization_Import_F005 : BasePage
                 WriteDataTable(table, writer, true);
             }
 
-            DisplayLog("~" + Directory.GetParent(path).FullName.Substring(Directory.GetParent(path).FullName.IndexOf(@"\UserFiles")) + @"\DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt");
+            DisplayLog("~" + Directory.GetParent(path).FullName.Substring(Directory.GetParent(path).FullName.IndexOf(Path.DirectorySeparatorChar + "UserFiles")) + @"\DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt");
 
             alldata = null;
         }

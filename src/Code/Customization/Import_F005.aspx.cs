@@ -652,7 +652,7 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     WriteDataTable(updateFile, scFile, true);
                 }
-                var _link = "~" + Directory.GetParent(filePath).FullName.Substring(Directory.GetParent(filePath).FullName.IndexOf("\\UserFiles")) + "\\DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt";
+                var _link = "~" + Directory.GetParent(filePath).FullName.Substring(Directory.GetParent(filePath).FullName.IndexOf(Path.DirectorySeparatorChar + "UserFiles")) + "\\DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt";
                 DisplayLog(_link);
             }
         }

@@ -1609,7 +1609,7 @@ public partial class Customization_Import_F005 : BasePage
                 WriteDataTable(summaryTable, tw, true);
             }
             DisplayLog("~" +
-                Directory.GetParent(path).FullName.Substring(Directory.GetParent(path).FullName.IndexOf("\\UserFiles")) + @"\DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt");
+                Directory.GetParent(path).FullName.Substring(Directory.GetParent(path).FullName.IndexOf(Path.DirectorySeparatorChar + "UserFiles")) + @"\DailyImport_" + DateTime.Now.ToString("ddMMyyyy") + ".txt");
 
             importedDed = null;
 

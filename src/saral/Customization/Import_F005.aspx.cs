@@ -428,8 +428,8 @@ public partial class Customization_Import_F005 : BasePage
         }
         writer.WriteLine("-----------------------------------------");
         string totalCount = null, totalAmount = null;
-        totalCount = Common.ConvertToString(sourceTable.Compute("Sum(DEDUCTIONCOUNT)", ""));
-        totalAmount = Common.ConvertToString(sourceTable.Compute("Sum(PAYMENTAMOUNT)", ""));
+        totalCount = Common.ConvertToString(sourceTable.Compute("Sum(" + sourceTable.Columns[1].ColumnName + ")", ""));
+        totalAmount = Common.ConvertToString(sourceTable.Compute("Sum(" + sourceTable.Columns[2].ColumnName + ")", ""));
         writer.WriteLine("TOTAL" + totalCount.PadLeft(21, ' ') + totalAmount.PadLeft(15, ' '));
         writer.Flush();
     }
@@ -438,7 +438,7 @@ public partial class Customization_Import_F005 : BasePage
     {
         hlnkImportStatus.Visible = true;
         hlnkImportStatus.Text = "Import Details";
-        File.Copy(Server.MapPath(DetailsPath), Server.MapPath("~\\UserFiles\\" + SessionHelper.Current.FinYear + "-" + Convert.ToString((Common.ConvertToInt(SessionHelper.Current.FinYear)) + 1).Substring(2) + "\\" + SessionHelper.Current.SelectedBranchID + "\\KBImport\\DailyImport.txt"), true);
+        File.Copy(Server.MapPath(DetailsPath), Server.MapPath("~/UserFiles\\" + SessionHelper.Current.FinYear + "-" + Convert.ToString((Common.ConvertToInt(SessionHelper.Current.FinYear)) + 1).Substring(2) + "\\" + SessionHelper.Current.SelectedBranchID + "\\KBImport\\DailyImport.txt"), true);
         hlnkImportStatus.NavigateUrl = "~\\UserFiles\\" + SessionHelper.Current.FinYear + "-" + Convert.ToString((Common.ConvertToInt(SessionHelper.Current.FinYear)) + 1).Substring(2) + "\\" + SessionHelper.Current.SelectedBranchID + "\\KBImport\\DailyImport.txt";
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.DataLayer.DataObjects;
@@ -9,9 +10,17 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class DeducteeFacade
     {
+        /// <summary>
+        /// The deductees of the branches that have the reference numbers; without those that already are
+        /// non-employees when withNonEmployee is false.
+        /// </summary>
         public DataTable GetDeducteeIDBasedonReferenceAndBranch(string branchCodes, string referenceNos, bool withNonEmployee)
         {
-            throw new NotImplementedException("J4");
+            return DB.ExecuteDataTable(
+                "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEID FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
+                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ',')) " +
+                "AND (@p2 OR NOT EXISTS (SELECT 1 FROM NONEMPLOYEE N WHERE N.DEDUCTEEID = D.DEDUCTEEID)) ORDER BY D.DEDUCTEEID",
+                branchCodes, referenceNos, withNonEmployee);
         }
 
         public DataTable GetDeducteeIDBasedonNamePanAndbranch(string branchCodes, string referenceNos, bool withNonEmployee)

@@ -68,9 +68,15 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             return serialNumbers;
         }
 
+        /// <summary>
+        /// The deductees of the company of the branch that have the reference numbers.
+        /// </summary>
         public DataTable GetExistingDeductees(int branchID, string referenceNos)
         {
-            throw new NotImplementedException("J4");
+            return DB.ExecuteDataTable(
+                "SELECT D.DEDUCTEEID, D.BRANCHID, B.BRANCHCODE, D.REFERENCENO FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
+                "WHERE upper(D.REFERENCENO) = ANY(string_to_array(upper(@p0), ','))",
+                referenceNos);
         }
 
         public DataTable GetExistingDeductees(string branchCodes, string referenceNos)
@@ -78,9 +84,27 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             throw new NotImplementedException("J7");
         }
 
+        /// <summary>
+        /// Updates the existing deductees with the details given for their branch and reference number: name, PAN,
+        /// address and deductee code. One without a PAN keeps the PAN reference it has.
+        /// </summary>
         public bool UpdateExistingDeductees(DataTable deductees, DataTable existingDeductees)
         {
-            throw new NotImplementedException("J4");
+            foreach (DataRow deductee in deductees.Rows)
+            {
+                foreach (DataRow existing in existingDeductees.AsEnumerable().Where(row => row.Field<int>("BRANCHID") == Common.ConvertToInt(deductee["BranchId"])
+                    && string.Equals(row.Field<string>("REFERENCENO"), Common.ConvertToString(deductee["ReferenceNo"]), StringComparison.OrdinalIgnoreCase)))
+                {
+                    int deducteeID = existing.Field<int>("DEDUCTEEID");
+                    DB.ExecuteNonQuery(
+                        "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, PANREFERENCE = CASE WHEN @p3 = '' THEN '' WHEN PANREFERENCE LIKE 'NOPAN%' THEN PANREFERENCE ELSE @p3 END, " +
+                        "ADDRESS1 = @p4, ADDRESS2 = @p5, ADDRESS3 = @p6, ADDRESS4 = @p7, CITY = @p8, STATEID = @p9, PINCODE = @p10 WHERE DEDUCTEEID = @p0",
+                        deducteeID, deductee["Name"], deductee["Pan"], Common.ConvertToString(deductee["PanRef"]), deductee["Address1"], deductee["Address2"], deductee["Address3"],
+                        deductee["Address4"], deductee["City"], deductee["StateID"], deductee["PinCode"]);
+                    DB.ExecuteNonQuery("UPDATE NONEMPLOYEE SET DEDUCTEECODE = @p1 WHERE DEDUCTEEID = @p0", deducteeID, deductee["DeducteeCode"]);
+                }
+            }
+            return true;
         }
 
         public bool UpdateExistingDeducteesKB(DataTable deductees, DataTable existingDeductees)

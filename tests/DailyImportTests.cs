@@ -1,0 +1,81 @@
+public class DailyImportTests
+{
+    private static string[] TermDeposit(string branch, string customerID, string pan, string amount, string tax, string account = "1234567890123456")
+    {
+        return new[] { "|" + branch, "194A", "2", pan, "Customer " + customerID, "Flat 1", "Main Road", "", "", "Mumbai", "27", "400001", amount, "15/05/2025", "10", "", tax, "15/05/2025", "", "", account, "", customerID, "", "", "" };
+    }
+
+    public DailyImportTests()
+    {
+        TestData.Reset();
+        TestData.Branch(1, 1);
+        TestData.Branch(101, 1);
+        TestData.Branch(102, 1);
+    }
+
+    private static async Task<PageSession> ImportTermDeposits(byte[] file)
+    {
+        PageSession page = await PageSession.Open();
+        await page.Choose("ImportType", "rdbDailyImport", postBack: true);
+        await page.Choose("DailyImport", "rdbTermDeposit");
+        await page.Choose("Quarter", "rdbForm15GHQ1");
+        await page.Import("daily.txt", file);
+        return page;
+    }
+
+    [Fact]
+    public async Task TermDepositsOfTwoBranchesLandWithTheirSummary()
+    {
+        byte[] file = TestData.Lines(
+            TermDeposit("101", "TD001", "ABCPE1234F", "50000", "5000"),
+            TermDeposit("101", "TD002", "", "20000", "2000"),
+            TermDeposit("102", "TD003", "ABCPE1236F", "30000", "3000"));
+
+        using PageSession page = await ImportTermDeposits(file);
+
+        Assert.Contains("Data Imported successfully", page.Alerts);
+        Assert.Equal(new object[] { "101", "TD001", "ABCPE1234F", "", 1, 2 }, Site.Query(Deductees).First());
+        Assert.Equal(3, Site.Query(Deductees).Count);
+        Assert.Equal(new object[] { "101", "NOPAN00001" }, Site.Query("SELECT B.BRANCHCODE, D.PANREFERENCE FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) WHERE D.DEDUCTEEPAN = 'PANNOTAVBL'").Single());
+        Assert.Equal(new[] { "101 TD001 1 50000 5000", "101 TD002 2 20000 2000", "102 TD003 1 30000 3000" }, Site.Query(Deductions).Select(row => string.Join(" ", row)));
+        Assert.Equal(new[] { "key value Amt", "101 2 7000", "102 1 3000", "-----------------------------------------", "TOTAL 3 10000" }, TestData.Summary());
+        Assert.Equal("Import Details", page.Text("hlnkImportStatus"));
+    }
+
+    [Fact]
+    public async Task ImportingAgainUpdatesTheKnownDeducteesAndContinuesTheSerialNumbers()
+    {
+        using (await ImportTermDeposits(TestData.Lines(TermDeposit("101", "TD001", "ABCPE1234F", "50000", "5000"), TermDeposit("102", "TD003", "", "30000", "3000"))))
+        {
+        }
+        object panReference = Site.Scalar("SELECT PANREFERENCE FROM DEDUCTEE WHERE REFERENCENO = 'TD003'");
+
+        using PageSession page = await ImportTermDeposits(TestData.Lines(TermDeposit("101", "td001", "ABCPE1239F", "60000", "6000"), TermDeposit("102", "TD003", "", "10000", "1000")));
+
+        Assert.Contains("Data Imported successfully", page.Alerts);
+        Assert.Equal(new[] { "101 TD001 ABCPE1239F  1 2", "102 TD003 PANNOTAVBL " + panReference + " 1 2" }, Site.Query(Deductees).Select(row => string.Join(" ", row)));
+        Assert.Equal(new[] { "101 TD001 1 50000 5000", "101 TD001 2 60000 6000", "102 TD003 1 30000 3000", "102 TD003 2 10000 1000" }, Site.Query(Deductions).Select(row => string.Join(" ", row)));
+    }
+
+    [Fact]
+    public async Task UnknownBranchCodeIsReportedAndNothingIsWritten()
+    {
+        using PageSession page = await ImportTermDeposits(TestData.Lines(TermDeposit("101", "TD001", "ABCPE1234F", "50000", "5000"), TermDeposit("999", "TD002", "ABCPE1235F", "20000", "2000")));
+
+        Assert.Contains("Some Error(s) Found.Click on View Error(s) for more Details", page.Alerts);
+        Assert.Contains("<tr><td>2</td><td>1</td><td>Branch Code (999) doesn't exist</td></tr>", File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html")));
+        Assert.Empty(Site.Query("SELECT 1 FROM DEDUCTEE UNION ALL SELECT 1 FROM DEDUCTIONDETAIL"));
+    }
+
+    [Fact]
+    public async Task PaymentBelowTheTaxDeductedIsWarnedWithItsSerialNumber()
+    {
+        using PageSession page = await ImportTermDeposits(TestData.Lines(TermDeposit("101", "TD001", "ABCPE1234F", "50000", "5000"), TermDeposit("101", "TD002", "ABCPE1235F", "1000", "2000")));
+
+        Assert.Contains("Data Imported successfully", page.Alerts);
+        Assert.Contains("<tr><td>0</td><td>0</td><td>For Deduction Serial No:2, amount of payment is less than total tax deducted.</td></tr>", File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html")));
+    }
+
+    private const string Deductees = "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEPAN, D.PANREFERENCE, N.SERIALNO, N.DEDUCTEECODE FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) JOIN NONEMPLOYEE N USING (DEDUCTEEID) ORDER BY B.BRANCHCODE, D.REFERENCENO";
+    private const string Deductions = "SELECT X.BRANCHID, E.REFERENCENO, X.SERIALNO, X.PAYMENTMADE, X.TAXDEDUCTED FROM DEDUCTIONDETAIL X JOIN DEDUCTEE E ON E.DEDUCTEEID = X.DEDUCTEECODE ORDER BY X.BRANCHID, X.SERIALNO::integer";
+}
