@@ -218,3 +218,15 @@ CREATE TABLE CHALLANLOCK (
 
 INSERT INTO BANKCOUNTRYCODE (COUNTRYID, BANKCOUNTRYCODE) VALUES
     (1, 'AE'), (2, 'AU'), (3, 'CA'), (4, 'DE'), (5, 'FR'), (6, 'GB'), (7, 'HK'), (8, 'JP'), (9, 'SG'), (10, 'US');
+
+-- Tax sections and the form whose deductions they are (FORMTYPE 1: 24Q, 2: 26Q / 16A, 3: 27Q).
+CREATE TABLE TAXSECTION (
+    SECTIONID integer PRIMARY KEY,
+    SECTIONNAME text NOT NULL UNIQUE,
+    FORMTYPE integer NOT NULL
+);
+
+INSERT INTO TAXSECTION (SECTIONID, SECTIONNAME, FORMTYPE) VALUES
+    (1, '192', 1), (2, '193', 2), (3, '194', 2), (4, '194B', 2), (5, '194A', 2), (6, '194C', 2), (7, '194D', 2),
+    (8, '194H', 2), (9, '194J', 2), (10, '194I', 2), (11, '194EE', 2), (12, '194DA', 2), (13, '194G', 2),
+    (14, '194LA', 2), (15, '194BB', 2), (16, '192A', 2), (17, '195', 3);

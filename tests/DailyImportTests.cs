@@ -76,6 +76,53 @@ public class DailyImportTests
         Assert.Contains("<tr><td>0</td><td>0</td><td>For Deduction Serial No:2, amount of payment is less than total tax deducted.</td></tr>", File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html")));
     }
 
+    private static string[] OtherPayment(string branch, string section, string customerID, string pan, string amount, string tax)
+    {
+        return new[] { "|" + branch, section, "2", pan, "Customer " + customerID, "Flat 1", "Main Road", "", "", "Mumbai", "27", "400001", amount, "15/05/2025", "10", "", tax, "15/05/2025", "", "", "", "", customerID, "", "", "" };
+    }
+
+    private static async Task<PageSession> ImportOtherPayments(byte[] file)
+    {
+        PageSession page = await PageSession.Open();
+        await page.Choose("ImportType", "rdbDailyImport", postBack: true);
+        await page.Choose("DailyImport", "rdbOtherThanTermDeposit");
+        await page.Choose("Quarter", "rdbForm15GHQ1");
+        await page.Import("other.txt", file);
+        return page;
+    }
+
+    [Fact]
+    public async Task OtherPaymentsOfTwoBranchesLandWithTheirSummary()
+    {
+        using PageSession page = await ImportOtherPayments(TestData.Lines(
+            OtherPayment("101", "194J", "OP001", "ABCPE1234F", "50000", "5000"),
+            OtherPayment("101", "194C", "OP002", "ABCPE1235F", "20000", "2000"),
+            OtherPayment("102", "194J", "OP003", "ABCPE1236F", "30000", "3000")));
+
+        Assert.Contains("Data Imported successfully", page.Alerts);
+        Assert.Equal(new[] { "101 OP001 ABCPE1234F  1 0", "101 OP002 ABCPE1235F  2 0", "102 OP003 ABCPE1236F  1 0" }, Site.Query(Deductees).Select(row => string.Join(" ", row)));
+        // Their deductions have a layout of their own, which lands in DEDUCTIONDETAIL's columns by position:
+        // deductee ID in the third column, customer ID in the fourth, payment in the 31st, serial number in the 67th.
+        Assert.Equal(new[] { "101 OP001 1 50000", "101 OP002 2 20000", "102 OP003 1 30000" }, Site.Query(
+            "SELECT B.BRANCHCODE, X.SERIALNO, X.SERIALNUMBER, X.BSRERRORREMARKS FROM DEDUCTIONDETAIL X JOIN DEDUCTEE E ON E.DEDUCTEEID = X.FINANCIALPERIOD " +
+            "JOIN COMPANYBRANCH B ON B.BRANCHID = E.BRANCHID ORDER BY 1, 3").Select(row => string.Join(" ", row)));
+        Assert.Equal(new[] { "BranchCode DeductionCount PaymentAmount", "101 2 7000", "102 1 3000", "-----------------------------------------", "TOTAL 3 10000" }, TestData.Summary());
+    }
+
+    [Fact]
+    public async Task OtherPaymentWithABadPanOrSectionIsReportedAndNothingIsWritten()
+    {
+        using PageSession page = await ImportOtherPayments(TestData.Lines(
+            OtherPayment("101", "194J", "OP001", "ABCPE12X4F", "50000", "5000"),
+            OtherPayment("101", "194Z", "OP002", "ABCPE1235F", "20000", "2000")));
+
+        Assert.Contains("Some Error(s) Found.Click on View Error(s) for more Details", page.Alerts);
+        string report = File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html"));
+        Assert.Contains("<tr><td>1</td><td>4</td><td>Specify Valid PAN</td></tr>", report);
+        Assert.Contains("<tr><td>2</td><td>2</td><td>Specify valid Section</td></tr>", report);
+        Assert.Empty(Site.Query("SELECT 1 FROM DEDUCTEE UNION ALL SELECT 1 FROM DEDUCTIONDETAIL"));
+    }
+
     private const string Deductees = "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEPAN, D.PANREFERENCE, N.SERIALNO, N.DEDUCTEECODE FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) JOIN NONEMPLOYEE N USING (DEDUCTEEID) ORDER BY B.BRANCHCODE, D.REFERENCENO";
     private const string Deductions = "SELECT X.BRANCHID, E.REFERENCENO, X.SERIALNO, X.PAYMENTMADE, X.TAXDEDUCTED FROM DEDUCTIONDETAIL X JOIN DEDUCTEE E ON E.DEDUCTEEID = X.DEDUCTEECODE ORDER BY X.BRANCHID, X.SERIALNO::integer";
 }

@@ -379,7 +379,7 @@ public partial class Customization_Import_F005 : BasePage
         var deductionDetailList = (from all in deductionList
                                    join dedSrno in deducteeMAX on new { BranchCode = all.BranchCode, FormType = 2 } equals new { BranchCode = dedSrno.BranchCode, FormType = 2 }
 
-                                   join deducteId in dtExistingDeducteesLIST1.AsEnumerable() on new { Pan = all.CustomerID.Trim().ToUpper(), BranchCode = all.BranchCode.ToUpper() } equals new { Pan = deducteId.Field<string>("PAN").Trim().ToUpper(), BranchCode = deducteId.Field<string>("BRANCHCODE").ToUpper() }
+                                   join deducteId in dtExistingDeducteesLIST1.AsEnumerable() on new { Pan = all.DeducteePAN.Trim().ToUpper(), BranchCode = all.BranchCode.ToUpper() } equals new { Pan = deducteId.Field<string>("PAN").Trim().ToUpper(), BranchCode = deducteId.Field<string>("BRANCHCODE").ToUpper() }
 
                                    orderby (int)all.FormType ascending
                                    select new

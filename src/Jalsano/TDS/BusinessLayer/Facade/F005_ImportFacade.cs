@@ -107,9 +107,25 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             return true;
         }
 
+        /// <summary>
+        /// Updates the existing deductees with the details given for them: name, PAN, reference number, address and
+        /// deductee code. One without a PAN keeps the PAN reference it has.
+        /// </summary>
         public bool UpdateExistingDeducteesKB(DataTable deductees, DataTable existingDeductees)
         {
-            throw new NotImplementedException("J5");
+            foreach (DataRow deductee in deductees.Rows)
+            {
+                int deducteeID = Common.ConvertToInt(deductee["DEDUCTEEID"]);
+                if (!existingDeductees.AsEnumerable().Any(row => row.Field<int>("DEDUCTEEID") == deducteeID))
+                    continue;
+                DB.ExecuteNonQuery(
+                    "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, PANREFERENCE = CASE WHEN @p3 = '' THEN '' WHEN PANREFERENCE LIKE 'NOPAN%' THEN PANREFERENCE ELSE @p3 END, " +
+                    "ADDRESS1 = @p4, ADDRESS2 = @p5, ADDRESS3 = @p6, ADDRESS4 = @p7, CITY = @p8, STATEID = @p9, PINCODE = @p10, REFERENCENO = @p11 WHERE DEDUCTEEID = @p0",
+                    deducteeID, deductee["NAME"], deductee["PAN"], Common.ConvertToString(deductee["PANREFERENCE"]), deductee["ADDRESS1"], deductee["ADDRESS2"], deductee["ADDRESS3"],
+                    deductee["ADDRESS4"], deductee["CITY"], deductee["STATEID"], deductee["PINCODE"], deductee["REFERENCENO"]);
+                DB.ExecuteNonQuery("UPDATE NONEMPLOYEE SET DEDUCTEECODE = @p1 WHERE DEDUCTEEID = @p0", deducteeID, deductee["DEDUCTEECODE"]);
+            }
+            return true;
         }
 
         public bool DeleteExistingF005Records(int branchID, int formID, int quarter, int sectionID)

@@ -11,7 +11,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
     {
         public DataTable BranchTable()
         {
-            throw new NotImplementedException("J5");
+            return DB.ExecuteDataTable("SELECT BRANCHCODE, BRANCHID FROM COMPANYBRANCH ORDER BY BRANCHID");
         }
 
         /// <summary>

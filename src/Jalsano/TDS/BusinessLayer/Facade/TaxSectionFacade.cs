@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.DataLayer.DataObjects;
@@ -11,7 +12,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
     {
         public List<TaxSections> GetTaxSections()
         {
-            throw new NotImplementedException("J5");
+            return DB.ExecuteDataTable("SELECT SECTIONID, SECTIONNAME, FORMTYPE FROM TAXSECTION ORDER BY SECTIONID").AsEnumerable()
+                .Select(row => new TaxSections { SectionId = row.Field<int>("SECTIONID"), SectionName = row.Field<string>("SECTIONNAME"), FormType = (FormType)row.Field<int>("FORMTYPE") })
+                .ToList();
         }
     }
 }
