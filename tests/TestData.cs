@@ -9,7 +9,7 @@ public static class TestData
 
     public static void Reset()
     {
-        Site.Execute("TRUNCATE IMPORTSTATUS, ERETURN, CHALLANLOCK, DEDUCTIONDETAIL, NONEMPLOYEE, EMPLOYEE, DEDUCTEE, DEDUCTOR, COMPANYBRANCH RESTART IDENTITY CASCADE");
+        Site.Execute("TRUNCATE IMPORTSTATUS, ERETURN, CHALLANLOCK, PARKEDAMOUNT, CHALLAN, BANK, DEDUCTIONDETAIL, NONEMPLOYEE, EMPLOYEE, DEDUCTEE, DEDUCTOR, COMPANYBRANCH RESTART IDENTITY CASCADE");
         foreach (string folder in new[] { Queue, Site.BranchFolder })
         {
             if (Directory.Exists(folder))

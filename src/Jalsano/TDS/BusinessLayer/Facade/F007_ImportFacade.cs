@@ -17,14 +17,36 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 .ToList();
         }
 
+        /// <summary>
+        /// The saved challans among the given comma-joined challan IDs.
+        /// </summary>
         public DataTable GetCINTable(string challanIDs)
         {
-            throw new NotImplementedException("J9");
+            return DB.ExecuteDataTable("SELECT CHALLANID, BRANCHID, BSRCODE, BANKCHALLANNO, CHALLANPAIDDATE, BANKID FROM CHALLAN WHERE CHALLANID::text = ANY(string_to_array(@p0, ',')) ORDER BY CHALLANID", challanIDs);
         }
 
+        /// <summary>
+        /// Gives the listed challans the bank (and its BSR code), paid date and bank challan number of their CIN.
+        /// </summary>
         public bool UpdateCINDetails(DataTable challans, string challanIDs)
         {
-            throw new NotImplementedException("J9");
+            try
+            {
+                DB.ExecuteNonQuery("UPDATE CHALLAN C SET BANKID = V.BANKID, BSRCODE = B.BANKCODE, CHALLANPAIDDATE = V.PAIDDATE, BANKCHALLANNO = V.CHALLANNO " +
+                    "FROM unnest(@p1, @p2, @p3, @p4) AS V(CHALLANID, BANKID, PAIDDATE, CHALLANNO) JOIN BANK B ON B.BANKID = V.BANKID " +
+                    "WHERE C.CHALLANID = V.CHALLANID AND C.CHALLANID::text = ANY(string_to_array(@p0, ','))",
+                    challanIDs,
+                    challans.AsEnumerable().Select(row => row.Field<int>("ChallanID")).ToArray(),
+                    challans.AsEnumerable().Select(row => row.Field<int>("BankID")).ToArray(),
+                    challans.AsEnumerable().Select(row => row.Field<DateTime>("ChallanPaidDate")).ToArray(),
+                    challans.AsEnumerable().Select(row => row.Field<string>("BankChallanNumber")).ToArray());
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine("UpdateCINDetails failed: " + ex.Message);
+                return false;
+            }
         }
 
         public bool UpdateTDSAmount()
