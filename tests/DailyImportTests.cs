@@ -123,6 +123,62 @@ public class DailyImportTests
         Assert.Empty(Site.Query("SELECT 1 FROM DEDUCTEE UNION ALL SELECT 1 FROM DEDUCTIONDETAIL"));
     }
 
+    private static string[] Salary(string branch, string referenceNo, string pan, string amount, string tax, string cess)
+    {
+        return new[] { "|" + branch, "192", "", pan, "Employee " + referenceNo, "Flat 1", "Main Road", "", "", "Mumbai", "27", "", amount, "15/05/2025", "F", "", "", tax, "15/05/2025", "", cess, "", referenceNo, "01/04/2025", "31/03/2026", "" };
+    }
+
+    private static async Task<PageSession> ImportSalaries(byte[] file)
+    {
+        PageSession page = await PageSession.Open();
+        await page.Choose("ImportType", "rdbDailyImport", postBack: true);
+        await page.Choose("DailyImport", "rdbSalary");
+        await page.Choose("Quarter", "rdbForm15GHQ1");
+        await page.Import("salary.txt", file);
+        return page;
+    }
+
+    private const string Employees = "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEPAN, E.SERIALNUMBER, E.GENDER, to_char(E.EMPLOYMENTFROM, 'DD/MM/YYYY') FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) JOIN EMPLOYEE E USING (DEDUCTEEID) ORDER BY 1, 2";
+
+    // Salary deductions have a layout of their own, which lands in DEDUCTIONDETAIL's columns by position:
+    // serial number first, then the quarter in the third column, the branch ID in the fourth, the deductee ID in the sixth.
+    private const string SalaryDeductions = "SELECT B.BRANCHCODE, D.REFERENCENO, X.DEDUCTEECODE, X.FINANCIALPERIOD FROM DEDUCTIONDETAIL X JOIN DEDUCTEE D ON D.DEDUCTEEID = X.QUARTER JOIN COMPANYBRANCH B ON B.BRANCHID::text = X.SERIALNO ORDER BY 1, 3";
+
+    [Fact]
+    public async Task CleanSalaryFileImportsInOneSubmission()
+    {
+        using PageSession page = await ImportSalaries(TestData.Lines(
+            Salary("101", "EMP001", "ABCPE1234F", "40000", "4000", "120"),
+            Salary("101", "EMP002", "ABCPE1235F", "30000", "3000", "90"),
+            Salary("102", "EMP003", "ABCPE1236F", "20000", "0", "")));
+
+        Assert.Contains("Data Imported Successfully", page.Alerts);
+        Assert.Equal(new[] { "101 EMP001 ABCPE1234F 1 1 01/04/2025", "101 EMP002 ABCPE1235F 2 1 01/04/2025", "102 EMP003 ABCPE1236F 1 1 01/04/2025" }, Site.Query(Employees).Select(row => string.Join(" ", row)));
+        Assert.Equal(new[] { "101 EMP001 1 1", "101 EMP002 2 1", "102 EMP003 1 1" }, Site.Query(SalaryDeductions).Select(row => string.Join(" ", row)));
+        Assert.Equal(new[] { "BranchCode RecordCount TotalAmount", "101 2 70000", "102 1 20000", "-----------------------------------------", "TOTAL 3 90000" }, TestData.Summary());
+    }
+
+    [Theory]
+    [InlineData("YES", 1)]
+    [InlineData("NO", 0)]
+    public async Task SalaryFileWithWarningsWaitsForTheEmployeeConfirmation(string answer, int imported)
+    {
+        using PageSession page = await ImportSalaries(TestData.Lines(Salary("101", "EMP001", "ABCPE1234F", "40000", "4000", "")));
+
+        Assert.Contains("EmployeeCheck();", page.Html);
+        Assert.Equal("Warning(s)", page.Text("hlnkOpenWarning"));
+        string warnings = Path.Combine(Site.KBImport, "ErrorsEmployeeDetail.html");
+        Assert.Contains("<tr><td>1</td><td>21</td><td>Specify Cess Amount</td></tr>", File.ReadAllText(warnings));
+        Assert.Empty(Site.Query(Employees));
+
+        await page.Post("EmployeeCheck", answer, null, null);
+
+        Assert.Equal(imported, Site.Query(Employees).Count);
+        Assert.Equal(imported, Site.Query(SalaryDeductions).Count);
+        Assert.Equal(imported == 1, page.Alerts.Contains("Data Imported Successfully"));
+        Assert.True(File.Exists(warnings));
+    }
+
     private const string Deductees = "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEPAN, D.PANREFERENCE, N.SERIALNO, N.DEDUCTEECODE FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) JOIN NONEMPLOYEE N USING (DEDUCTEEID) ORDER BY B.BRANCHCODE, D.REFERENCENO";
     private const string Deductions = "SELECT X.BRANCHID, E.REFERENCENO, X.SERIALNO, X.PAYMENTMADE, X.TAXDEDUCTED FROM DEDUCTIONDETAIL X JOIN DEDUCTEE E ON E.DEDUCTEEID = X.DEDUCTEECODE ORDER BY X.BRANCHID, X.SERIALNO::integer";
 }

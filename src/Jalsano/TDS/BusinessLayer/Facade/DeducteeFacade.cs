@@ -36,19 +36,38 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 branchCodes, referenceNos, withNonEmployee);
         }
 
+        /// <summary>
+        /// The deductees of the branches; without those that already are employees when withEmployee is false.
+        /// </summary>
         public DataTable GetDeducteeIDBasedonNamePanF005(string branchCodes, bool withEmployee)
         {
-            throw new NotImplementedException("J6");
+            return DB.ExecuteDataTable(
+                "SELECT D.DEDUCTEEID, D.BRANCHID, B.BRANCHCODE, D.DEDUCTEENAME AS NAME, D.DEDUCTEEPAN AS PAN, D.REFERENCENO FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
+                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND (@p1 OR NOT EXISTS (SELECT 1 FROM EMPLOYEE E WHERE E.DEDUCTEEID = D.DEDUCTEEID)) ORDER BY D.DEDUCTEEID",
+                branchCodes, withEmployee);
         }
 
+        /// <summary>
+        /// For every branch, the last PAN reference (NOPANnnnnn) given to its employees, empty when none.
+        /// </summary>
         public DataTable GetEmployeeMaxPanRef()
         {
-            throw new NotImplementedException("J6");
+            return DB.ExecuteDataTable(
+                "SELECT B.BRANCHCODE, coalesce(max(D.PANREFERENCE), '') AS PanReference FROM COMPANYBRANCH B " +
+                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID AND D.PANREFERENCE LIKE 'NOPAN%' " +
+                "AND EXISTS (SELECT 1 FROM EMPLOYEE E WHERE E.DEDUCTEEID = D.DEDUCTEEID) GROUP BY B.BRANCHCODE");
         }
 
+        /// <summary>
+        /// For each of the branches, the last serial number of its employees, 0 when none.
+        /// </summary>
         public DataTable GetEmployeeSerialNo(string branchCodes)
         {
-            throw new NotImplementedException("J6");
+            return DB.ExecuteDataTable(
+                "SELECT B.BRANCHCODE, coalesce(max(E.SERIALNUMBER), 0) AS SERIALNO FROM COMPANYBRANCH B " +
+                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID LEFT JOIN EMPLOYEE E ON E.DEDUCTEEID = D.DEDUCTEEID " +
+                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) GROUP BY B.BRANCHCODE",
+                branchCodes);
         }
 
         public List<Employee> GetEmployeesDetail(int deducteeID, string branchIDs)

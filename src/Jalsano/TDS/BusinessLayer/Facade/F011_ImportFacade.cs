@@ -10,14 +10,35 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class F011_ImportFacade
     {
+        /// <summary>
+        /// The salary deductions that the daily salary import writes into DEDUCTIONDETAIL's columns by position:
+        /// serial number first, then 1, the quarter, the branch ID, the form, the deductee ID...
+        /// </summary>
+        private const string SalaryDeductions =
+            "WITH SALARYDEDUCTION AS MATERIALIZED (SELECT X.DEDUCTEECODE AS SERIALNO, X.FINANCIALPERIOD AS QUARTER, B.BRANCHCODE, X.FORMTYPE AS FORMID, X.QUARTER AS DEDUCTEEID, " +
+            "X.RATE::timestamp AS PAYMENTDATE FROM DEDUCTIONDETAIL X JOIN COMPANYBRANCH B ON B.BRANCHID::text = X.SERIALNO " +
+            "WHERE X.BRANCHID IS NULL AND X.SERIALNUMBER IS NULL) ";
+
+        /// <summary>
+        /// Branch code and form of the salary deductions that the branches already have for the month, with their count.
+        /// </summary>
         public DataTable GetDeductionCount(string branchCodes, int month)
         {
-            throw new NotImplementedException("J6");
+            return DB.ExecuteDataTable(SalaryDeductions +
+                "SELECT BRANCHCODE, FORMID, count(*)::integer AS DEDUCTIONCOUNT FROM SALARYDEDUCTION " +
+                "WHERE BRANCHCODE = ANY(string_to_array(@p0, ',')) AND extract(month FROM PAYMENTDATE) = @p1 GROUP BY BRANCHCODE, FORMID",
+                branchCodes, month);
         }
 
+        /// <summary>
+        /// The deductees of the branches that have the reference numbers.
+        /// </summary>
         public DataTable GetExistingDeducteesF011(string branchCodes, string referenceNos)
         {
-            throw new NotImplementedException("J6");
+            return DB.ExecuteDataTable(
+                "SELECT D.DEDUCTEEID, B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEENAME AS NAME, D.DEDUCTEEPAN AS PAN FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
+                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ','))",
+                branchCodes, referenceNos);
         }
 
         /// <summary>
@@ -31,14 +52,41 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 branchCodes, names, pans);
         }
 
+        /// <summary>
+        /// For each of the branches and forms, the last serial number of the quarter's salary deductions.
+        /// </summary>
         public DataTable GetTextFilesDeductionSerialNo(string branchCodes, int quarter)
         {
-            throw new NotImplementedException("J6");
+            return DB.ExecuteDataTable(SalaryDeductions +
+                "SELECT BRANCHCODE, FORMID, max(SERIALNO) AS SERIALNO FROM SALARYDEDUCTION " +
+                "WHERE BRANCHCODE = ANY(string_to_array(@p0, ',')) AND QUARTER = @p1 GROUP BY BRANCHCODE, FORMID",
+                branchCodes, quarter);
         }
 
+        /// <summary>
+        /// Updates the existing deductees with the details given for their branch and reference number: name, PAN and
+        /// address, and for employees the employment period, gender and senior citizenship.
+        /// </summary>
         public bool UpdateExistingDeducteesF011(DataTable deductees, DataTable existingDeductees, bool isEmployee)
         {
-            throw new NotImplementedException("J6");
+            foreach (DataRow deductee in deductees.Rows)
+            {
+                foreach (DataRow existing in existingDeductees.AsEnumerable().Where(row => row.Field<string>("BRANCHCODE") == Common.ConvertToString(deductee["BranchCode"])
+                    && string.Equals(row.Field<string>("REFERENCENO"), Common.ConvertToString(deductee["ReferenceNo"]), StringComparison.OrdinalIgnoreCase)))
+                {
+                    int deducteeID = existing.Field<int>("DEDUCTEEID");
+                    DB.ExecuteNonQuery(
+                        "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, ADDRESS1 = @p3, ADDRESS2 = @p4, ADDRESS3 = @p5, ADDRESS4 = @p6, CITY = @p7, " +
+                        "STATEID = coalesce(nullif(@p8, '')::integer, STATEID), PINCODE = @p9 WHERE DEDUCTEEID = @p0",
+                        deducteeID, deductee["Name"], deductee["Pan"], deductee["Address1"], deductee["Address2"], deductee["Address3"], deductee["Address4"],
+                        deductee["City"], Common.ConvertToString(deductee["StateCode"]), deductee["PinCode"]);
+                    if (isEmployee)
+                        DB.ExecuteNonQuery(
+                            "UPDATE EMPLOYEE SET EMPLOYMENTFROM = nullif(@p1, '')::timestamp, EMPLOYMENTTO = nullif(@p2, '')::timestamp, GENDER = @p3, SENIORCITIZEN = @p4 WHERE DEDUCTEEID = @p0",
+                            deducteeID, Common.ConvertToString(deductee["EmploymentFrom"]), Common.ConvertToString(deductee["EmploymentTo"]), deductee["Gender"], deductee["IsSeniorCitizen"]);
+                }
+            }
+            return true;
         }
     }
 }
