@@ -130,22 +130,22 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 
         public bool DeleteExistingF005Records(int branchID, int formID, int quarter, int sectionID)
         {
-            throw new NotImplementedException("J2");
+            throw new NotImplementedException("Only for TDS data in a daily import, which the page never sends (Import TDS and Daily Import are one radio group)");
         }
 
         public bool SaveChallanDetails(List<Challan> challans)
         {
-            throw new NotImplementedException("J2");
+            throw new NotImplementedException("Only for TDS data in a daily import, which the page never sends (Import TDS and Daily Import are one radio group)");
         }
 
         public DataTable GetDeductionDetailF005(int branchID, int quarter)
         {
-            throw new NotImplementedException("J2");
+            throw new NotImplementedException("Only for TDS data in a daily import, which the page never sends (Import TDS and Daily Import are one radio group)");
         }
 
         public DataTable GetChallanDetailF005(int branchID, int formID, int quarter, int sectionID)
         {
-            throw new NotImplementedException("J2");
+            throw new NotImplementedException("Only for TDS data in a daily import, which the page never sends (Import TDS and Daily Import are one radio group)");
         }
     }
 }
