@@ -52,7 +52,8 @@ namespace Excel
                     while (sheet.Columns.Count < reader.FieldCount)
                         sheet.Columns.Add("Column" + (sheet.Columns.Count + 1), typeof(object));
                     object[] values = new object[reader.FieldCount];
-                    reader.GetValues(values);
+                    for (int i = 0; i < values.Length; i++)
+                        values[i] = reader.GetValue(i);
                     sheet.Rows.Add(values);
                 }
                 result.Tables.Add(sheet);

@@ -35,7 +35,11 @@ namespace Jalsano.Framework
 
     public enum Salutation
     {
-        None = 0
+        None = 0,
+        Mr = 1,
+        Mrs = 2,
+        Ms = 3,
+        Dr = 4
     }
 
     public enum Gender

@@ -21,15 +21,12 @@ namespace Jalsano.TDS.BusinessObjects
         public int SerialNumber { get; set; }
         public string ReferenceNumber { get; set; }
         public Salutation Salutation { get; set; }
-        public string TitleExport { get; set; }
         public string DeducteeName { get; set; }
         public string PAN { get; set; }
         public string PANReference { get; set; }
         public string Designation { get; set; }
         public Gender Gender { get; set; }
-        public string GenderExport { get; set; }
         public int SeniorCitizen { get; set; }
-        public string SeniorCitizenExport { get; set; }
         public DateTime? EmploymentFrom { get; set; }
         public DateTime? EmploymentTo { get; set; }
         public string Address1 { get; set; }
@@ -42,6 +39,26 @@ namespace Jalsano.TDS.BusinessObjects
         public string PinCode { get; set; }
         public string PhoneNumber { get; set; }
         public string EmailAddress { get; set; }
+
+        // The same values as the workbook writes them: the salutation ("Mr."), the gender ("Female") and whether a
+        // senior citizen ("Senior Citizen", "Very Senior Citizen"; anything else is not one).
+        public string TitleExport
+        {
+            get { return Salutation == Salutation.None ? string.Empty : Salutation + "."; }
+            set { Salutation salutation; Salutation = Enum.TryParse((value ?? string.Empty).Trim().TrimEnd('.'), true, out salutation) && Enum.IsDefined(typeof(Salutation), salutation) ? salutation : Salutation.None; }
+        }
+
+        public string GenderExport
+        {
+            get { return Gender.ToString(); }
+            set { Gender gender; Gender = Enum.TryParse((value ?? string.Empty).Trim(), true, out gender) && Enum.IsDefined(typeof(Gender), gender) ? gender : Gender.Male; }
+        }
+
+        public string SeniorCitizenExport
+        {
+            get { return SeniorCitizen == 2 ? "Very Senior Citizen" : SeniorCitizen == 1 ? "Senior Citizen" : "No"; }
+            set { SeniorCitizen = value == "Very Senior Citizen" ? 2 : value == "Senior Citizen" ? 1 : 0; }
+        }
     }
 
     /// <summary>
@@ -179,10 +196,38 @@ namespace Jalsano.TDS.BusinessObjects
     }
 
     /// <summary>
-    /// Column names of the salary bulk import workbook, in column order.
+    /// Column names of the salary bulk import workbook, in column order, by the column numbers that the checks of
+    /// ImportSalaryDetails give them: the five other incomes of section 89(1) (88 to 92) and "Others" (93) are the
+    /// two forms of the other income, one of which a workbook has.
     /// </summary>
     public static class SalaryDetailBulkColumnList
     {
-        public static readonly string[] ColumnNames = new string[0];
+        public static readonly string[] ColumnNames = GetColumnNames();
+
+        private static string[] GetColumnNames()
+        {
+            List<string> names = new List<string> { "Branch Code", "Ref.No.", "Salutation", "Employee Name", "PAN No", "Designation", "Gender", "Senior Citizen",
+                "Employment From", "Employment To", "Flat/Door No.", "Name of Building", "Street/Road No.", "Area", "City/Town", "State", "PIN Code", "Phone Number",
+                "Email ID", "Basic Salary", "Taxable Allowance", "Taxable Perquisites" };
+            for (int i = 1; i <= 20; i++)
+                names.AddRange(new[] { "Section 10 Section " + i, "Section 10 Amount " + i, "Section 10 Remarks " + i });
+            names.AddRange(new[] { "Gross Income", "Standard Deduction", "Entertainment Allowance", "Tax on Employment", "Deduction under Section 16", "Income from Salary",
+                "Salary Income Section 89(1)", "Income from House Property Section 89(1)", "Income from Business or Fees Section 89(1)", "Capital Gains Section 89(1)",
+                "Income from Other Sources Section 89(1)", "Others", "Gross Total Income" });
+            for (int i = 1; i <= 6; i++)
+                names.AddRange(new[] { "Chapter VI-A Section " + i, "Chapter VI-A Gross Amount " + i, "Chapter VI-A Deductible Amount " + i });
+            names.AddRange(new[] { "Total Deduction under Chapter VI-A", "Total Taxable Income", "Tax on Total Income", "Surcharge", "Education Cess", "Total Tax Payable",
+                "Relief under Section 89", "Previous Employment Income Tax", "Previous Employment Income Cess", "Manual Income Tax", "Manual Cess", "Net Tax Payable",
+                "Tax Payable based on Tax Deducted", "Perquisites Unfurnished Accomodation (Rent not recovered)", "Perk-Furnished Value", "Cost of Furniture",
+                "Total Furniture Rentals, if any", "Furniture Perquisites", "Perk-Furnished Total", "Rent Paid by Employee", "Value of Perquisites", "Conveyance",
+                "Remuneration for Official Purpose", "Taxable Monetised Value of LTC, Leave Encashment", "Other Fringe Benefits", "PF in excess of 12% credited",
+                "Excess Interest credited" });
+            for (int i = 1; i <= 4; i++)
+                names.AddRange(new[] { "Landlord PAN " + i, "Landlord Name " + i });
+            for (int i = 1; i <= 4; i++)
+                names.AddRange(new[] { "Lender PAN " + i, "Lender Name " + i });
+            names.AddRange(new[] { "Name of Superannuation Fund", "Contribution From", "Contribution To", "Contribution Repaid", "I.T. Rate", "Tax Deducted" });
+            return names.ToArray();
+        }
     }
 }

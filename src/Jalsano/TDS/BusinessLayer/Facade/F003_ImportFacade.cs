@@ -9,9 +9,13 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class F003_ImportFacade
     {
+        /// <summary>
+        /// The ID of the branch of the given code, or -1 when there is none.
+        /// </summary>
         public int GetBranchID(string branchCode)
         {
-            throw new NotImplementedException("J10");
+            object branchID = DB.ExecuteScalar("SELECT BRANCHID FROM COMPANYBRANCH WHERE BRANCHCODE = @p0", branchCode ?? string.Empty);
+            return branchID == null ? -1 : Convert.ToInt32(branchID);
         }
     }
 }

@@ -27,9 +27,18 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             throw new NotImplementedException("J9");
         }
 
+        /// <summary>
+        /// Brings the TDS of every salary detail up to date: the tax deducted in the employee's salary deductions (form 1),
+        /// the total TDS with the previous employer's and the manual tax, and the tax payable rounded to tens.
+        /// </summary>
         public bool UpdateTDSAmount()
         {
-            throw new NotImplementedException("J10");
+            DB.ExecuteNonQuery(
+                "UPDATE SALARYDETAIL S SET INCOMETAXDEDUCTED = T.TAX, TOTALTDS = T.TOTAL, TAXPAYABLE = abs(round((S.NETTAXPAYABLE - T.TOTAL) / 10) * 10) " +
+                "FROM (SELECT S2.SALARYDETAILID, coalesce(sum(NULLIF(D.TAXDEDUCTED, '')::numeric), 0) AS TAX, coalesce(S2.PREVEMPINCOMETAX, 0) + coalesce(S2.PREVEMPCESS, 0) + " +
+                "coalesce(S2.MANUALINCOMETAX, 0) + coalesce(S2.MANUALCESS, 0) + coalesce(sum(NULLIF(D.TAXDEDUCTED, '')::numeric), 0) AS TOTAL FROM SALARYDETAIL S2 " +
+                "LEFT JOIN DEDUCTIONDETAIL D ON D.DEDUCTEECODE = S2.DEDUCTEEID AND D.FORMTYPE = 1 GROUP BY S2.SALARYDETAILID) T WHERE T.SALARYDETAILID = S.SALARYDETAILID");
+            return true;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.DataLayer.DataObjects;
@@ -9,14 +10,24 @@ namespace Jalsano.TDS.BusinessLayer.Facade
 {
     public class SalaryDetailsFacade
     {
+        /// <summary>
+        /// The sections of the salary details: section 16, Chapter VI-A and section 10.
+        /// </summary>
         public List<SalarySection> GetSalarySections()
         {
-            throw new NotImplementedException("J10");
+            return DB.ExecuteDataTable("SELECT SALARYSECTIONID, SECTIONNAME FROM SALARYSECTION ORDER BY SALARYSECTIONID").AsEnumerable()
+                .Select(row => new SalarySection { SectionID = row.Field<int>("SALARYSECTIONID"), SectionName = row.Field<string>("SECTIONNAME") })
+                .ToList();
         }
 
+        /// <summary>
+        /// The tax deducted from the deductee in the deductions of the form.
+        /// </summary>
         public Deduction GetTDSDetails(int deducteeID, int formID, bool isAuditTrial)
         {
-            throw new NotImplementedException("J10");
+            object taxDeducted = DB.ExecuteScalar(
+                "SELECT coalesce(sum(NULLIF(TAXDEDUCTED, '')::numeric), 0) FROM DEDUCTIONDETAIL WHERE DEDUCTEECODE = @p0 AND FORMTYPE = @p1", deducteeID, formID);
+            return new Deduction { TaxDeducted = Convert.ToDouble(taxDeducted) };
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
 using Jalsano.TDS.DataLayer.DataObjects;
@@ -11,7 +12,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
     {
         public List<State> GetStates()
         {
-            throw new NotImplementedException("J10");
+            return DB.ExecuteDataTable("SELECT STATEID, STATENAME FROM STATE ORDER BY STATEID").AsEnumerable()
+                .Select(row => new State { StateID = row.Field<int>("STATEID"), StateName = row.Field<string>("STATENAME") })
+                .ToList();
         }
     }
 }
