@@ -12,11 +12,12 @@ namespace Jalsano.TDS.BusinessLayer.Facade
     {
         /// <summary>
         /// The salary deductions that the daily salary import writes into DEDUCTIONDETAIL's columns by position:
-        /// serial number first, then 1, the quarter, the branch ID, the form, the deductee ID...
+        /// serial number first, then 1, the quarter, the branch ID, the form, the deductee ID; the tax deducted 16th,
+        /// the payment date 18th.
         /// </summary>
-        private const string SalaryDeductions =
+        internal const string SalaryDeductions =
             "WITH SALARYDEDUCTION AS MATERIALIZED (SELECT X.DEDUCTEECODE AS SERIALNO, X.FINANCIALPERIOD AS QUARTER, B.BRANCHCODE, X.FORMTYPE AS FORMID, X.QUARTER AS DEDUCTEEID, " +
-            "X.RATE::timestamp AS PAYMENTDATE FROM DEDUCTIONDETAIL X JOIN COMPANYBRANCH B ON B.BRANCHID::text = X.SERIALNO " +
+            "X.IDDETAILS::numeric AS TAXDEDUCTED, X.RATE::timestamp AS PAYMENTDATE FROM DEDUCTIONDETAIL X JOIN COMPANYBRANCH B ON B.BRANCHID::text = X.SERIALNO " +
             "WHERE X.BRANCHID IS NULL AND X.SERIALNUMBER IS NULL) ";
 
         /// <summary>
