@@ -221,7 +221,7 @@ public partial class Customization_Import_F005 : BasePage
                             else
                             {
                                 string[] result = PANNoInvalid.Where(q => q.Key.Contains((Convert.ToString(item.BranchID) + "-" + pan))).Select(q => q.Value).ToArray();
-                                if (ReValue.Count() != 0)
+                                if (result.Count() != 0)
                                 {
                                     hasError = true;
                                     errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), "Specified Customer Detail is already present in import file in another line"));

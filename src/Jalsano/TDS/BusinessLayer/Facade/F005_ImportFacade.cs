@@ -79,9 +79,15 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                 referenceNos);
         }
 
+        /// <summary>
+        /// The deductees of the branches that have the reference numbers.
+        /// </summary>
         public DataTable GetExistingDeductees(string branchCodes, string referenceNos)
         {
-            throw new NotImplementedException("J7");
+            return DB.ExecuteDataTable(
+                "SELECT D.DEDUCTEEID, D.BRANCHID, B.BRANCHCODE, D.REFERENCENO FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
+                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ',')) ORDER BY D.DEDUCTEEID",
+                branchCodes, referenceNos);
         }
 
         /// <summary>

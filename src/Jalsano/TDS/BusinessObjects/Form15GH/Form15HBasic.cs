@@ -1,4 +1,5 @@
 using System;
+using Jalsano.Framework;
 
 namespace Jalsano.TDS.BusinessObjects.Form15GH
 {
@@ -10,6 +11,8 @@ namespace Jalsano.TDS.BusinessObjects.Form15GH
         public Form15HBasic()
         {
             ModifyDate = DateTime.Now;
+            // Not removed: the bulk import reads it as a date, the "no date" of the application.
+            RemovalDate = Common.DefaultDate.ToString();
         }
 
         public string BranchCode { get; set; }
