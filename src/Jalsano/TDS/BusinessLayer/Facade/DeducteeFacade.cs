@@ -52,10 +52,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable GetEmployeeMaxPanRef()
         {
-            return DB.ExecuteDataTable(
-                "SELECT B.BRANCHCODE, coalesce(max(D.PANREFERENCE), '') AS PanReference FROM COMPANYBRANCH B " +
-                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID AND D.PANREFERENCE LIKE 'NOPAN%' " +
-                "AND EXISTS (SELECT 1 FROM EMPLOYEE E WHERE E.DEDUCTEEID = D.DEDUCTEEID) GROUP BY B.BRANCHCODE");
+            return LastPanReferences("EMPLOYEE");
         }
 
         /// <summary>
@@ -63,9 +60,30 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable GetEmployeeSerialNo(string branchCodes)
         {
+            return LastSerialNumbers(branchCodes, "EMPLOYEE", "SERIALNUMBER");
+        }
+
+        /// <summary>
+        /// For every branch, the last PAN reference (NOPANnnnnn) given to its deductees that are in the table
+        /// (EMPLOYEE or NONEMPLOYEE), empty when none.
+        /// </summary>
+        internal static DataTable LastPanReferences(string deducteeTable)
+        {
             return DB.ExecuteDataTable(
-                "SELECT B.BRANCHCODE, coalesce(max(E.SERIALNUMBER), 0) AS SERIALNO FROM COMPANYBRANCH B " +
-                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID LEFT JOIN EMPLOYEE E ON E.DEDUCTEEID = D.DEDUCTEEID " +
+                "SELECT B.BRANCHCODE, coalesce(max(D.PANREFERENCE), '') AS PanReference FROM COMPANYBRANCH B " +
+                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID AND D.PANREFERENCE LIKE 'NOPAN%' " +
+                "AND EXISTS (SELECT 1 FROM " + deducteeTable + " T WHERE T.DEDUCTEEID = D.DEDUCTEEID) GROUP BY B.BRANCHCODE");
+        }
+
+        /// <summary>
+        /// For each of the branches, the last serial number of its deductees in the table (EMPLOYEE or NONEMPLOYEE),
+        /// 0 when none.
+        /// </summary>
+        internal static DataTable LastSerialNumbers(string branchCodes, string deducteeTable, string serialColumn)
+        {
+            return DB.ExecuteDataTable(
+                "SELECT B.BRANCHCODE, coalesce(max(T." + serialColumn + "), 0) AS SERIALNO FROM COMPANYBRANCH B " +
+                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID LEFT JOIN " + deducteeTable + " T ON T.DEDUCTEEID = D.DEDUCTEEID " +
                 "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) GROUP BY B.BRANCHCODE",
                 branchCodes);
         }

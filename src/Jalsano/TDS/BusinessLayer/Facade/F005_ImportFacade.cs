@@ -91,8 +91,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         }
 
         /// <summary>
-        /// Updates the existing deductees with the details given for their branch and reference number: name, PAN,
-        /// address and deductee code. One without a PAN keeps the PAN reference it has.
+        /// Updates the existing deductees with the details given for their branch and reference number.
         /// </summary>
         public bool UpdateExistingDeductees(DataTable deductees, DataTable existingDeductees)
         {
@@ -100,38 +99,38 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             {
                 foreach (DataRow existing in existingDeductees.AsEnumerable().Where(row => row.Field<int>("BRANCHID") == Common.ConvertToInt(deductee["BranchId"])
                     && string.Equals(row.Field<string>("REFERENCENO"), Common.ConvertToString(deductee["ReferenceNo"]), StringComparison.OrdinalIgnoreCase)))
-                {
-                    int deducteeID = existing.Field<int>("DEDUCTEEID");
-                    DB.ExecuteNonQuery(
-                        "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, PANREFERENCE = CASE WHEN @p3 = '' THEN '' WHEN PANREFERENCE LIKE 'NOPAN%' THEN PANREFERENCE ELSE @p3 END, " +
-                        "ADDRESS1 = @p4, ADDRESS2 = @p5, ADDRESS3 = @p6, ADDRESS4 = @p7, CITY = @p8, STATEID = @p9, PINCODE = @p10 WHERE DEDUCTEEID = @p0",
-                        deducteeID, deductee["Name"], deductee["Pan"], Common.ConvertToString(deductee["PanRef"]), deductee["Address1"], deductee["Address2"], deductee["Address3"],
-                        deductee["Address4"], deductee["City"], deductee["StateID"], deductee["PinCode"]);
-                    DB.ExecuteNonQuery("UPDATE NONEMPLOYEE SET DEDUCTEECODE = @p1 WHERE DEDUCTEEID = @p0", deducteeID, deductee["DeducteeCode"]);
-                }
+                    UpdateDeductee(existing.Field<int>("DEDUCTEEID"), deductee, Common.ConvertToString(deductee["PanRef"]));
             }
             return true;
         }
 
         /// <summary>
-        /// Updates the existing deductees with the details given for them: name, PAN, reference number, address and
-        /// deductee code. One without a PAN keeps the PAN reference it has.
+        /// Updates the existing deductees with the details given for them.
         /// </summary>
         public bool UpdateExistingDeducteesKB(DataTable deductees, DataTable existingDeductees)
         {
             foreach (DataRow deductee in deductees.Rows)
             {
                 int deducteeID = Common.ConvertToInt(deductee["DEDUCTEEID"]);
-                if (!existingDeductees.AsEnumerable().Any(row => row.Field<int>("DEDUCTEEID") == deducteeID))
-                    continue;
-                DB.ExecuteNonQuery(
-                    "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, PANREFERENCE = CASE WHEN @p3 = '' THEN '' WHEN PANREFERENCE LIKE 'NOPAN%' THEN PANREFERENCE ELSE @p3 END, " +
-                    "ADDRESS1 = @p4, ADDRESS2 = @p5, ADDRESS3 = @p6, ADDRESS4 = @p7, CITY = @p8, STATEID = @p9, PINCODE = @p10, REFERENCENO = @p11 WHERE DEDUCTEEID = @p0",
-                    deducteeID, deductee["NAME"], deductee["PAN"], Common.ConvertToString(deductee["PANREFERENCE"]), deductee["ADDRESS1"], deductee["ADDRESS2"], deductee["ADDRESS3"],
-                    deductee["ADDRESS4"], deductee["CITY"], deductee["STATEID"], deductee["PINCODE"], deductee["REFERENCENO"]);
-                DB.ExecuteNonQuery("UPDATE NONEMPLOYEE SET DEDUCTEECODE = @p1 WHERE DEDUCTEEID = @p0", deducteeID, deductee["DEDUCTEECODE"]);
+                if (existingDeductees.AsEnumerable().Any(row => row.Field<int>("DEDUCTEEID") == deducteeID))
+                    UpdateDeductee(deducteeID, deductee, Common.ConvertToString(deductee["PANREFERENCE"]));
             }
             return true;
+        }
+
+        /// <summary>
+        /// Writes a deductee's name, PAN, reference number and address, and the deductee code (and mobile number, where
+        /// given) of its non-employee row. One without a PAN keeps the PAN reference it has.
+        /// </summary>
+        private static void UpdateDeductee(int deducteeID, DataRow deductee, string panReference)
+        {
+            DB.ExecuteNonQuery(
+                "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, PANREFERENCE = CASE WHEN @p3 = '' THEN '' WHEN PANREFERENCE LIKE 'NOPAN%' THEN PANREFERENCE ELSE @p3 END, " +
+                "ADDRESS1 = @p4, ADDRESS2 = @p5, ADDRESS3 = @p6, ADDRESS4 = @p7, CITY = @p8, STATEID = @p9, PINCODE = @p10, REFERENCENO = @p11 WHERE DEDUCTEEID = @p0; " +
+                "UPDATE NONEMPLOYEE SET DEDUCTEECODE = @p12, MOBILENO = coalesce(@p13, MOBILENO) WHERE DEDUCTEEID = @p0",
+                deducteeID, deductee["Name"], deductee["Pan"], panReference, deductee["Address1"], deductee["Address2"], deductee["Address3"], deductee["Address4"],
+                deductee["City"], deductee["StateID"], deductee["PinCode"], deductee["ReferenceNo"], deductee["DeducteeCode"],
+                deductee.Table.Columns.Contains("MobileNO") ? deductee["MobileNO"] : null);
         }
 
         public bool DeleteExistingF005Records(int branchID, int formID, int quarter, int sectionID)

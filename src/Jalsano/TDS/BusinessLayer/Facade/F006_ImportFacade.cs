@@ -20,10 +20,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable GetNonEmployeeMaxPanReference()
         {
-            return DB.ExecuteDataTable(
-                "SELECT B.BRANCHCODE, coalesce(max(D.PANREFERENCE), '') AS PanReference FROM COMPANYBRANCH B " +
-                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID AND D.PANREFERENCE LIKE 'NOPAN%' " +
-                "AND EXISTS (SELECT 1 FROM NONEMPLOYEE N WHERE N.DEDUCTEEID = D.DEDUCTEEID) GROUP BY B.BRANCHCODE");
+            return DeducteeFacade.LastPanReferences("NONEMPLOYEE");
         }
 
         /// <summary>
@@ -31,11 +28,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable SerialNoTable(string branchCodes)
         {
-            return DB.ExecuteDataTable(
-                "SELECT B.BRANCHCODE, coalesce(max(N.SERIALNO), 0) AS SERIALNO FROM COMPANYBRANCH B " +
-                "LEFT JOIN DEDUCTEE D ON D.BRANCHID = B.BRANCHID LEFT JOIN NONEMPLOYEE N ON N.DEDUCTEEID = D.DEDUCTEEID " +
-                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) GROUP BY B.BRANCHCODE",
-                branchCodes);
+            return DeducteeFacade.LastSerialNumbers(branchCodes, "NONEMPLOYEE", "SERIALNO");
         }
 
         /// <summary>

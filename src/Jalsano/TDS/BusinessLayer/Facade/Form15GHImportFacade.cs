@@ -76,27 +76,11 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         }
 
         /// <summary>
-        /// Updates the existing deductees with the details given for their branch and reference number: name, PAN,
-        /// address, and the deductee code and mobile number of their non-employee row. One without a PAN keeps the
-        /// PAN reference it has.
+        /// Updates the existing deductees with the details given for their branch and reference number.
         /// </summary>
         public bool UpdateExistingDeductees(DataTable deductees, DataTable existingDeductees)
         {
-            foreach (DataRow deductee in deductees.Rows)
-            {
-                foreach (DataRow existing in existingDeductees.AsEnumerable().Where(row => row.Field<int>("BRANCHID") == Common.ConvertToInt(deductee["BranchId"])
-                    && string.Equals(row.Field<string>("REFERENCENO"), Common.ConvertToString(deductee["ReferenceNo"]), StringComparison.OrdinalIgnoreCase)))
-                {
-                    int deducteeID = existing.Field<int>("DEDUCTEEID");
-                    DB.ExecuteNonQuery(
-                        "UPDATE DEDUCTEE SET DEDUCTEENAME = @p1, DEDUCTEEPAN = @p2, PANREFERENCE = CASE WHEN @p3 = '' THEN '' WHEN PANREFERENCE LIKE 'NOPAN%' THEN PANREFERENCE ELSE @p3 END, " +
-                        "ADDRESS1 = @p4, ADDRESS2 = @p5, ADDRESS3 = @p6, ADDRESS4 = @p7, CITY = @p8, STATEID = @p9, PINCODE = @p10 WHERE DEDUCTEEID = @p0",
-                        deducteeID, deductee["Name"], deductee["Pan"], Common.ConvertToString(deductee["PanRef"]), deductee["Address1"], deductee["Address2"], deductee["Address3"],
-                        deductee["Address4"], deductee["City"], deductee["StateID"], deductee["PinCode"]);
-                    DB.ExecuteNonQuery("UPDATE NONEMPLOYEE SET DEDUCTEECODE = @p1, MOBILENO = @p2 WHERE DEDUCTEEID = @p0", deducteeID, deductee["DeducteeCode"], deductee["MobileNO"]);
-                }
-            }
-            return true;
+            return new F005_ImportFacade().UpdateExistingDeductees(deductees, existingDeductees);
         }
     }
 }
