@@ -16,21 +16,17 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable GetDeducteeIDBasedonReferenceAndBranch(string branchCodes, string referenceNos, bool withNonEmployee)
         {
-            return DB.ExecuteDataTable(
-                "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEID FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
-                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ',')) " +
-                "AND (@p2 OR NOT EXISTS (SELECT 1 FROM NONEMPLOYEE N WHERE N.DEDUCTEEID = D.DEDUCTEEID)) ORDER BY D.DEDUCTEEID",
-                branchCodes, referenceNos, withNonEmployee);
+            return GetDeducteeIDBasedonNamePanAndbranch(branchCodes, referenceNos, withNonEmployee);
         }
 
         /// <summary>
-        /// Name, PAN and ID of the deductees of the branches that have the reference numbers; without those that
-        /// already are non-employees when withNonEmployee is false.
+        /// ID, branch, reference number, name and PAN of the deductees of the branches that have the reference numbers;
+        /// without those that already are non-employees when withNonEmployee is false.
         /// </summary>
         public DataTable GetDeducteeIDBasedonNamePanAndbranch(string branchCodes, string referenceNos, bool withNonEmployee)
         {
             return DB.ExecuteDataTable(
-                "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEENAME AS NAME, D.DEDUCTEEPAN AS PAN, D.DEDUCTEEID FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
+                "SELECT D.DEDUCTEEID, D.BRANCHID, B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEENAME AS NAME, D.DEDUCTEEPAN AS PAN FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
                 "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ',')) " +
                 "AND (@p2 OR NOT EXISTS (SELECT 1 FROM NONEMPLOYEE N WHERE N.DEDUCTEEID = D.DEDUCTEEID)) ORDER BY D.DEDUCTEEID",
                 branchCodes, referenceNos, withNonEmployee);

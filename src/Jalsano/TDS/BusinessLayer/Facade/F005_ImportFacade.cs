@@ -84,10 +84,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable GetExistingDeductees(string branchCodes, string referenceNos)
         {
-            return DB.ExecuteDataTable(
-                "SELECT D.DEDUCTEEID, D.BRANCHID, B.BRANCHCODE, D.REFERENCENO FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
-                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ',')) ORDER BY D.DEDUCTEEID",
-                branchCodes, referenceNos);
+            return new DeducteeFacade().GetDeducteeIDBasedonNamePanAndbranch(branchCodes, referenceNos, true);
         }
 
         /// <summary>

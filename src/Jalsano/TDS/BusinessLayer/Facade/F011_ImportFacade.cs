@@ -36,10 +36,7 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         /// </summary>
         public DataTable GetExistingDeducteesF011(string branchCodes, string referenceNos)
         {
-            return DB.ExecuteDataTable(
-                "SELECT D.DEDUCTEEID, B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEENAME AS NAME, D.DEDUCTEEPAN AS PAN FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
-                "WHERE B.BRANCHCODE = ANY(string_to_array(@p0, ',')) AND upper(D.REFERENCENO) = ANY(string_to_array(upper(@p1), ','))",
-                branchCodes, referenceNos);
+            return new DeducteeFacade().GetDeducteeIDBasedonNamePanAndbranch(branchCodes, referenceNos, true);
         }
 
         /// <summary>
