@@ -110,6 +110,25 @@ public class DailyImportTests
     }
 
     [Fact]
+    public async Task TermDepositsAndOtherPaymentsOfABranchShareOneRunOfSerialNumbers()
+    {
+        using (await ImportTermDeposits(TestData.Lines(TermDeposit("101", "FD001", "ABCPE1234F", "50000", "5000"))))
+        {
+        }
+        using (await ImportOtherPayments(TestData.Lines(OtherPayment("101", "194C", "V001", "ABCPE1235F", "20000", "2000"), OtherPayment("101", "194C", "V002", "ABCPE1236F", "10000", "1000"))))
+        {
+        }
+
+        using PageSession page = await ImportOtherPayments(TestData.Lines(OtherPayment("101", "194C", "V001", "ABCPE1235F", "30000", "3000"), OtherPayment("101", "194C", "V009", "ABCPE1237F", "40000", "4000")));
+
+        Assert.Contains("Data Imported successfully", page.Alerts);
+        // Term deposits keep their serial number in SERIALNO, other payments in the 67th column, after it the last serial number of the customer ID.
+        Assert.Equal(new[] { "FD001 1 ", "V001 2 0", "V002 3 0", "V001 4 2", "V009 5 0" }, Site.Query(
+            "SELECT coalesce(E.REFERENCENO, X.SERIALNO), coalesce(X.SERIALNUMBER, X.SERIALNO::integer), X.IDSERIALNO FROM DEDUCTIONDETAIL X " +
+            "LEFT JOIN DEDUCTEE E ON E.DEDUCTEEID = X.DEDUCTEECODE AND X.SERIALNUMBER IS NULL ORDER BY X.DEDUCTIONID").Select(row => string.Join(" ", row)));
+    }
+
+    [Fact]
     public async Task OtherPaymentWithABadPanOrSectionIsReportedAndNothingIsWritten()
     {
         using PageSession page = await ImportOtherPayments(TestData.Lines(
