@@ -51,7 +51,9 @@ public class SessionHelper
         get
         {
             if (selectedBranchCompany == null)
+            {
                 selectedBranchCompany = new CompanyFacade().GetCompanyBranch(SelectedBranchID);
+            }
             return selectedBranchCompany;
         }
     }

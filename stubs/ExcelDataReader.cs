@@ -50,10 +50,14 @@ namespace Excel
                 while (reader.Read())
                 {
                     while (sheet.Columns.Count < reader.FieldCount)
+                    {
                         sheet.Columns.Add("Column" + (sheet.Columns.Count + 1), typeof(object));
+                    }
                     object[] values = new object[reader.FieldCount];
                     for (int i = 0; i < values.Length; i++)
+                    {
                         values[i] = reader.GetValue(i);
+                    }
                     sheet.Rows.Add(values);
                 }
                 result.Tables.Add(sheet);

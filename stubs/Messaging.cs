@@ -45,7 +45,9 @@ namespace System.Messaging
         public static MessageQueue[] GetPrivateQueuesByMachine(string machineName)
         {
             if (!Directory.Exists(RootFolder))
+            {
                 return new MessageQueue[0];
+            }
             return Directory.GetDirectories(RootFolder)
                 .Select(queueFolder => new MessageQueue(Environment.MachineName + "\\private$\\" + System.IO.Path.GetFileName(queueFolder)))
                 .ToArray();

@@ -29,7 +29,9 @@ namespace Jalsano.Framework
         {
             line = (line ?? string.Empty).Trim();
             if (line.Length > 0 || !skipEmptyLines)
+            {
                 lines.Add(line);
+            }
             return this;
         }
 

@@ -30,7 +30,9 @@ namespace Jalsano.Framework
         public static DateTime ConvertToDateTime(object value)
         {
             if (value is DateTime)
+            {
                 return (DateTime)value;
+            }
             DateTime result;
             return DateTime.TryParse(ConvertToString(value), CultureInfo.CurrentCulture, DateTimeStyles.None, out result) ? result : DefaultDate;
         }

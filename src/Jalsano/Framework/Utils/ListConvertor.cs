@@ -15,12 +15,16 @@ namespace Jalsano.Framework.Utils
             DataTable table = new DataTable(itemType.Name);
             PropertyInfo[] properties = itemType.GetProperties(BindingFlags.Public | BindingFlags.Instance);
             foreach (PropertyInfo property in properties)
+            {
                 table.Columns.Add(property.Name, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
+            }
             foreach (object item in items)
             {
                 DataRow row = table.NewRow();
                 foreach (PropertyInfo property in properties)
+                {
                     row[property.Name] = property.GetValue(item, null) ?? DBNull.Value;
+                }
                 table.Rows.Add(row);
             }
             DataSet dataSet = new DataSet();

@@ -210,12 +210,16 @@ namespace Jalsano.TDS.BusinessObjects
                 "Employment From", "Employment To", "Flat/Door No.", "Name of Building", "Street/Road No.", "Area", "City/Town", "State", "PIN Code", "Phone Number",
                 "Email ID", "Basic Salary", "Taxable Allowance", "Taxable Perquisites" };
             for (int i = 1; i <= 20; i++)
+            {
                 names.AddRange(new[] { "Section 10 Section " + i, "Section 10 Amount " + i, "Section 10 Remarks " + i });
+            }
             names.AddRange(new[] { "Gross Income", "Standard Deduction", "Entertainment Allowance", "Tax on Employment", "Deduction under Section 16", "Income from Salary",
                 "Salary Income Section 89(1)", "Income from House Property Section 89(1)", "Income from Business or Fees Section 89(1)", "Capital Gains Section 89(1)",
                 "Income from Other Sources Section 89(1)", "Others", "Gross Total Income" });
             for (int i = 1; i <= 6; i++)
+            {
                 names.AddRange(new[] { "Chapter VI-A Section " + i, "Chapter VI-A Gross Amount " + i, "Chapter VI-A Deductible Amount " + i });
+            }
             names.AddRange(new[] { "Total Deduction under Chapter VI-A", "Total Taxable Income", "Tax on Total Income", "Surcharge", "Education Cess", "Total Tax Payable",
                 "Relief under Section 89", "Previous Employment Income Tax", "Previous Employment Income Cess", "Manual Income Tax", "Manual Cess", "Net Tax Payable",
                 "Tax Payable based on Tax Deducted", "Perquisites Unfurnished Accomodation (Rent not recovered)", "Perk-Furnished Value", "Cost of Furniture",
@@ -223,9 +227,13 @@ namespace Jalsano.TDS.BusinessObjects
                 "Remuneration for Official Purpose", "Taxable Monetised Value of LTC, Leave Encashment", "Other Fringe Benefits", "PF in excess of 12% credited",
                 "Excess Interest credited" });
             for (int i = 1; i <= 4; i++)
+            {
                 names.AddRange(new[] { "Landlord PAN " + i, "Landlord Name " + i });
+            }
             for (int i = 1; i <= 4; i++)
+            {
                 names.AddRange(new[] { "Lender PAN " + i, "Lender Name " + i });
+            }
             names.AddRange(new[] { "Name of Superannuation Fund", "Contribution From", "Contribution To", "Contribution Repaid", "I.T. Rate", "Tax Deducted" });
             return names.ToArray();
         }

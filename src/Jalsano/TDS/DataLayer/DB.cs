@@ -58,7 +58,9 @@ namespace Jalsano.TDS.DataLayer.DataObjects
         {
             NpgsqlCommand command = new NpgsqlCommand(sql, connection);
             for (int i = 0; i < values.Length; i++)
+            {
                 command.Parameters.AddWithValue("p" + i, values[i] ?? DBNull.Value);
+            }
             return command;
         }
 
@@ -69,7 +71,9 @@ namespace Jalsano.TDS.DataLayer.DataObjects
         public static bool BulkInsert(DataTable data, string tableName)
         {
             if (data.Rows.Count == 0)
+            {
                 return true;
+            }
             try
             {
                 using (NpgsqlConnection connection = OpenConnection())
@@ -122,7 +126,9 @@ namespace Jalsano.TDS.DataLayer.DataObjects
                     using (NpgsqlDataReader reader = command.ExecuteReader())
                     {
                         while (reader.Read())
+                        {
                             names.Add(reader.GetString(0));
+                        }
                     }
                     columns = names.ToArray();
                     tableColumns[tableName] = columns;
@@ -137,13 +143,21 @@ namespace Jalsano.TDS.DataLayer.DataObjects
         public static object ToText(object value)
         {
             if (value == null || value == DBNull.Value)
+            {
                 return DBNull.Value;
+            }
             if (value is DateTime)
+            {
                 return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture);
+            }
             if (value is bool)
+            {
                 return (bool)value ? "1" : "0";
+            }
             if (value is Enum)
+            {
                 return Convert.ToInt64(value).ToString(CultureInfo.InvariantCulture);
+            }
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
     }

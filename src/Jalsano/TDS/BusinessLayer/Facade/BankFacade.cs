@@ -23,9 +23,13 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         public bool SaveBankDetail(Bank bank)
         {
             if (bank.BankId <= 0)
+            {
                 DB.ExecuteNonQuery("INSERT INTO BANK (BANKNAME, BRANCHNAME, BANKCODE) VALUES (@p0, @p1, @p2)", bank.BankName, bank.BranchName, bank.BankCode);
+            }
             else
+            {
                 DB.ExecuteNonQuery("UPDATE BANK SET BANKNAME = @p1, BRANCHNAME = @p2, BANKCODE = @p3 WHERE BANKID = @p0", bank.BankId, bank.BankName, bank.BranchName, bank.BankCode);
+            }
             return true;
         }
     }

@@ -26,7 +26,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         {
             DataTable table = DB.ExecuteDataTable("SELECT * FROM IMPORTSTATUS WHERE BRANCHID = @p0 AND ISREQUESTACTIVE ORDER BY IMPORTSTATUSID DESC LIMIT 1", branchID);
             if (table.Rows.Count == 0)
+            {
                 return null;
+            }
             DataRow row = table.Rows[0];
             return new ImportStatus
             {
@@ -63,7 +65,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                     "AND D.PAYMENTMADE = @p4 AND D.PAYMENTDATE = @p5 ORDER BY D.DEDUCTIONID",
                     deduction.BranchId, deduction.CustomerID ?? string.Empty, (int)deduction.FormType, (int)deduction.Quarter, DB.ToText(deduction.PaymentMade), DB.ToText(deduction.PaymentDate));
                 foreach (DataRow row in found.Rows)
+                {
                     serialNumbers[row.Field<string>("SERIALNO")] = deduction.PaymentMade < 0 ? 1 : 2;
+                }
             }
             return serialNumbers;
         }
@@ -96,7 +100,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             {
                 foreach (DataRow existing in existingDeductees.AsEnumerable().Where(row => row.Field<int>("BRANCHID") == Common.ConvertToInt(deductee["BranchId"])
                     && string.Equals(row.Field<string>("REFERENCENO"), Common.ConvertToString(deductee["ReferenceNo"]), StringComparison.OrdinalIgnoreCase)))
+                {
                     UpdateDeductee(existing.Field<int>("DEDUCTEEID"), deductee, Common.ConvertToString(deductee["PanRef"]));
+                }
             }
             return true;
         }
@@ -110,7 +116,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             {
                 int deducteeID = Common.ConvertToInt(deductee["DEDUCTEEID"]);
                 if (existingDeductees.AsEnumerable().Any(row => row.Field<int>("DEDUCTEEID") == deducteeID))
+                {
                     UpdateDeductee(deducteeID, deductee, Common.ConvertToString(deductee["PANREFERENCE"]));
+                }
             }
             return true;
         }

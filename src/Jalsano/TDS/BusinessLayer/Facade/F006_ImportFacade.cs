@@ -40,7 +40,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             foreach (DataRow row in DB.ExecuteDataTable(
                 "SELECT B.BRANCHCODE || '-' || D.REFERENCENO AS KEY, D.DEDUCTEEPAN FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID " +
                 "WHERE EXISTS (SELECT 1 FROM EMPLOYEE E WHERE E.DEDUCTEEID = D.DEDUCTEEID) ORDER BY D.DEDUCTEEID").Rows)
+            {
                 pans[row.Field<string>("KEY")] = row.Field<string>("DEDUCTEEPAN");
+            }
             return pans;
         }
 
@@ -54,7 +56,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             foreach (DataRow row in DB.ExecuteDataTable(
                 "SELECT CASE WHEN EXISTS (SELECT 1 FROM EMPLOYEE E WHERE E.DEDUCTEEID = D.DEDUCTEEID) THEN 'D_' ELSE 'N_' END || D.DEDUCTEEID || '-' || coalesce(D.REFERENCENO, '') AS KEY, " +
                 "B.BRANCHCODE || '-' || D.DEDUCTEEPAN AS VALUE FROM DEDUCTEE D JOIN COMPANYBRANCH B ON B.BRANCHID = D.BRANCHID").Rows)
+            {
                 pans[row.Field<string>("KEY")] = row.Field<string>("VALUE");
+            }
             return pans;
         }
 
@@ -80,7 +84,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             foreach (DataRow row in DB.ExecuteDataTable(
                 "SELECT B.BRANCHCODE, R.STATEID FROM DEDUCTOR R JOIN COMPANYBRANCH B ON B.BRANCHID = R.BRANCHID WHERE B.BRANCHCODE = @p0 AND R.QUARTER = @p1 ORDER BY R.DEDUCTORID",
                 branchCode, (int)quarter).Rows)
+            {
                 states.Rows.Add(row.Field<string>("BRANCHCODE"), (byte)row.Field<int>("STATEID"));
+            }
             return states;
         }
     }

@@ -79,9 +79,11 @@ namespace Jalsano.TDS.BusinessLayer.Facade
                         deducteeID, deductee["Name"], deductee["Pan"], deductee["Address1"], deductee["Address2"], deductee["Address3"], deductee["Address4"],
                         deductee["City"], Common.ConvertToString(deductee["StateCode"]), deductee["PinCode"]);
                     if (isEmployee)
+                    {
                         DB.ExecuteNonQuery(
                             "UPDATE EMPLOYEE SET EMPLOYMENTFROM = nullif(@p1, '')::timestamp, EMPLOYMENTTO = nullif(@p2, '')::timestamp, GENDER = @p3, SENIORCITIZEN = @p4 WHERE DEDUCTEEID = @p0",
                             deducteeID, Common.ConvertToString(deductee["EmploymentFrom"]), Common.ConvertToString(deductee["EmploymentTo"]), deductee["Gender"], deductee["IsSeniorCitizen"]);
+                    }
                 }
             }
             return true;

@@ -20,10 +20,16 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         {
             string salaryDetails = "SELECT SALARYDETAILID FROM SALARYDETAIL WHERE " + InBranches + " AND (DEDUCTEEID = @p0 OR DEDUCTEEID::text = ANY(string_to_array(@p2, ',')))";
             if (deleteAll)
+            {
                 DB.ExecuteNonQuery("DELETE FROM SALARYDETAIL WHERE SALARYDETAILID IN (" + salaryDetails + ")", deducteeID, branchIDs ?? string.Empty, deducteeIDs ?? string.Empty);
+            }
             else
+            {
                 foreach (string table in new[] { "CHAPTERVIADETAIL", "SECTION16DETAIL", "SECTION10DETAIL" })
+                {
                     DB.ExecuteNonQuery("DELETE FROM " + table + " WHERE SALARYDETAILID IN (" + salaryDetails + ")", deducteeID, branchIDs ?? string.Empty, deducteeIDs ?? string.Empty);
+                }
+            }
             return true;
         }
 
@@ -85,7 +91,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
             string[] columns = salaryDetails.Columns.Cast<DataColumn>().Select(column => column.ColumnName).ToArray();
             string sql = "UPDATE SALARYDETAIL SET " + string.Join(", ", columns.Select((column, i) => column + " = @p" + i).Skip(1)) + " WHERE SALARYDETAILID = @p0";
             foreach (DataRow row in salaryDetails.Rows)
+            {
                 DB.ExecuteNonQuery(sql, row.ItemArray);
+            }
             return true;
         }
     }

@@ -17,7 +17,9 @@ namespace Jalsano.TDS.BusinessLayer.Facade
         {
             UserRoles userRoles = new UserRoles();
             foreach (DataRow row in DB.ExecuteDataTable("SELECT FEATURENAME, ISASSIGNED FROM USERFEATURE WHERE USERID = @p0", userID).Rows)
+            {
                 userRoles.Features.Add(new UserFeature { FeatureName = row.Field<string>("FEATURENAME"), IsAssigned = row.Field<bool>("ISASSIGNED") });
+            }
             return userRoles;
         }
     }
