@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 
@@ -17,7 +18,8 @@ public class BasePage : Page
         Page page = HttpContext.Current.Handler as Page;
         if (page != null)
         {
-            string script = "alert('" + message.Replace("'", "\\'").Replace("\r", string.Empty).Replace("\n", "\\n") + "');";
+            // The callers write a line break as "\\n"; any other backslash is shown as it is.
+            string script = "alert('" + Regex.Replace(message, @"\\(?!n)", @"\\").Replace("'", "\\'").Replace("\r", string.Empty).Replace("\n", "\\n") + "');";
             page.ClientScript.RegisterStartupScript(typeof(BasePage), "alert" + message.GetHashCode(), script, true);
         }
     }

@@ -5,7 +5,7 @@ public class CinImportTests
         TestData.Reset();
         TestData.Branch(1);
         Site.Execute("INSERT INTO BANK (BANKNAME, BRANCHNAME, BANKCODE) VALUES ('State Bank', 'Fort', '6390009')");
-        Site.Execute("INSERT INTO CHALLAN (CHALLANID, BRANCHID, FORMID, QUARTER, SECTIONID) VALUES (501, 1, 2, 1, 5), (502, 1, 2, 1, 5)");
+        Site.Execute("INSERT INTO CHALLAN (CHALLANID, BRANCHID, FORMID, QUARTER, SECTIONID) VALUES (501, 1, 2, 1, 5), (502, 1, 2, 1, 5), (503, 1, 2, 1, 5)");
     }
 
     /// <summary>
@@ -39,15 +39,17 @@ public class CinImportTests
     [InlineData(true)]
     public async Task FileGivesItsChallansTheirCinAndAddsTheNewBank(bool upperForm)
     {
-        using PageSession page = await ImportCin(Line(upperForm, 501, "05100011505202512345"), Line(upperForm, 502, "63900090706202500042"));
+        // The first line's bank is new, the second's known, the third's new again.
+        using PageSession page = await ImportCin(Line(upperForm, 501, "05100011505202512345"), Line(upperForm, 502, "63900090706202500042"), Line(upperForm, 503, "00043290807202500077"));
 
         Assert.Equal(new[] { "Data Imported Successfully" }, page.Alerts);
         Assert.Equal(new[]
         {
             new object[] { 501, "0510001", "0510001", "0510001", new DateTime(2025, 5, 15), "12345" },
-            new object[] { 502, "6390009", "State Bank", "6390009", new DateTime(2025, 6, 7), "00042" }
+            new object[] { 502, "6390009", "State Bank", "6390009", new DateTime(2025, 6, 7), "00042" },
+            new object[] { 503, "0004329", "0004329", "0004329", new DateTime(2025, 7, 8), "00077" }
         }, Challans());
-        Assert.Equal(2L, Site.Scalar("SELECT count(*) FROM BANK"));
+        Assert.Equal(3L, Site.Scalar("SELECT count(*) FROM BANK"));
     }
 
     [Theory]
@@ -62,5 +64,17 @@ public class CinImportTests
         Assert.Equal("View Error(s)", page.Text("hlnkOpenErrors"));
         Assert.Contains("<td>Given Challan ID does not exist. Click on download to get filtered Error Lines and update the records manually</td>", File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html")));
         Assert.Equal("12345", Site.Scalar("SELECT BANKCHALLANNO FROM CHALLAN WHERE CHALLANID = 501"));
+    }
+
+    [Fact]
+    public async Task FileThatIsNotTextIsRefusedAndNotSavedWhicheverFileTypeIsChosen()
+    {
+        using PageSession page = await PageSession.Open();
+        await page.Choose("ImportType", "rdbCINFileImport", postBack: true);
+        await page.Choose("FileType", "rdbZipFile");
+        await page.Import("cin.aspx", System.Text.Encoding.ASCII.GetBytes("<%@ Page Language=\"C#\" %>"));
+
+        Assert.Equal(new[] { "Select only .txt file." }, page.Alerts);
+        Assert.False(File.Exists(Path.Combine(Site.KBImport, "cin.aspx")));
     }
 }

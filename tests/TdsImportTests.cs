@@ -55,4 +55,17 @@ public class TdsImportTests
         string message = Assert.Single(Directory.GetFiles(TestData.Queue));
         Assert.Equal("tds.txt", File.ReadAllText(message).Split('^')[10]);
     }
+
+    [Fact]
+    public async Task LockedQuarterIsRefusedAndQueuesNothing()
+    {
+        Site.Execute("INSERT INTO CHALLANLOCK (BRANCHID, FORMID, QUARTER) VALUES (1, 2, 1)");
+
+        using PageSession page = await PageSession.Open();
+        await page.Import("tds.txt", TestData.Lines(Line("C001", "ABCPE1234F", "10000", "1000")));
+
+        Assert.Contains("Specified quarter details has locked in Bulk Challan for selected Branch. Cannot Import", page.Alerts);
+        Assert.Empty(Directory.GetFiles(TestData.Queue));
+        Assert.Empty(Site.Query("SELECT 1 FROM IMPORTSTATUS"));
+    }
 }

@@ -418,16 +418,18 @@ public partial class Customization_Import_F005 : BasePage
         //If Bank does not exist already, insert it
         List<Bank> bankLIst = new BankFacade().GetBanksDetail();
 
-        string BSRCode = Lines[0].Split(seperator, StringSplitOptions.None)[25].Substring(Lines[0].Split(seperator, StringSplitOptions.None)[25].IndexOf("(\"") + 2, 7).ToString();
-        if (bankLIst.FindIndex(item => item.BankCode == BSRCode) == -1)
+        foreach (string BSRCode in Lines.Select(line => line.Split(seperator, StringSplitOptions.None)[25].Substring(line.Split(seperator, StringSplitOptions.None)[25].IndexOf("(\"") + 2, 7).ToString()).Distinct())
         {
-            Jalsano.TDS.BusinessObjects.Bank b = new Jalsano.TDS.BusinessObjects.Bank();
-            b.BankId = -1;
-            b.BankName = BSRCode;
-            b.BranchName = BSRCode;
-            b.BankCode = BSRCode;
-            new BankFacade().SaveBankDetail(b);
-            bankLIst = new BankFacade().GetBanksDetail();
+            if (bankLIst.FindIndex(item => item.BankCode == BSRCode) == -1)
+            {
+                Jalsano.TDS.BusinessObjects.Bank b = new Jalsano.TDS.BusinessObjects.Bank();
+                b.BankId = -1;
+                b.BankName = BSRCode;
+                b.BranchName = BSRCode;
+                b.BankCode = BSRCode;
+                new BankFacade().SaveBankDetail(b);
+                bankLIst = new BankFacade().GetBanksDetail();
+            }
         }
         //Get the challan id list
         List<Challan> ChallanDetailsList = Lines

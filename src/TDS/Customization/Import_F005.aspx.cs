@@ -817,7 +817,7 @@ public partial class Customization_Import_F005 : BasePage
                         break;
                     }
                 }
-                if (rdbImportTDS.Checked && strDepositInfo[14].ToUpper() == "N")
+                if (rdbImportTDS.Checked && strDepositInfo[14].ToUpper() != "N")
                 {
                     if (!ValidateCreditedDate(Convert.ToDateTime(strDepositInfo[16])))
                     {

@@ -71,16 +71,18 @@ public partial class Customization_Import_F005 : BasePage
                 return false;
             }
             List<Bank> bankLIst = new BankFacade().GetBanksDetail();
-            string BSRCode = CSVParser.Split(contents[0])[24].Substring(0, 7);
-            if (bankLIst.FindIndex(item => item.BankCode == BSRCode) == -1)
+            foreach (string BSRCode in contents.Select(row => CSVParser.Split(row)[24].Substring(0, 7)).Distinct())
             {
-                Bank bankDetail = new Bank();
-                bankDetail.BankId = -1;
-                bankDetail.BankName = BSRCode;
-                bankDetail.BranchName = BSRCode;
-                bankDetail.BankCode = BSRCode;
-                new BankFacade().SaveBankDetail(bankDetail);
-                bankLIst = new BankFacade().GetBanksDetail();
+                if (bankLIst.FindIndex(item => item.BankCode == BSRCode) == -1)
+                {
+                    Bank bankDetail = new Bank();
+                    bankDetail.BankId = -1;
+                    bankDetail.BankName = BSRCode;
+                    bankDetail.BranchName = BSRCode;
+                    bankDetail.BankCode = BSRCode;
+                    new BankFacade().SaveBankDetail(bankDetail);
+                    bankLIst = new BankFacade().GetBanksDetail();
+                }
             }
 
             List<Challan> challanList = (from row in contents

@@ -488,7 +488,7 @@ public partial class Customization_Import_F005 : BasePage
         {
             if ((rdbSalaryBulkImport.Checked == false) && uploadfile.FileName.Length > 0)
             {
-                if ((rdbTextFile.Checked) && !((Path.GetExtension(uploadfile.FileName).ToUpper() == ".TXT") || (Path.GetExtension(uploadfile.FileName).ToLower() == ".txt")))
+                if (!((Path.GetExtension(uploadfile.FileName).ToUpper() == ".TXT") || (Path.GetExtension(uploadfile.FileName).ToLower() == ".txt")))
                 {
                     BasePage.ShowAlertMessage("Select only .txt file.");
                     return;
