@@ -430,10 +430,10 @@ public partial class Customization_Import_F005 : BasePage
             decimal taxDeducted = amounts.AmountRow.incomeTax + amounts.eduCess;
             decimal paymentMade = Convert.ToDecimal(fields[12].Trim());
             DateTime paymentDate = Convert.ToDateTime(fields[13].Trim());
-            DateTime? deductedDate = Convert.ToDouble(incomeTaxText) > 0d
+            DateTime? deductedDate = Convert.ToDouble(incomeTaxText == "" ? "0" : incomeTaxText) > 0d
                 ? (DateTime?)Convert.ToDateTime(fields[18].Trim())
                 : null;
-            double incomeTaxRate = Convert.ToDecimal(incomeTaxText) > 0 ? 3d : 0d;
+            double incomeTaxRate = Convert.ToDecimal(incomeTaxText == "" ? "0" : incomeTaxText) > 0 ? 3d : 0d;
 
             return new DeductionDetailValues(
                 serialNo,

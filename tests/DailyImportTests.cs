@@ -58,6 +58,19 @@ public class DailyImportTests
     }
 
     [Fact]
+    public async Task ReferenceNumberKnownInOneBranchIsAddedOnlyToTheOther()
+    {
+        using (await ImportTermDeposits(TestData.Lines(TermDeposit("101", "TD001", "ABCPE1234F", "50000", "5000"))))
+        {
+        }
+
+        using PageSession page = await ImportTermDeposits(TestData.Lines(TermDeposit("101", "TD001", "ABCPE1234F", "60000", "6000"), TermDeposit("102", "TD001", "ABCPE1236F", "30000", "3000")));
+
+        Assert.Contains("Data Imported successfully", page.Alerts);
+        Assert.Equal(new[] { "101 TD001", "102 TD001" }, Site.Query("SELECT B.BRANCHCODE, D.REFERENCENO FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) ORDER BY 1").Select(row => string.Join(" ", row)));
+    }
+
+    [Fact]
     public async Task UnknownBranchCodeIsReportedAndNothingIsWritten()
     {
         using PageSession page = await ImportTermDeposits(TestData.Lines(TermDeposit("101", "TD001", "ABCPE1234F", "50000", "5000"), TermDeposit("999", "TD002", "ABCPE1235F", "20000", "2000")));
@@ -196,6 +209,25 @@ public class DailyImportTests
         Assert.Equal(imported, Site.Query(SalaryDeductions).Count);
         Assert.Equal(imported == 1, page.Alerts.Contains("Data Imported Successfully"));
         Assert.True(File.Exists(warnings));
+    }
+
+    [Fact]
+    public async Task SalaryReferenceGivenAnotherPanThanTheMasterOrAnEarlierLineIsWarned()
+    {
+        using (await ImportSalaries(TestData.Lines(Salary("101", "EMP001", "ABCPE1234F", "40000", "4000", "120"))))
+        {
+        }
+
+        using PageSession page = await ImportSalaries(TestData.Lines(
+            Salary("101", "EMP001", "ABCPE9999F", "40000", "4000", "120"),
+            Salary("101", "EMP002", "ABCPE1111F", "30000", "3000", "90"),
+            Salary("101", "EMP002", "ABCPE2222F", "30000", "3000", "90")));
+
+        Assert.Contains("EmployeeCheck();", page.Html);
+        string warnings = File.ReadAllText(Path.Combine(Site.KBImport, "ErrorsEmployeeDetail.html"));
+        Assert.Contains("<tr><td>1</td><td>4</td><td>For given Reference No., the PAN given in file is ABCPE9999F. PAN present in master is ABCPE1234F</td></tr>", warnings);
+        Assert.Contains("<tr><td>3</td><td>4</td><td>For given Reference No., the PAN given in file is ABCPE2222F. PAN already present in import file for same branch is ABCPE1111F</td></tr>", warnings);
+        Assert.Single(Site.Query(Employees));
     }
 
     private const string Deductees = "SELECT B.BRANCHCODE, D.REFERENCENO, D.DEDUCTEEPAN, D.PANREFERENCE, N.SERIALNO, N.DEDUCTEECODE FROM DEDUCTEE D JOIN COMPANYBRANCH B USING (BRANCHID) JOIN NONEMPLOYEE N USING (DEDUCTEEID) ORDER BY B.BRANCHCODE, D.REFERENCENO";

@@ -185,7 +185,7 @@ public partial class Customization_Import_F005 : BasePage
 
         branchWiseDistinct = null;
 
-        var newDeductees = deducteeDetails.Join(removingDistinct, dist => dist.ReferenceNo.ToUpper(), refe => refe.ReferenceNo.ToUpper(), (dist, refe) => new { dist, refe })
+        var newDeductees = deducteeDetails.Join(removingDistinct, dist => new { dist.BranchCode, ReferenceNo = dist.ReferenceNo.ToUpper() }, refe => new { refe.BranchCode, ReferenceNo = refe.ReferenceNo.ToUpper() }, (dist, refe) => new { dist, refe })
             .Join(getMaxPAN.AsEnumerable(),
                 b => new { BranchCode = rdbDailyImport.Checked ? b.dist.BranchCode : _branch.Code },
                 PanRef => new { BranchCode = PanRef.Field<string>("BRANCHCODE") },

@@ -587,7 +587,7 @@ public partial class Customization_Import_F005 : BasePage
                     },
                     (b, chalTable) => new
                     {
-                        QUARTERID = 1,
+                        QUARTERID = quarter,
                         DEDUCTIONID = b.dedTable.Field<int>("DEDUCTIONID"),
                         CHALLANID = chalTable.Field<int>("CHALLANID"),
                         BRANCHID = SessionHelper.Current.SelectedBranchID

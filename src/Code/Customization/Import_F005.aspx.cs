@@ -213,26 +213,26 @@ public partial class Customization_Import_F005 : BasePage
                         if (pan.ToUpper() != "PANAPPLIED" && pan.ToUpper() != "PANINVALID" && pan.ToUpper() != "PANNOTAVBL")
                         {
 
-                            if (allPANRefNo.ContainsKey(branchCode + "-" + pan) && allPANRefNo[branchCode + "-" + pan] != pan)
+                            if (allPANRefNo.ContainsKey(branchCode + "-" + referenceNo) && allPANRefNo[branchCode + "-" + referenceNo] != pan)
                             {
                                 ErrorList.Add(CreateError(i + 1, 4, "For given Reference No., the PAN given in file is " + pan + ". PAN present in master is " + allPANRefNo[branchCode + "-" + referenceNo]));
                                 HasWarningError = true;
                                 HasCriticalError = true;
                             }
 
-                            if (allBranchTransactionPANInfo.ContainsKey(branchCode + "-" + pan))
+                            if (allBranchTransactionPANInfo.ContainsKey(branchCode + "-" + referenceNo))
                             {
 
-                                if (allBranchTransactionPANInfo[branchCode + "-" + pan] != pan)
+                                if (allBranchTransactionPANInfo[branchCode + "-" + referenceNo] != pan)
                                 {
                                     ErrorList.Add(CreateError(i + 1, 4, "For given Reference No., the PAN given in file is " + pan + ". PAN already present in import file for same branch is " + allBranchTransactionPANInfo[branchCode + "-" + referenceNo]));
                                     HasWarningError = true;
                                     HasCriticalError = true;
                                 }
                             }
-                            else if (!allBranchTransactionPANInfo.ContainsKey(branchCode + "-" + pan))
+                            else if (!allBranchTransactionPANInfo.ContainsKey(branchCode + "-" + referenceNo))
                             {
-                                allBranchTransactionPANInfo.Add(branchCode + "-" + pan, pan);
+                                allBranchTransactionPANInfo.Add(branchCode + "-" + referenceNo, pan);
                             }
                         }
                     }
@@ -572,7 +572,7 @@ public partial class Customization_Import_F005 : BasePage
         HasWarningError = Session["HasWarningError"] != null ? Convert.ToBoolean(Session["HasWarningError"]) : false;
 
         #region Confirm Check
-        if (confirm && validate)
+        if (validate)
         {
             // do nothing;
         }

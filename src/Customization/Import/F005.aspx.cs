@@ -1496,7 +1496,7 @@ public partial class Customization_Import_F005 : BasePage
 
                 if (rdbImportTDS.Checked)
                 {
-                    lorvibexDed.IncomeTax = Math.Floor((lorvibexDed.TaxDeducted * lorvibexDed.IncomeTaxRate) / lorvibexDed.TaxDeductedRate);
+                    lorvibexDed.IncomeTax = lorvibexDed.TaxDeductedRate == 0 ? lorvibexDed.TaxDeducted : Math.Floor((lorvibexDed.TaxDeducted * lorvibexDed.IncomeTaxRate) / lorvibexDed.TaxDeductedRate);
                     lorvibexDed.Surcharge = Math.Floor((lorvibexDed.IncomeTax * lorvibexDed.SurchargeRate) / 100);
                     lorvibexDed.EducationCess = Math.Floor((lorvibexDed.TaxDeducted - (lorvibexDed.IncomeTax + lorvibexDed.Surcharge)) > 0 ? lorvibexDed.TaxDeducted - (lorvibexDed.IncomeTax + lorvibexDed.Surcharge) : 0);
                 }

@@ -267,9 +267,10 @@ public partial class Customization_Import_F005 : BasePage
 
             #endregion
         }
-        catch (Exception)
+        catch (Exception ex)
         {
             isSuccess = false;
+            ShowAlertMessage("Failed During Importing. " + ex.Message);
         }
         return isSuccess;
     }
