@@ -11,6 +11,7 @@ public class Form15GHImportTests
         TestData.Reset();
         TestData.Branch(1);
         TestData.Branch(2);
+        Site.Execute("INSERT INTO COMPANYBRANCH (BRANCHID, BRANCHCODE, BRANCHNAME) VALUES (3, '30', 'Branch 30')");
     }
 
     private static byte[] Zip(string basic, string income)
@@ -68,6 +69,21 @@ public class Form15GHImportTests
             "SELECT B.PERIODFROM, I.INCOMEAMT FROM FORM15GINCOME I JOIN FORM15GBASIC B USING (DETAILID) ORDER BY B.DETAILID"));
     }
 
+    [Fact]
+    public async Task CustomerIDsInLowerCaseOrStartingAnotherOfTheBranchLandWithTheirIncomes()
+    {
+        string basic = Customer15G + "\r\n|1|C100|ASHA RAO|ABCPR4321E|G|7|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820011111|\r\n" + Customer15H.Replace("C1002", "c1002");
+        string incomes = "|1|C1001|FD0001|194A|50000\r\n|1|C100|FD0009|194A|7000\r\n|2|c1002|FD0002|194A|120000";
+
+        using PageSession page = await Import("rdbForm15GHQ1", Zip(basic, incomes));
+
+        Assert.Contains("Data Imported Successfully", page.Alerts);
+        Assert.Equal(new[] { "C100", "C1001", "C1002" }, Site.Query("SELECT REFERENCENO FROM DEDUCTEE ORDER BY 1").Select(row => row[0]));
+        Assert.Equal(new[] { "C100 7000", "C1001 50000", "C1002 120000" }, Site.Query(
+            "SELECT D.REFERENCENO, I.INCOMEAMT FROM FORM15GINCOME I JOIN FORM15GBASIC B USING (DETAILID) JOIN DEDUCTEE D ON D.DEDUCTEEID = B.DEDUCTEEID " +
+            "UNION ALL SELECT D.REFERENCENO, I.INCOMEAMT FROM FORM15HINCOME I JOIN FORM15HBASIC B USING (DETAILID) JOIN DEDUCTEE D ON D.DEDUCTEEID = B.DEDUCTEEID ORDER BY 1").Select(row => string.Join(" ", row)));
+    }
+
     [Theory]
     [InlineData("|1|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053|9820012345|",
         "<td>1</td><td>Basic</td><td>NA</td><td>Invalid no. of parameters present in Row No.1. Excepted parameters(excluding |) are 15. No. of parameters present: 14</td>")]
@@ -75,9 +91,15 @@ public class Form15GHImportTests
         "<td>1</td><td>Basic</td><td>1</td><td>Branch Code (9) doesn't exist</td>")]
     [InlineData("|1|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|\r\n|1|C1003|RAMESH K|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|",
         "<td>2</td><td>Basic</td><td>4</td><td>Specified Customer Detail is already present in import file in another line</td>")]
-    public async Task BadBasicFileGivesTheErrorReportAndWritesNothing(string basic, string error)
+    [InlineData("|30|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|\r\n|30|C1003|RAMESH K|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|",
+        "<td>2</td><td>Basic</td><td>4</td><td>Specified Customer Detail is already present in import file in another line</td>", "|30|C1001|FD0001|194A|50000")]
+    [InlineData("|2|C1002|SITA DEVI|ABCPD5678F|H|4|GANGA NIWAS|LINK ROAD|BANDRA|PUNE|27|411001||9820054321|15/06/1950/7",
+        "<td>1</td><td>Basic</td><td>15</td><td>Not a valid date</td>", "|2|C1002|FD0002|194A|120000")]
+    [InlineData("|1|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|",
+        "<td>2</td><td>Income</td><td>2</td><td>Specified Customer ID(C9999) should not be present in Basic Detail</td>", "|1|C1001|FD0001|194A|50000\r\n|1|C9999|FD0009|194A|50000")]
+    public async Task BadBasicFileGivesTheErrorReportAndWritesNothing(string basic, string error, string income = "|1|C1001|FD0001|194A|50000")
     {
-        using PageSession page = await Import("rdbForm15GHQ1", Zip(basic, "|1|C1001|FD0001|194A|50000"));
+        using PageSession page = await Import("rdbForm15GHQ1", Zip(basic, income));
 
         Assert.Contains("Some Error(s) Found.Click on View Error(s) for more Details", page.Alerts);
         Assert.Equal("View Error(s)", page.Text("hlnkOpenErrors"));

@@ -141,8 +141,7 @@ public partial class Customization_Import_F005 : BasePage
                             }
                             else
                             {
-                                string[] result = CustomerID.Where(q => q.Key.Contains((Convert.ToString(item.BranchCode) + "-" + CustomerId))).Select(q => q.Value).ToArray();
-                                if (result.Count() != 0)
+                                if (CustomerID.ContainsKey(item.BranchCode + "-" + CustomerId))
                                 {
                                     hasError = true;
                                     errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), "Specified Customer ID (" + CustomerId + ") record already exist in text file"));
@@ -220,8 +219,7 @@ public partial class Customization_Import_F005 : BasePage
                             }
                             else
                             {
-                                string[] result = PANNoInvalid.Where(q => q.Key.Contains((Convert.ToString(item.BranchID) + "-" + pan))).Select(q => q.Value).ToArray();
-                                if (result.Count() != 0)
+                                if (PANNoInvalid.ContainsKey(item.BranchCode + "-" + pan))
                                 {
                                     hasError = true;
                                     errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), "Specified Customer Detail is already present in import file in another line"));
@@ -618,7 +616,7 @@ public partial class Customization_Import_F005 : BasePage
                             }
                             else
                             {
-                                string[] result = PANNoValid.Where(q => q.Key.Contains((Convert.ToString(item.BranchCode) + "-" + Customer))).Select(q => q.Value).ToArray();
+                                string[] result = PANNoValid.Where(q => q.Key == (Convert.ToString(item.BranchCode) + "-" + Customer)).Select(q => q.Value).ToArray();
                                 if (result.Count() != 0)
                                 {
                                     item.CustomerID = Customer;
@@ -637,6 +635,11 @@ public partial class Customization_Import_F005 : BasePage
                                             hasError = true;
                                             errorList.Add(CreateErrorF15GH((k + 1), "Income", (j + 1).ToString(), "Specified Customer ID(" + Customer + ") should not be present in Basic Detail"));
                                         }
+                                    }
+                                    else
+                                    {
+                                        hasError = true;
+                                        errorList.Add(CreateErrorF15GH((k + 1), "Income", (j + 1).ToString(), "Specified Customer ID(" + Customer + ") should not be present in Basic Detail"));
                                     }
                                 }
                             }

@@ -69,7 +69,7 @@ public partial class Customization_Import_F005 : BasePage
 
         List<Branch> join =
             dtdeducteeidbasedonreference.AsEnumerable().Join(IncomeDetailList, db => new { ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper(), BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper() },
-                                                             add => new { ReferenceNo = add.CustomerID.ToString(), BranchCode = add.BranchCode },
+                                                             add => new { ReferenceNo = add.CustomerID.ToString().ToUpper(), BranchCode = add.BranchCode },
                                                              (db, add) => new Branch { DeducteeID = db.Field<int>("DEDUCTEEID"), BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper(), ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper() }).Distinct().ToList();
         deductee = null;
 

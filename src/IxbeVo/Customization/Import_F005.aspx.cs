@@ -205,7 +205,7 @@ public partial class Customization_Import_F005 : BasePage
 
         var DeducteeList = (from dist in DuplicateDedCode
                             join refe in result
-                                on new { ReferenceNo = dist.ReferenceNo.ToString(), dist.BranchCode }
+                                on new { ReferenceNo = dist.ReferenceNo.ToString().ToUpper(), dist.BranchCode }
                                 equals new { ReferenceNo = refe.ReferenceNo.ToString(), refe.BranchCode }
                             join PanRef in refcount.AsEnumerable()
                                 on new { BranchCode = Common.ConvertToInt(dist.BranchCode).ToString() }
@@ -298,7 +298,7 @@ public partial class Customization_Import_F005 : BasePage
         DataTable Form15GHExistDeductee = new F005_ImportFacade().GetExistingDeductees(rdbForm15GHFileImport.Checked ? s.EndsWith(",") ? s.Remove(s.Length - 1) : s : branch.Code, updateRef);
         var Form15Hlist = Form15GHExistDeductee.AsEnumerable().Join(BasicDetailList,
           list => new { BRANCHCODE = list.Field<string>("BRANCHCODE"), ReferenceNo = list.Field<string>("REFERENCENO").Trim() },
-          add => new { BRANCHCODE = add.BranchCode, ReferenceNo = add.CustomerID.ToString() },
+          add => new { BRANCHCODE = add.BranchCode, ReferenceNo = add.CustomerID.ToString().ToUpper() },
           (list, add) => new { list, add }).Where(pair => pair.add.Forn15GH.StartsWith("H")).Select(pair => new
           {
               BranchId = pair.list.Field<int>("DEDUCTEEID"),
@@ -322,7 +322,7 @@ public partial class Customization_Import_F005 : BasePage
 
         var Form15Glist = Form15GHExistDeductee.AsEnumerable().Join(BasicDetailList,
           list => new { BRANCHCODE = list.Field<string>("BRANCHCODE"), ReferenceNo = list.Field<string>("REFERENCENO").Trim() },
-          add => new { BRANCHCODE = add.BranchCode, ReferenceNo = add.CustomerID.ToString() },
+          add => new { BRANCHCODE = add.BranchCode, ReferenceNo = add.CustomerID.ToString().ToUpper() },
           (list, add) => new { list, add }).Where(pair => pair.add.Forn15GH.StartsWith("G")).Select(pair => new
           {
               BranchId = pair.list.Field<int>("DEDUCTEEID"),

@@ -243,12 +243,16 @@ public partial class Customization_Import_F005 : BasePage
                     hasDOBValue = "Date should be in dd-MM-yyyy";
                     return hasDOBValue;
                 }
-                intDate[intCnt++] = Convert.ToInt32(strDt[intCnt1].Trim());
+                if (intCnt1 >= intDate.Length || !int.TryParse(strDt[intCnt1].Trim(), out intDate[intCnt++]))
+                {
+                    hasDOBValue = "Not a valid date";
+                    return hasDOBValue;
+                }
             }
             #endregion
 
             #region Checked if all date element are integer type
-            if (intDate.Length != 3)
+            if (strDt.Length != 3)
             {
                 hasDOBValue = "Not a valid date";
                 return hasDOBValue;
@@ -919,11 +923,11 @@ public partial class Customization_Import_F005 : BasePage
     {
         if (filePath.Substring(filePath.LastIndexOf("\\") + 1) == "basic.txt")
         {
-            filepath = filepath.Substring(filepath.Length - 9);
+            filepath = filepath.Substring(0, filepath.Length - 9);
         }
         if (filePath.Substring(filePath.LastIndexOf("\\") + 1) == "income.txt")
         {
-            filepath = filepath.Substring(filepath.Length - 9);
+            filepath = filepath.Substring(0, filepath.Length - 9);
 
         } 
         DirectoryInfo fileStream = Directory.GetParent(filepath);
