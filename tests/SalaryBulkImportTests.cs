@@ -142,6 +142,38 @@ public class SalaryBulkImportTests
     }
 
     [Fact]
+    public async Task SurchargeAndAFurniturePerquisiteOfTenthsAreKept()
+    {
+        // A surcharge of 1000 in the tax payable; furniture costing 3, whose perquisite is 0.3, in the perquisites and gross salary.
+        Dictionary<int, object> ravi = Employee(101, "Ravi Kumar", "ABCPK1234F", 900000, 150000, 52500, 2100);
+        foreach ((int column, object value) in new (int, object)[] { (115, 1000), (117, 55600), (123, 55600), (127, 3), (129, 0.3), (130, 0.3), (132, 0.3), (21, 0.3), (82, 900000.3), (87, 850000.3) })
+            ravi[column] = value;
+
+        using PageSession page = await OpenSalaryBulkImport();
+        await page.Import("salary.xls", Workbook(ravi));
+
+        Assert.Contains("Data imported successfully.", page.Alerts);
+        Assert.Equal(new object[] { 1000m, 55600m, 0.3m, 900000.3m }, Assert.Single(Site.Query("SELECT SURCHARGE, TOTALITPAYABLE, PERQUISITEVALUEOFFURNITURE, GROSSSALARY FROM SALARYDETAIL")));
+    }
+
+    [Fact]
+    public async Task TextInAnAmountOrDateCellIsReportedWithItsRow()
+    {
+        using PageSession page = await OpenSalaryBulkImport();
+        await page.Import("salary.xls", Workbook(
+            With(Employee(101, "Ravi Kumar", "ABCPK1234F", 900000, 150000, 52500, 2100), 19, "nine lakh"),
+            With(Employee(102, "Sita Devi", "ABCPD5678F", 400000, 50000, 2500, 0), 23, "twenty four"),
+            With(With(Employee(103, "Asha Rao", "ABCPR4321E", 400000, 50000, 2500, 0), 155, "LIC Fund"), 156, "31/02/2025")));
+
+        Assert.Contains("Invalid data found in uploaded file", page.Alerts);
+        string report = File.ReadAllText(Path.Combine(ExcelImport, "Errors.html"));
+        Assert.Contains("<tr><td>4</td><td>20</td><td>Specify Valid Amount</td></tr>", report);
+        Assert.Contains("<tr><td>5</td><td>25</td><td>Specify Valid Amount</td></tr>", report);
+        Assert.Contains("<tr><td>6</td><td>157</td><td>Specify valid date</td></tr>", report);
+        Assert.Equal(0L, Site.Scalar("SELECT count(*) FROM SALARYDETAIL"));
+    }
+
+    [Fact]
     public async Task ImportWithoutAFileSaysInvalidFile()
     {
         using PageSession page = await OpenSalaryBulkImport();

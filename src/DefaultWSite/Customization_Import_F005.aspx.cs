@@ -25,6 +25,7 @@ public partial class Customization_Import_F005 : BasePage
         string val = string.Empty;
         int branchCode;
         int stateID;
+        decimal amountInCell;
         int i = 3;
         int no = 1;
         bool isError = false;
@@ -601,7 +602,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Basic Salary]
             val = Convert.ToString(dtSalaryDetail.Rows[i][19]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -620,7 +621,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Taxable Allowance]
             val = Convert.ToString(dtSalaryDetail.Rows[i][20]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -640,7 +641,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Taxable Perquisites]
             val = Convert.ToString(dtSalaryDetail.Rows[i][21]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -670,7 +671,8 @@ public partial class Customization_Import_F005 : BasePage
             for (j = 0; j < 20; j++)
             {
                 val = Convert.ToString(dtSalaryDetail.Rows[i][section]).Trim();
-                amount = (dtSalaryDetail.Rows[i][section + 1]).ToString().Trim() == "" ? 0 : Convert.ToDouble(dtSalaryDetail.Rows[i][section + 1].ToString());
+                // An amount that is not a number is taken as -1, which the amount check below reports.
+                amount = (dtSalaryDetail.Rows[i][section + 1]).ToString().Trim() == "" ? 0 : (double.TryParse(dtSalaryDetail.Rows[i][section + 1].ToString(), out amount) ? amount : -1);
                 remarks = Convert.ToString(dtSalaryDetail.Rows[i][section + 2]).Trim();
                 if (amount != 0)
                 {
@@ -768,7 +770,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Gross Income]
             val = Convert.ToString(dtSalaryDetail.Rows[i][82]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -790,7 +792,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Standard Deduction]
             val = Convert.ToString(dtSalaryDetail.Rows[i][83]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 Section16Details section16 = new Section16Details();
                 if (ValidateDecimalNumber(val))
@@ -825,7 +827,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Entertainment allowance]
             val = Convert.ToString(dtSalaryDetail.Rows[i][84]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 Section16Details section16 = new Section16Details();
                 if (ValidateDecimalNumber(val))
@@ -842,7 +844,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             val = Convert.ToString(dtSalaryDetail.Rows[i][85]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 Section16Details section16 = new Section16Details();
                 if (ValidateDecimalNumber(val))
@@ -860,7 +862,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Deduction under 16]
             val = Convert.ToString(dtSalaryDetail.Rows[i][86]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
 
                 if (ValidateDecimalNumber(val))
@@ -880,7 +882,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[INCOME FROM SALARY]
             val = Convert.ToString(dtSalaryDetail.Rows[i][87]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1028,7 +1030,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Gross Total Income]
             val = Convert.ToString(dtSalaryDetail.Rows[i][94 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1519,7 +1521,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             val = Convert.ToString(dtSalaryDetail.Rows[i][113 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1537,7 +1539,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             val = Convert.ToString(dtSalaryDetail.Rows[i][114 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalHundredCroreNo(val))
                 {
@@ -1555,7 +1557,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             val = Convert.ToString(dtSalaryDetail.Rows[i][115 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1572,11 +1574,11 @@ public partial class Customization_Import_F005 : BasePage
                 salaryDetail.TaxOnTotalIncome = 0;
             }
             val = Convert.ToString(dtSalaryDetail.Rows[i][116 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
-                    salaryDetail.Surcharge = 0;
+                    salaryDetail.Surcharge = Convert.ToDouble(val);
                 }
                 else
                 {
@@ -1591,7 +1593,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[EDUCATION CESS]
             val = Convert.ToString(dtSalaryDetail.Rows[i][117 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1610,7 +1612,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Total Tax Payable]
             val = Convert.ToString(dtSalaryDetail.Rows[i][118 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1628,7 +1630,7 @@ public partial class Customization_Import_F005 : BasePage
             }
             //[Section 89]
             val = Convert.ToString(dtSalaryDetail.Rows[i][119 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1647,7 +1649,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Previous Employment Income Tax]
             val = Convert.ToString(dtSalaryDetail.Rows[i][120 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1666,7 +1668,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Previous Employment Income Cess]
             val = Convert.ToString(dtSalaryDetail.Rows[i][121 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1685,7 +1687,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Manual Income Tax]
             val = Convert.ToString(dtSalaryDetail.Rows[i][122 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1704,7 +1706,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Manual Cess]
             val = Convert.ToString(dtSalaryDetail.Rows[i][123 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1723,7 +1725,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Net Tax Payable]
             val = Convert.ToString(dtSalaryDetail.Rows[i][124 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1762,7 +1764,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Perquisites Unfurnished Accomodation(Rent not recovered)]
             val = Convert.ToString(dtSalaryDetail.Rows[i][126 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1781,7 +1783,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Perk-Furnished Value]
             val = Convert.ToString(dtSalaryDetail.Rows[i][127 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1800,7 +1802,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Cost of furniture]
             val = Convert.ToString(dtSalaryDetail.Rows[i][128 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1819,7 +1821,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Total furniture rentals,if any]
             val = Convert.ToString(dtSalaryDetail.Rows[i][129 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1838,7 +1840,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Furniture perquesites]
             val = Convert.ToString(dtSalaryDetail.Rows[i][130 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1857,7 +1859,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Perk-Furnished Total]
             val = Convert.ToString(dtSalaryDetail.Rows[i][131 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1876,7 +1878,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Rent Paid by Employee]
             val = Convert.ToString(dtSalaryDetail.Rows[i][132 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1895,7 +1897,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Value of perquisites]
             val = Convert.ToString(dtSalaryDetail.Rows[i][133 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val, false))
                 {
@@ -1914,7 +1916,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Conveyance]
             val = Convert.ToString(dtSalaryDetail.Rows[i][134 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1933,7 +1935,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Remuneration for official purpose]
             val = Convert.ToString(dtSalaryDetail.Rows[i][135 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1952,7 +1954,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Taxable Monetised Value of LTC  leave encashment]
             val = Convert.ToString(dtSalaryDetail.Rows[i][136 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1971,7 +1973,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Other fringe benefits]
             val = Convert.ToString(dtSalaryDetail.Rows[i][137 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -1990,7 +1992,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[PF in excess of 12% credited]
             val = Convert.ToString(dtSalaryDetail.Rows[i][138 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -2009,7 +2011,7 @@ public partial class Customization_Import_F005 : BasePage
 
             //[Excess interest credited]
             val = Convert.ToString(dtSalaryDetail.Rows[i][139 + iRemove]).Trim();
-            if ((Convert.ToDecimal((val.Length > 0 ? val : "0"))) > 0)
+            if (!decimal.TryParse((val.Length > 0 ? val : "0"), out amountInCell) || amountInCell > 0)
             {
                 if (ValidateDecimalNumber(val))
                 {
@@ -2399,8 +2401,15 @@ public partial class Customization_Import_F005 : BasePage
             }
             if (val2.Trim().Length > 0)
             {
-                temp = DateTime.Parse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-                salaryDetail.SAFFromDate = temp.ToString();
+                if (DateTime.TryParse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out temp))
+                {
+                    salaryDetail.SAFFromDate = temp.ToString();
+                }
+                else
+                {
+                    isError = true;
+                    errors.Add(CreateError(i + no, 157, SalaryDetailBulkColumnList.ColumnNames[157], "Specify valid date"));
+                }
             }
 
             //[Contribution to]
@@ -2417,17 +2426,23 @@ public partial class Customization_Import_F005 : BasePage
             int result;
             if (val3.Trim().Length > 0 && val2.Length > 0)
             {
-                temp1 = DateTime.Parse(val3, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-                temp = DateTime.Parse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-                result = DateTime.Compare(temp, temp1);
-                if (result >= 0)
+                if (!DateTime.TryParse(val3, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out temp1))
                 {
                     isError = true;
-                    errors.Add(CreateError(i + no, 158, SalaryDetailBulkColumnList.ColumnNames[158], "Contribution From cannot be greater than or equal to Contribution To"));
+                    errors.Add(CreateError(i + no, 158, SalaryDetailBulkColumnList.ColumnNames[158], "Specify valid date"));
                 }
-                else
+                else if (DateTime.TryParse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out temp))
                 {
-                    salaryDetail.SAFToDate = temp1.ToString();
+                    result = DateTime.Compare(temp, temp1);
+                    if (result >= 0)
+                    {
+                        isError = true;
+                        errors.Add(CreateError(i + no, 158, SalaryDetailBulkColumnList.ColumnNames[158], "Contribution From cannot be greater than or equal to Contribution To"));
+                    }
+                    else
+                    {
+                        salaryDetail.SAFToDate = temp1.ToString();
+                    }
                 }
             }
 
@@ -2916,7 +2931,7 @@ public partial class Customization_Import_F005 : BasePage
                 errors.Add(CreateError(i + no, 128, SalaryDetailBulkColumnList.ColumnNames[128], "Since perk-furnished value is specified;Cost of furniture should also be specified"));
             }
 
-            if (salaryDetail.PerquisiteValueOfFurniture != salaryDetail.CostOfFurniture * 0.1 + salaryDetail.FurnitureRentals)
+            if (salaryDetail.PerquisiteValueOfFurniture != Math.Round(salaryDetail.CostOfFurniture * 0.1 + salaryDetail.FurnitureRentals, 2))
             {
                 isError = true;
                 errors.Add(CreateError(i + no, 130, SalaryDetailBulkColumnList.ColumnNames[130], "Amount should be 10% of Cost of Furniture and sum of Furniture rentals"));

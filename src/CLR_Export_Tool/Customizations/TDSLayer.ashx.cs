@@ -290,6 +290,7 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                 .ToList();
 
             bError = !DB.BulkInsert(ToNullDataTable(addSec16Details), "SECTION16DETAIL");
+            if (bError) return bError;
 
 
 
@@ -320,6 +321,7 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                 .ToList();
 
             bError = !DB.BulkInsert(ToNullDataTable(addSec10Details), "SECTION10DETAIL");
+            if (bError) return bError;
 
 
             // STEP 10: Update Serial no from 1 to n according to BranchID
