@@ -17,7 +17,7 @@ public class TdsImportTests
         using PageSession page = await PageSession.Open();
         await page.Import("tds.txt", TestData.Lines(Line("C001", "ABCPE1234F", "10000", "1000"), Line("C002", "ABCPE1235F", "20000", "2000")));
 
-        Assert.Contains(page.Alerts, alert => alert.StartsWith("Importing request has been initiated."));
+        Assert.Contains("Importing request has been initiated. \nKindly revisit the Custom Import screen after some time.", page.Alerts);
         string message = Assert.Single(Directory.GetFiles(TestData.Queue));
         string[] data = File.ReadAllText(message).Split('^');
         Assert.Equal(new[] { Site.BranchID, "2", "Head Office", "1" }, data.Skip(1).Take(4));

@@ -293,7 +293,7 @@ public partial class Customization_Import_F005 : BasePage
             importStatus.CurStatus = 1;
             new F005_ImportFacade().SaveImportStatusDetail(importStatus);
 
-            ShowAlertMessage("Importing request has been initiated. \\n\\Kindly revisit the Custom Import screen after some time.");
+            ShowAlertMessage("Importing request has been initiated. \\nKindly revisit the Custom Import screen after some time.");
         }
         catch (Exception ex)
         {
