@@ -231,7 +231,7 @@ INSERT INTO TAXSECTION (SECTIONID, SECTIONNAME, FORMTYPE) VALUES
     (8, '194H', 2), (9, '194J', 2), (10, '194I', 2), (11, '194EE', 2), (12, '194DA', 2), (13, '194G', 2),
     (14, '194LA', 2), (15, '194BB', 2), (16, '192A', 2), (17, '195', 3);
 
--- Parked amounts and CIN file (jobs J8, J9).
+-- Parked amounts and CIN file.
 
 -- Amounts parked for a branch in a month (MONTHYEAR: the month's number followed by its year, 52025 for May 2025).
 CREATE TABLE PARKEDAMOUNT (
@@ -268,7 +268,7 @@ CREATE TABLE CHALLAN (
     TOTALCHALLANAMOUNT numeric NOT NULL DEFAULT 0
 );
 
--- Salary bulk import (J10) ---------------------------------------------------------------------------------------------
+-- Salary bulk import ---------------------------------------------------------------------------------------------------
 
 -- States by their NSDL codes, under the names that the salary workbook gives them.
 CREATE TABLE STATE (
@@ -348,7 +348,7 @@ INSERT INTO SALARYSECTION (SALARYSECTIONID, SECTIONNAME) VALUES
     (22, '80EEA'), (23, '80CCD(1B)'), (25, '80TTB'),
     (26, '10(5)'), (27, '10(10)'), (28, '10(10A)'), (29, '10(10AA)'), (30, '10(13A)'), (31, '10(14)'), (32, '10OTHERS');
 
--- Form 15G / 15H import (job J7).
+-- Form 15G / 15H import.
 
 -- Form 15G declarations of the deductees for a quarter (PERIODFROM, PERIODTO); TOTALNOOFFORM and AGGREGATEAMT
 -- count the deductee's other Form 15G declarations and their income, AMTTOINCPAID is the income declared in this one.
