@@ -88,7 +88,7 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
 
             // STEP 5: PANReference generation to follow existing numbering
             panRef = "";
-            var pan = new DeducteeFacade().GetMaxBranchidsPanReference(branchIDPassed);
+            var nextPanRef = new DeducteeFacade().GetMaxBranchidsPanReference(branchIDPassed);
 
             var addEmps = salaryDetails
             .Where(sal => sal.employee.DeducteeID == -1)
@@ -99,7 +99,7 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                     Salutation = sal.employee.Salutation,
                     DeducteeName = sal.employee.DeducteeName,
                     PAN = sal.employee.PAN,
-                    PANReference = (sal.employee.PAN == "PANAPPLIED" || sal.employee.PAN == "PANINVALID" || sal.employee.PAN == "PANNOTAVBL" ? GetMaxPanReference(pan) : ""),
+                    PANReference = (sal.employee.PAN == "PANAPPLIED" || sal.employee.PAN == "PANINVALID" || sal.employee.PAN == "PANNOTAVBL" ? GetMaxPanReference(nextPanRef) : ""),
                     Address1 = sal.employee.Address1,
                     Address2 = sal.employee.Address2,
                     Address3 = sal.employee.Address3,
@@ -177,12 +177,12 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
 
             // STEP 6: Update Salary Details
             dtEmployees = new ImportExportFacade().GetSalaryDetailsForImport(0, branchIDPassed);
-            var corrReferenceNos = salaryDetails.Select(sal => new ImportSalary { SerialNo = sal.employee.SerialNumber, ReferenceNo = sal.employee.SerialNumber.ToString() });
-            var excelReferenceNos = dtEmployees.AsEnumerable().Select(tbl => new ImportSalary { ReferenceNo = tbl.Field<string>("REFERENCENO") });
-            var dataToInsert = corrReferenceNos.Intersect(excelReferenceNos);
-            var dataToUpdate = corrReferenceNos.Except(excelReferenceNos);
+            var importReferenceNos = salaryDetails.Select(sal => new ImportSalary { SerialNo = sal.employee.SerialNumber, ReferenceNo = sal.employee.SerialNumber.ToString() });
+            var existingReferenceNos = dtEmployees.AsEnumerable().Select(tbl => new ImportSalary { ReferenceNo = tbl.Field<string>("REFERENCENO") });
+            var refsToUpdate = importReferenceNos.Intersect(existingReferenceNos);
+            var refsToInsert = importReferenceNos.Except(existingReferenceNos);
 
-            var updateSalaries = salaryDetails.Join(dataToInsert,
+            var updateSalaries = salaryDetails.Join(refsToUpdate,
                 sal => new { LinkSerialNo = sal.employee.SerialNumber.ToString() },
                 corr => new { LinkSerialNo = corr.ReferenceNo.ToString() },
                 (sal, corr) => new { sal, corr })
@@ -200,13 +200,13 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                     bError = !new ImportExportFacade().UpdateSalaryDetail(ToNullDataTable(updateSalaries), 0, branchIDPassed);
                 updateSalaries = null;
                 dtEmployees = null;
-                dataToInsert = null;
+                refsToUpdate = null;
                 if (bError) return bError;
 
             //Insert Salary dtaa
             dtEmployees = new ImportFVUFacade().GetDeducteeDetail(0, false, true, branchIDPassed);
 
-            var addSalaries = salaryDetails.Join(dataToUpdate,
+            var addSalaries = salaryDetails.Join(refsToInsert,
                 sal => new { LinkSerialNo = sal.employee.SerialNumber.ToString() }, 
                 corr => new { LinkSerialNo = corr.ReferenceNo.ToString() },
                 (sal, corr) => new { sal, corr })
@@ -223,7 +223,7 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                 bError = !DB.BulkInsert(ToNullDataTable(addSalaries), "SALARYDETAIL");
                 addSalaries = null;
                 dtEmployees = null;
-                dataToUpdate = null;
+                refsToInsert = null;
                 if (bError) return bError;
 
 
@@ -251,9 +251,9 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
             var addVIADetails = dataToAdd
                 .Where(item => item.GrossAmount > 0)
                 .Join(dtEmployees.AsEnumerable(),
-                        existVIA => new { SerialNo = existVIA.ReferenceNo.ToString(), BranchID = existVIA.BranchID },
+                        via => new { SerialNo = via.ReferenceNo.ToString(), BranchID = via.BranchID },
                         tbl => new { SerialNo = tbl.Field<string>("REFERENCENO"), BranchID = tbl.Field<int>("BranchID") },
-                    (existVIA, tbl) => new { SalaryDetailID = -1, SalaryDetailID2 = tbl.Field<int>("SALARYDETAILID"), existVIA.SalarySectionID, existVIA.GrossAmount, existVIA.QualifyingAmount, existVIA.DeductibleAmount }
+                    (via, tbl) => new { SalaryDetailID = -1, SalaryDetailID2 = tbl.Field<int>("SALARYDETAILID"), via.SalarySectionID, via.GrossAmount, via.QualifyingAmount, via.DeductibleAmount }
                 )
                 .ToList();
 
@@ -283,9 +283,9 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
             var addSec16Details = dataToAdd16
                 .Where(item => item.Amount > 0)
                 .Join(dtEmployees.AsEnumerable(),
-                        existVIA => new { SerialNo = existVIA.ReferenceNumber.ToString(), BranchID = existVIA.BranchID },
+                        sec16 => new { SerialNo = sec16.ReferenceNumber.ToString(), BranchID = sec16.BranchID },
                         tbl => new { SerialNo = tbl.Field<string>("REFERENCENO"), BranchID = tbl.Field<int>("BranchID") },
-                    (existVIA, tbl) => new { SalaryDetailID = -1, SalaryDetailID2 = tbl.Field<int>("SALARYDETAILID"), existVIA.SalarySectionID, existVIA.Amount }
+                    (sec16, tbl) => new { SalaryDetailID = -1, SalaryDetailID2 = tbl.Field<int>("SALARYDETAILID"), sec16.SalarySectionID, sec16.Amount }
                 )
                 .ToList();
 
@@ -314,9 +314,9 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
             var addSec10Details = dataToAdd10
                 .Where(item => item.Amount > 0)
                 .Join(dtEmployees.AsEnumerable(),
-                        existVIA => new { SerialNo = existVIA.ReferenceNumber.ToString(), BranchID = existVIA.BranchID },
+                        sec10 => new { SerialNo = sec10.ReferenceNumber.ToString(), BranchID = sec10.BranchID },
                         tbl => new { SerialNo = tbl.Field<string>("REFERENCENO"), BranchID = tbl.Field<int>("BranchID") },
-                    (existVIA, tbl) => new { SalaryDetailID = -1, SalaryDetailID2 = tbl.Field<int>("SALARYDETAILID"), existVIA.SalarySectionID, existVIA.Amount, existVIA.Remarks }
+                    (sec10, tbl) => new { SalaryDetailID = -1, SalaryDetailID2 = tbl.Field<int>("SALARYDETAILID"), sec10.SalarySectionID, sec10.Amount, sec10.Remarks }
                 )
                 .ToList();
 

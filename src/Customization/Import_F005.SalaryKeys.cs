@@ -14,8 +14,8 @@ public struct ImportSalary
     public override int GetHashCode()
     {
         int hashSerialNumber = SerialNo.GetHashCode();
-        int hashReferenceNo = SalarySectionID.GetHashCode();
-        return hashSerialNumber ^ hashReferenceNo;
+        int hashSalarySectionID = SalarySectionID.GetHashCode();
+        return hashSerialNumber ^ hashSalarySectionID;
     }
 }
 
@@ -38,11 +38,11 @@ public struct ImportChapterVIA
     public override int GetHashCode()
     {
         int hashSerialNumber = SerialNo.GetHashCode();
-        int hashReferenceNo = SalarySectionID.GetHashCode();
+        int hashSalarySectionID = SalarySectionID.GetHashCode();
         int hashGrossAmount = GrossAmount.GetHashCode();
         int hashQualifyingAmount = QualifyingAmount.GetHashCode();
         int hashDeductibleAmount = DeductibleAmount.GetHashCode();
-        return hashSerialNumber ^ hashReferenceNo ^ hashGrossAmount ^ hashQualifyingAmount ^ hashDeductibleAmount;
+        return hashSerialNumber ^ hashSalarySectionID ^ hashGrossAmount ^ hashQualifyingAmount ^ hashDeductibleAmount;
     }
 }
 
@@ -63,9 +63,9 @@ public struct ImportSection16
     public override int GetHashCode()
     {
         int hashSerialNumber = SerialNo.GetHashCode();
-        int hashReferenceNo = SalarySectionID.GetHashCode();
+        int hashSalarySectionID = SalarySectionID.GetHashCode();
         int hashAmount = Amount.GetHashCode();
-        return hashSerialNumber ^ hashReferenceNo ^ hashAmount;
+        return hashSerialNumber ^ hashSalarySectionID ^ hashAmount;
     }
 }
 
@@ -87,8 +87,8 @@ public struct ImportSection10
     public override int GetHashCode()
     {
         int hashSerialNumber = SerialNo.GetHashCode();
-        int hashReferenceNo = SalarySectionID.GetHashCode();
+        int hashSalarySectionID = SalarySectionID.GetHashCode();
         int hashAmount = Amount.GetHashCode();
-        return hashSerialNumber ^ hashReferenceNo ^ hashAmount;
+        return hashSerialNumber ^ hashSalarySectionID ^ hashAmount;
     }
 }

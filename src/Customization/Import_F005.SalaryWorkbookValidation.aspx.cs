@@ -35,30 +35,30 @@ public partial class Customization_Import_F005 : BasePage
 
         #region Get BranchCode
 
-        string detcode = "";
+        string branchCodes = "";
         for (int crow = 3; crow < dtSalaryDetail.Rows.Count; crow++)
         {
             val = dtSalaryDetail.Rows[crow]["Column1"].ToString();
             if (ValidateBranchCode(val, out branchCode))
             {
-                detcode = detcode + branchCode + ",";
+                branchCodes = branchCodes + branchCode + ",";
             }
         }
         List<CompanyBranch> branches = new CompanyFacade().GetCompanyBranchesDetail();
-        List<Employee> employees = new DeducteeFacade().GetEmployeesDetail(0, detcode);
+        List<Employee> employees = new DeducteeFacade().GetEmployeesDetail(0, branchCodes);
 
         var states = new StateFacade().GetStates().ToDictionary(n => n.StateName, n => n.StateID);
         var salarySections = new SalaryDetailsFacade().GetSalarySections().ToDictionary(sec => sec.SectionName, sec => sec.SectionID);
         #endregion
 
         Deduction dedExisting = null;
-        ImportExportSalary currentex = null;
+        ImportExportSalary currentSalary = null;
         ImportEmployee currentEmployee = null;
         panRef = "";
-        string preferXFA = new DeducteeFacade().GetMaxBranchidsPanReference(detcode);
+        string nextPanRef = new DeducteeFacade().GetMaxBranchidsPanReference(branchCodes);
         while (i < dtSalaryDetail.Rows.Count && (Convert.ToString(dtSalaryDetail.Rows[i][0]).Trim() != "" || Convert.ToString(dtSalaryDetail.Rows[i][1]).Trim() != "" || Convert.ToString(dtSalaryDetail.Rows[i][3]).Trim() != ""))
         {
-            currentex = new ImportExportSalary();
+            currentSalary = new ImportExportSalary();
             currentEmployee = new ImportEmployee();
             currentEmployee.RowNo = i;
             currentEmployee.DeducteeID = -1;
@@ -95,19 +95,19 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     #region Chk PAN with name
                     //chk name and pan details with input given
-                    string chkName = Convert.ToString((dtSalaryDetail.Rows[i][1]));
+                    string chkRefNo = Convert.ToString((dtSalaryDetail.Rows[i][1]));
                     string chkDname = Convert.ToString(dtSalaryDetail.Rows[i][3]).Trim();
                     string chkDpan = Convert.ToString(dtSalaryDetail.Rows[i][4]).Trim().ToUpper();
-                    var nameex = employees.Where(emp => emp.ReferenceNumber == chkName).Select(emp => emp.DeducteeName).First().ToString();// only first must be read bcz ref string will be unique
-                    var panex = employees.Where(emp => emp.ReferenceNumber == chkName).Select(emp => emp.PAN).First().ToString();
+                    var nameex = employees.Where(emp => emp.ReferenceNumber == chkRefNo).Select(emp => emp.DeducteeName).First().ToString();// only first must be read bcz ref string will be unique
+                    var panex = employees.Where(emp => emp.ReferenceNumber == chkRefNo).Select(emp => emp.PAN).First().ToString();
                     if (chkDpan.Trim().ToUpper() == "PANAPPLIED" || chkDpan.Trim().ToUpper() == "PANINVALID" || chkDpan.Trim().ToUpper() == "PANNOTAVBL")
                     {
                         if (chkDname.Trim().ToUpper() == nameex.Trim().ToUpper() && chkDpan.Trim().ToUpper() == panex.Trim().ToUpper())
                         {
                             //chk if the present row exisit in DB
-                            if (employees.Any(emp => emp.ReferenceNumber == chkName && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID))
+                            if (employees.Any(emp => emp.ReferenceNumber == chkRefNo && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID))
                             {
-                                currentEmployee.DeducteeID = employees.Where(emp => emp.ReferenceNumber == chkName && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID).First().DeducteeID;
+                                currentEmployee.DeducteeID = employees.Where(emp => emp.ReferenceNumber == chkRefNo && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID).First().DeducteeID;
                             }
                             else
                             {
@@ -124,9 +124,9 @@ public partial class Customization_Import_F005 : BasePage
                     {
                         if (chkDname.Trim().ToUpper().Replace(" ", "") != nameex.Trim().ToUpper().Replace(" ", "") && chkDpan.Trim().ToUpper() == panex.Trim().ToUpper())
                         {
-                            if (employees.Any(emp => emp.ReferenceNumber == chkName && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID))
+                            if (employees.Any(emp => emp.ReferenceNumber == chkRefNo && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID))
                             {
-                                currentEmployee.DeducteeID = employees.Where(emp => emp.ReferenceNumber == chkName && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID).First().DeducteeID;
+                                currentEmployee.DeducteeID = employees.Where(emp => emp.ReferenceNumber == chkRefNo && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID).First().DeducteeID;
                             }
                             else
                             {
@@ -138,9 +138,9 @@ public partial class Customization_Import_F005 : BasePage
                         else if (chkDname.Trim().ToUpper().Replace(" ", "") == nameex.Trim().ToUpper().Replace(" ", "") && chkDpan.Trim().ToUpper() == panex.Trim().ToUpper())
                         {
                             // chk if exisiting records are avail
-                            if (employees.Any(emp => emp.ReferenceNumber == chkName && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID))
+                            if (employees.Any(emp => emp.ReferenceNumber == chkRefNo && emp.DeducteeName.Trim().ToUpper() == chkDname.ToUpper() && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID))
                             {
-                                currentEmployee.DeducteeID = employees.Where(emp => emp.ReferenceNumber == chkName && emp.DeducteeName.Trim().ToUpper().Replace(" ", "") == chkDname.ToUpper().Replace(" ", "") && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID).First().DeducteeID;
+                                currentEmployee.DeducteeID = employees.Where(emp => emp.ReferenceNumber == chkRefNo && emp.DeducteeName.Trim().ToUpper().Replace(" ", "") == chkDname.ToUpper().Replace(" ", "") && emp.PAN == chkDpan && emp.BranchID == currentEmployee.BranchID).First().DeducteeID;
                             }
                             else
                             {
@@ -214,7 +214,7 @@ public partial class Customization_Import_F005 : BasePage
             if (val == "PANAPPLIED" || val == "PANINVALID" || val == "PANNOTAVBL")
             {
                 currentEmployee.PAN = val;
-                currentEmployee.PANReference = GetMaxPanReference(preferXFA);
+                currentEmployee.PANReference = GetMaxPanReference(nextPanRef);
             }
             else
             {
@@ -595,7 +595,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             //[EMPLOYEE DETAILS]
-            currentex.employee = currentEmployee;
+            currentSalary.employee = currentEmployee;
 
             SalaryDetails salaryDetail = new SalaryDetails();
             salaryDetail.CreditUS87A = 0;
@@ -1494,11 +1494,11 @@ public partial class Customization_Import_F005 : BasePage
 
             var duplicateGroups =
              from item in chapterVIADetails
-             group item by item.SalarySectionID into itemlist
+             group item by item.SalarySectionID into sectionGroup
              select new
              {
-                 SectionID = itemlist.Key,
-                 SectionCount = itemlist.Count(),
+                 SectionID = sectionGroup.Key,
+                 SectionCount = sectionGroup.Count(),
              };
             if (chapterVIADetails != null)
             {
@@ -2389,7 +2389,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             //[Contribution from]
-            DateTime temp;
+            DateTime contributionFrom;
             val2 = dtSalaryDetail.Rows[i][157 + iRemove].ToString();
             if (dtSalaryDetail.Rows[i][157 + iRemove].GetType().ToString().ToUpper() == "SYSTEM.DOUBLE")
             {
@@ -2401,9 +2401,9 @@ public partial class Customization_Import_F005 : BasePage
             }
             if (val2.Trim().Length > 0)
             {
-                if (DateTime.TryParse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out temp))
+                if (DateTime.TryParse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out contributionFrom))
                 {
-                    salaryDetail.SAFFromDate = temp.ToString();
+                    salaryDetail.SAFFromDate = contributionFrom.ToString();
                 }
                 else
                 {
@@ -2413,7 +2413,7 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             //[Contribution to]
-            DateTime temp1;
+            DateTime contributionTo;
             val3 = dtSalaryDetail.Rows[i][158 + iRemove].ToString();
             if (dtSalaryDetail.Rows[i][158 + iRemove].GetType().ToString().ToUpper() == "SYSTEM.DOUBLE")
             {
@@ -2426,14 +2426,14 @@ public partial class Customization_Import_F005 : BasePage
             int result;
             if (val3.Trim().Length > 0 && val2.Length > 0)
             {
-                if (!DateTime.TryParse(val3, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out temp1))
+                if (!DateTime.TryParse(val3, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out contributionTo))
                 {
                     isError = true;
                     errors.Add(CreateError(i + no, 158, SalaryDetailBulkColumnList.ColumnNames[158], "Specify valid date"));
                 }
-                else if (DateTime.TryParse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out temp))
+                else if (DateTime.TryParse(val2, provider, System.Globalization.DateTimeStyles.NoCurrentDateDefault, out contributionFrom))
                 {
-                    result = DateTime.Compare(temp, temp1);
+                    result = DateTime.Compare(contributionFrom, contributionTo);
                     if (result >= 0)
                     {
                         isError = true;
@@ -2441,7 +2441,7 @@ public partial class Customization_Import_F005 : BasePage
                     }
                     else
                     {
-                        salaryDetail.SAFToDate = temp1.ToString();
+                        salaryDetail.SAFToDate = contributionTo.ToString();
                     }
                 }
             }
@@ -2501,9 +2501,9 @@ public partial class Customization_Import_F005 : BasePage
 
                 if (ValidateDecimalNumber(taxDeducted))
                 {
-                    double taxdedual;
-                    taxdedual = salaryDetail.AmtRePaid * (salaryDetail.SAFTaxRate / 100);
-                    if (Convert.ToDouble(taxDeducted) < (taxdedual - 10) || Convert.ToDouble(taxDeducted) > (taxdedual + 10))
+                    double expectedTaxDeducted;
+                    expectedTaxDeducted = salaryDetail.AmtRePaid * (salaryDetail.SAFTaxRate / 100);
+                    if (Convert.ToDouble(taxDeducted) < (expectedTaxDeducted - 10) || Convert.ToDouble(taxDeducted) > (expectedTaxDeducted + 10))
                     {
                         isError = true;
                         errors.Add(CreateError(i + no, 161, SalaryDetailBulkColumnList.ColumnNames[161], "Based on ( Contribution Repaid * Average Tax Rate (%)) Tax Deducted is allowed a margin of error of Rs 10."));
@@ -2562,7 +2562,7 @@ public partial class Customization_Import_F005 : BasePage
 
             double totalsection = 0;
             double chapterVIATotal = 0;
-            double section80 = 0;
+            double section80CCD1B = 0;
             int addColNum = 94;
             string colName = string.Empty;
             foreach (ChapterVIADetails chapterVIADetails1 in salaryDetail.ChapterVIADetails)
@@ -2691,7 +2691,7 @@ public partial class Customization_Import_F005 : BasePage
                     }
                 if (chapterVIADetails1.SalarySectionName == "80CCD(1B)")
                 {
-                    section80 = chapterVIADetails1.QualifyingAmount;
+                    section80CCD1B = chapterVIADetails1.QualifyingAmount;
                     if (chapterVIADetails1.QualifyingAmount > 50000)
                     {
                         isError = true;
@@ -2708,7 +2708,7 @@ public partial class Customization_Import_F005 : BasePage
             }
             if (Common.ConvertToInt(SessionHelper.Current.FinYear) >= 2015)
             {
-                if (totalsection + section80 > 200000)
+                if (totalsection + section80CCD1B > 200000)
                 {
                     isError = true;
                     errors.Add(CreateError(i + no, 113, SalaryDetailBulkColumnList.ColumnNames[113], "Sum of amount for sections 80C,80CCC,80CCD(1) and 80CCD(1B) should not exceed 200000."));
@@ -2947,9 +2947,9 @@ public partial class Customization_Import_F005 : BasePage
                 isError = true;
                 errors.Add(CreateError(i + no, 126, SalaryDetailBulkColumnList.ColumnNames[126], "Either mention Perk-Where accomodation in unfurnished or furnished details"));
             }
-            double result1 = 0;
-            result1 = salaryDetail.PerkWhereAccIsUnfurnished != 0 ? salaryDetail.PerkWhereAccIsUnfurnished : salaryDetail.PerkFurnishedTotal;
-            if (salaryDetail.ValueOfPerquisites != result1 - salaryDetail.RentPaidByEmployee)
+            double accommodationPerk = 0;
+            accommodationPerk = salaryDetail.PerkWhereAccIsUnfurnished != 0 ? salaryDetail.PerkWhereAccIsUnfurnished : salaryDetail.PerkFurnishedTotal;
+            if (salaryDetail.ValueOfPerquisites != accommodationPerk - salaryDetail.RentPaidByEmployee)
             {
                 isError = true;
                 errors.Add(CreateError(i + no, 133, SalaryDetailBulkColumnList.ColumnNames[133], "Amount is mismatching"));
@@ -2963,13 +2963,13 @@ public partial class Customization_Import_F005 : BasePage
 
             salaryDetail.BranchID = Convert.ToInt32(branchCode);
             int dedcode = 0;
-            int serialnowithin = 0;
-            serialnowithin = employees.FindIndex(DedSerialNumber => DedSerialNumber.SerialNumber == currentEmployee.SerialNumber);
+            int empIndex = 0;
+            empIndex = employees.FindIndex(emp => emp.SerialNumber == currentEmployee.SerialNumber);
             dedExisting = new Deduction();
 
-            if (serialnowithin != -1)
+            if (empIndex != -1)
             {
-                dedcode = employees[serialnowithin].DeducteeID;
+                dedcode = employees[empIndex].DeducteeID;
                 dedExisting = new SalaryDetailsFacade().GetTDSDetails(dedcode, 1,SessionHelper.Current.IsAuditTrial);
             }
             salaryDetail.TotalTDS = salaryDetail.TotalTDS + dedExisting.TaxDeducted;
@@ -2977,10 +2977,10 @@ public partial class Customization_Import_F005 : BasePage
             salaryDetail.TaxPayable = Math.Abs(Math.Round((salaryDetail.NetTaxPayable - salaryDetail.TotalTDS) / 10) * 10);
             #endregion
 
-            currentex.salaryDetails = salaryDetail;
+            currentSalary.salaryDetails = salaryDetail;
             if (!isError)
             {
-                salaryDetails.Add(currentex);
+                salaryDetails.Add(currentSalary);
             }
             i++;
         }
@@ -2990,19 +2990,18 @@ public partial class Customization_Import_F005 : BasePage
         if (errors.Count > 0)
         {
             #region Validation
-            DataSet ds1 = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errors.GetType().GetGenericArguments()[0], errors);
-            DataSet outputDS21 = new DataSet();
-            DataTable dt1 = ds1.Tables[0].Copy();
+            DataSet dsErrors = new DataSet();
+            DataTable dtErrors = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errors.GetType().GetGenericArguments()[0], errors).Tables[0].Copy();
             if (rdbSalaryBulkImport.Checked)
             {
-                dt1.TableName = "Errors";
+                dtErrors.TableName = "Errors";
             }
             else
             {
-                dt1.TableName = "SalaryErrorList";
+                dtErrors.TableName = "SalaryErrorList";
             }
-            outputDS21.Tables.Add(dt1);
-            GenerateErrorFile(outputDS21, filepath);
+            dsErrors.Tables.Add(dtErrors);
+            GenerateErrorFile(dsErrors, filepath);
             errorMessage = "Invalid data found in uploaded file";
             return false;
             #endregion
@@ -3014,19 +3013,18 @@ public partial class Customization_Import_F005 : BasePage
                 errors = ValidateDuplicateRecords(salaryDetails);
                 if (errors.Count > 0)
                 {
-                    DataSet ds1 = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errors.GetType().GetGenericArguments()[0], errors);
-                    DataSet outputDS21 = new DataSet();
-                    DataTable dt1 = ds1.Tables[0].Copy();
+                    DataSet dsErrors = new DataSet();
+                    DataTable dtErrors = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errors.GetType().GetGenericArguments()[0], errors).Tables[0].Copy();
                     if (rdbSalaryBulkImport.Checked)
                     {
-                        dt1.TableName = "Errors";
+                        dtErrors.TableName = "Errors";
                     }
                     else
                     {
-                        dt1.TableName = "SalaryErrorList";
+                        dtErrors.TableName = "SalaryErrorList";
                     }
-                    outputDS21.Tables.Add(dt1);
-                    GenerateErrorFile(outputDS21, filepath);
+                    dsErrors.Tables.Add(dtErrors);
+                    GenerateErrorFile(dsErrors, filepath);
                     errorMessage = "Invalid data found in uploaded file";
                     return false;
                 }
