@@ -24,7 +24,7 @@ public partial class Customization_Import_F005 : BasePage
 
     private bool Import(string path, bool OverrideExistingRecords)
     {
-        string[] a = File.ReadAllLines(path);
+        string[] fileLines = File.ReadAllLines(path);
 
         List<LORVIBEXDeduction> lst = new List<LORVIBEXDeduction>();
 
@@ -32,13 +32,13 @@ public partial class Customization_Import_F005 : BasePage
 
         int deductorState = new DeductorFacade().GetDeductorState(rdbDailyImport.Checked ? 1 : SessionHelper.Current.SelectedBranchID);
 
-        string dt = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 5, 31).ToString("dd/MM/yyyy");
+        string maxChallanDate = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 5, 31).ToString("dd/MM/yyyy");
 
         string[] sep = new string[] { "||" };
 
         if (rdbImportTDS.Checked)
         {
-            monthId = rdbDailyImport.Checked ? Common.ConvertToInt(a[0].Split(sep, StringSplitOptions.None)[17].Substring(3, 2)) : Common.ConvertToInt(a[0].Split(sep, StringSplitOptions.None)[16].Substring(3, 2));
+            monthId = rdbDailyImport.Checked ? Common.ConvertToInt(fileLines[0].Split(sep, StringSplitOptions.None)[17].Substring(3, 2)) : Common.ConvertToInt(fileLines[0].Split(sep, StringSplitOptions.None)[16].Substring(3, 2));
 
         }
 
@@ -52,7 +52,7 @@ public partial class Customization_Import_F005 : BasePage
 
             _quarter = quarter;
 
-            List<ImportBranch1> allBranches = a.Select(line => new ImportBranch1() { BranchCode = line.Substring(line.IndexOf("^") + 1).Split(sep, StringSplitOptions.None)[0].Substring(1).Trim(), FormID = 2 }).Distinct().ToList();
+            List<ImportBranch1> allBranches = fileLines.Select(line => new ImportBranch1() { BranchCode = line.Substring(line.IndexOf("^") + 1).Split(sep, StringSplitOptions.None)[0].Substring(1).Trim(), FormID = (int)FormType.Form26Q }).Distinct().ToList();
 
             string ids = "";
             foreach (ImportBranch1 branch in allBranches)
@@ -62,22 +62,22 @@ public partial class Customization_Import_F005 : BasePage
 
             DataTable drSerials = new DeductionFacade().GetTextFilesDeductionSerialNo(ids, quarter);
 
-            int slNoForTxt = drSerials.AsEnumerable().Where(sno => sno.Field<int>("FORMID") == 2).Select(sno => sno.Field<int>("SERIALNO")).FirstOrDefault();
+            int slNoForTxt = drSerials.AsEnumerable().Where(sno => sno.Field<int>("FORMID") == (int)FormType.Form26Q).Select(sno => sno.Field<int>("SERIALNO")).FirstOrDefault();
         }
 
         #endregion
 
         #region For Each Row
 
-        for (int i = 0; i < a.Length; i++)
+        for (int i = 0; i < fileLines.Length; i++)
         {
             LORVIBEXDeduction lorvibexDed = new LORVIBEXDeduction();
-            LORVIBEXDeduction pan = new LORVIBEXDeduction();
+            LORVIBEXDeduction warningDed = new LORVIBEXDeduction();
             warnError = false;
 
             lorvibexDed.DeducteeID = -1;
             lorvibexDed.DeducteePANReference = "";
-            pan.DeducteePANReference = "";
+            warningDed.DeducteePANReference = "";
 
 
             lorvibexDed.NonEmployeeID = lorvibexDed.EmployeeID = -1;
@@ -105,7 +105,7 @@ public partial class Customization_Import_F005 : BasePage
             lorvibexDed.DeductedDate = Common.DefaultDate;
 
 
-            pan.FormType = lorvibexDed.FormType = FormType.Form26Q;
+            warningDed.FormType = lorvibexDed.FormType = FormType.Form26Q;
 
             if (rdbImportTDS.Checked || rdbDailyImport.Checked)
             {
@@ -117,7 +117,7 @@ public partial class Customization_Import_F005 : BasePage
                 lorvibexDed.Quarter = rdbForm15GHQ1.Checked ? Quarter.QuarterOne : rdbForm15GHQ2.Checked ? Quarter.QuarterTwo : rdbForm15GHQ3.Checked ? Quarter.QuarterThree : Quarter.QuarterFour;
             }
 
-            pan.Quarter = lorvibexDed.Quarter;
+            warningDed.Quarter = lorvibexDed.Quarter;
 
 
             LORVIBEXChallan challan = new LORVIBEXChallan();
@@ -139,7 +139,7 @@ public partial class Customization_Import_F005 : BasePage
             {
 
 
-                lorvibexDed.BranchId = pan.BranchId = SessionHelper.Current.SelectedBranchID;
+                lorvibexDed.BranchId = warningDed.BranchId = SessionHelper.Current.SelectedBranchID;
                 challan.BranchID = SessionHelper.Current.SelectedBranchID;
             }
 
@@ -149,7 +149,7 @@ public partial class Customization_Import_F005 : BasePage
 
             int k = 0;
             string[] sep1 = new string[] { "||" };
-            string[] lines = a[i].Split(sep1, StringSplitOptions.None);
+            string[] lines = fileLines[i].Split(sep1, StringSplitOptions.None);
 
             while (k < lines.Length)
             {
@@ -190,7 +190,7 @@ public partial class Customization_Import_F005 : BasePage
                             {
                                 lorvibexDed.BranchCode = branchCode;
                                 lorvibexDed.BranchId = branches[branches.FindIndex(item => item.Code == branchCode)].ID;
-                                pan.BranchId = lorvibexDed.BranchId;
+                                warningDed.BranchId = lorvibexDed.BranchId;
 
 
                             }
@@ -295,14 +295,14 @@ public partial class Customization_Import_F005 : BasePage
 
                     lorvibexDed.DeducteePAN = "PANNOTAVBL";
                     lorvibexDed.DeducteePANReference = "";
-                    pan.DeducteePAN = "PANNOTAVBL";
+                    warningDed.DeducteePAN = "PANNOTAVBL";
 
                 }
                 else if (ValidatePAN(txtPAN).Length == 0)
                 {
 
                     lorvibexDed.DeducteePAN = txtPAN.Trim().ToUpper();
-                    pan.DeducteePAN = txtPAN.Trim().ToUpper();
+                    warningDed.DeducteePAN = txtPAN.Trim().ToUpper();
 
                 }
                 else
@@ -310,7 +310,7 @@ public partial class Customization_Import_F005 : BasePage
 
                     lorvibexDed.DeducteePAN = "PANINVALID";
                     lorvibexDed.DeducteePANReference = "";
-                    pan.DeducteePAN = "PANINVALID";
+                    warningDed.DeducteePAN = "PANINVALID";
 
                 }
                 k = k + 1;
@@ -329,7 +329,7 @@ public partial class Customization_Import_F005 : BasePage
                         if (txtDName.Trim().Length <= 75)
                         {
                             lorvibexDed.DeducteeName = txtDName.Trim();
-                            pan.DeducteeName = txtDName.Trim();
+                            warningDed.DeducteeName = txtDName.Trim();
                         }
                         else
                         {
@@ -368,7 +368,7 @@ public partial class Customization_Import_F005 : BasePage
                         if (ValidateAlphaNumeric(txtAdd1))
                         {
                             lorvibexDed.Address1 = txtAdd1.Trim();
-                            pan.Address1 = txtAdd1.Trim();
+                            warningDed.Address1 = txtAdd1.Trim();
                         }
                         else
                         {
@@ -386,7 +386,7 @@ public partial class Customization_Import_F005 : BasePage
                 {
 
                     lorvibexDed.Address1 = string.Empty;
-                    pan.Address1 = string.Empty;
+                    warningDed.Address1 = string.Empty;
                 }
 
                 k = k + 1;
@@ -536,9 +536,9 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     if (state.Length > 0)
                     {
-                        int stateIndex = lstCountryCodes.FindIndex(item => item.BankCountryCode.Trim().ToUpper() == state.Trim().ToUpper());
+                        int countryIndex = lstCountryCodes.FindIndex(item => item.BankCountryCode.Trim().ToUpper() == state.Trim().ToUpper());
 
-                        if (stateIndex == -1)
+                        if (countryIndex == -1)
                         {
                             lstError.Add(CreateError((i + 1), (k + 1), "Specified Country Code not mapped to NSDL Country Code."));
                             hasError = true;
@@ -593,11 +593,11 @@ public partial class Customization_Import_F005 : BasePage
 
                         if (lorvibexDed.BranchId > -1)
                         {
-                            int st = new DeductorFacade().GetDeductorState(lorvibexDed.BranchId);
+                            int branchState = new DeductorFacade().GetDeductorState(lorvibexDed.BranchId);
 
-                            if (st > 0)
+                            if (branchState > 0)
                             {
-                                lorvibexDed.StateID = st;
+                                lorvibexDed.StateID = branchState;
                             }
                             else
                             {
@@ -742,7 +742,7 @@ public partial class Customization_Import_F005 : BasePage
                     else
                     {
 
-                        pan.PaymentMade = outPaymentAmount;
+                        warningDed.PaymentMade = outPaymentAmount;
                         lorvibexDed.PaymentMade = outPaymentAmount;
                         lorvibexDed.OriginalPaymentMade = outPaymentAmount;
 
@@ -765,11 +765,11 @@ public partial class Customization_Import_F005 : BasePage
 
                 #region Payment Date
                 string txtPayDate = lines[k].Trim();
-                DateTime isDate;
+                DateTime payDate;
 
                 if (txtPayDate.Length > 0)
                 {
-                    bool isValidDate = DateTime.TryParse(txtPayDate, provider, DateTimeStyles.NoCurrentDateDefault, out isDate);
+                    bool isValidDate = DateTime.TryParse(txtPayDate, provider, DateTimeStyles.NoCurrentDateDefault, out payDate);
                     if (!isValidDate)
                     {
                         hasError = true;
@@ -777,11 +777,11 @@ public partial class Customization_Import_F005 : BasePage
                     }
                     else
                     {
-                        if (ValidatePaidCreditedDate(isDate))
+                        if (ValidatePaidCreditedDate(payDate))
                         {
 
-                            lorvibexDed.PaymentDate = isDate;
-                            pan.PaymentDate = isDate;
+                            lorvibexDed.PaymentDate = payDate;
+                            warningDed.PaymentDate = payDate;
 
                         }
                         else
@@ -1066,7 +1066,7 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     if (lorvibexDed.DeductedDate != Common.DefaultDate)
                     {
-                        pan.Quarter = challan.Quarter = GetQuarter(lorvibexDed.DeductedDate);
+                        warningDed.Quarter = challan.Quarter = GetQuarter(lorvibexDed.DeductedDate);
                     }
                 }
 
@@ -1076,9 +1076,9 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     f16a.BranchID = SessionHelper.Current.SelectedBranchID;
 
-                    DateTime checkdt;
+                    DateTime certDate;
 
-                    if (DateTime.TryParse(lines[k].Trim(), out checkdt))
+                    if (DateTime.TryParse(lines[k].Trim(), out certDate))
                     {
                         f16a.CertificateDate = Convert.ToDateTime(lines[k].Trim());
                     }
@@ -1295,7 +1295,7 @@ public partial class Customization_Import_F005 : BasePage
                             {
 
                                 hasError = true;
-                                lstError.Add(CreateError((i + 1), (k + 1), string.Concat(" Challan  with challan  Date less than '", dt, "' are allowed.")));
+                                lstError.Add(CreateError((i + 1), (k + 1), string.Concat(" Challan  with challan  Date less than '", maxChallanDate, "' are allowed.")));
 
                             }
 
@@ -1314,20 +1314,20 @@ public partial class Customization_Import_F005 : BasePage
                 }
                 else if (rdbDailyImport.Checked)
                 {
-                    string document = lines[k].Trim();
+                    string urn = lines[k].Trim();
 
-                    if (document.Trim().Length > 0)
+                    if (urn.Trim().Length > 0)
                     {
 
-                        if (document.Trim().Length > 25)
+                        if (urn.Trim().Length > 25)
                         {
                             hasError = true;
                             lstError.Add(CreateError((i + 1), (k + 1), "URN should be only 25 characters"));
                         }
                         else
                         {
-                            lorvibexDed.URN = document;
-                            pan.URN = document;
+                            lorvibexDed.URN = urn;
+                            warningDed.URN = urn;
                         }
 
                     }
@@ -1335,7 +1335,7 @@ public partial class Customization_Import_F005 : BasePage
                     {
 
                         lorvibexDed.URN = string.Empty;
-                        pan.URN = string.Empty;
+                        warningDed.URN = string.Empty;
                     }
                 }
 
@@ -1363,7 +1363,7 @@ public partial class Customization_Import_F005 : BasePage
                         else
                         {
                             lorvibexDed.CustomerID = customerID;
-                            pan.CustomerID = customerID;
+                            warningDed.CustomerID = customerID;
                         }
 
                     }
@@ -1531,7 +1531,7 @@ public partial class Customization_Import_F005 : BasePage
             if (warnError)
             {
                 count++;
-                warningDedList.Add(pan);
+                warningDedList.Add(warningDed);
             }
 
             #endregion
@@ -1539,7 +1539,7 @@ public partial class Customization_Import_F005 : BasePage
 
         #endregion
 
-        a = null;
+        fileLines = null;
 
 
         if (hasError)
@@ -1564,7 +1564,7 @@ public partial class Customization_Import_F005 : BasePage
 
         if (rdbDailyImport.Checked)
         {
-            List<string> branches = lst.Select(item => item.BranchCode).Distinct().ToList();
+            List<string> branchCodes = lst.Select(item => item.BranchCode).Distinct().ToList();
 
 
             int loop = 0;
@@ -1572,20 +1572,20 @@ public partial class Customization_Import_F005 : BasePage
             int totalImported = 1;
             int updateCount = 0;
             List<LORVIBEXDeduction> importedDed = null;
-            while (branches.Skip(loop).Take(limit).Count() > 0)
+            while (branchCodes.Skip(loop).Take(limit).Count() > 0)
             {
-                IEnumerable<string> branchesOrClients = branches.Skip(loop).Take(limit);
+                IEnumerable<string> branchBatch = branchCodes.Skip(loop).Take(limit);
 
                 string idsQuery = string.Empty;
 
-                foreach (string code in branches.Skip(loop).Take(limit))
+                foreach (string code in branchCodes.Skip(loop).Take(limit))
                 {
                     idsQuery = idsQuery + "," + code;
                 }
 
 
                 importedDed = (from all in lst
-                               join branch in branchesOrClients on all.BranchCode equals branch
+                               join branch in branchBatch on all.BranchCode equals branch
                                select all).OrderBy(item => item.BranchCode).ToList();
 
                 updateCount += importedDed.Count();

@@ -28,36 +28,35 @@ public partial class Customization_Import_F005 : BasePage
     /// <returns></returns>
     private bool ImportOther(string path, bool OverrideExistingRecords)
     {
-        string[] validateArr;
+        string[] fileLines;
         List<LORVIBEXDeduction> lorvibexDedList = new List<LORVIBEXDeduction>();
         List<ErrorList> errorList = new List<ErrorList>();
-        string oldconstDate;
+        string maxChallanDate;
         
         int stateId = new DeductorFacade().GetDeductorState(
             rdbDailyImport.Checked ? 1 : SessionHelper.Current.SelectedBranchID);
 
         DateTime selectedDate = new DateTime(Convert.ToInt32(SessionHelper.Current.FinYear) + 1, 5, 31);
-        oldconstDate = selectedDate.ToString("dd/MM/yyyy");
-        validateArr = File.ReadAllLines(path);
+        maxChallanDate = selectedDate.ToString("dd/MM/yyyy");
+        fileLines = File.ReadAllLines(path);
         string[] separator = { "||" };
 
-        monthId = rdbDailyImport.Checked ? Framework.Common.ConvertToInt(validateArr[0].Split(separator, StringSplitOptions.None)[17].Substring(3, 2)) : Framework.Common.ConvertToInt(validateArr[0].Split(separator, StringSplitOptions.None)[16].Substring(3, 2));
+        monthId = rdbDailyImport.Checked ? Framework.Common.ConvertToInt(fileLines[0].Split(separator, StringSplitOptions.None)[17].Substring(3, 2)) : Framework.Common.ConvertToInt(fileLines[0].Split(separator, StringSplitOptions.None)[16].Substring(3, 2));
         int quarter = 0;
 
         List<CountryCode> bankCountryCodeList = new F007_ImportFacade().GetAllBankCountryCode();
         List<TaxSections> taxSecList = new TaxSectionFacade().GetTaxSections();
         branchTable = new F006_ImportFacade().BranchTable();
 
-        var ffxx = taxSecList.Where(tax => tax.FormType == Framework.FormType.Form16A && tax.SectionId != 15);
-        var tt = ffxx.Select(tax => new SectionEntry<int,string,int>(tax.SectionId, tax.SectionName, (int)tax.FormType));
-        List<SectionEntry<int, string, int>> sectionList = tt.ToList();
+        List<SectionEntry<int, string, int>> sectionList = taxSecList.Where(tax => tax.FormType == Framework.FormType.Form16A && tax.SectionId != 15)
+            .Select(tax => new SectionEntry<int,string,int>(tax.SectionId, tax.SectionName, (int)tax.FormType)).ToList();
 
         if (rdbDailyImport.Checked == true)
         {
             quarter = rdbForm15GHQ1.Checked == true ? 1 : rdbForm15GHQ2.Checked == true ? 2 : rdbForm15GHQ3.Checked == true ? 3 : 4;
             _quarter = quarter;
 
-            List<ImportBranch1> importBranches = validateArr.Select(line => new ImportBranch1
+            List<ImportBranch1> importBranches = fileLines.Select(line => new ImportBranch1
             {
                 BranchCode = line.Substring(line.IndexOf("^") + 1).Split(separator, StringSplitOptions.None)[0].Substring(1).Trim(),
                 FormID = (int)FormType.Form16A
@@ -77,16 +76,16 @@ public partial class Customization_Import_F005 : BasePage
                 .Select(sno => sno.Field<int>("SERIALNO")).FirstOrDefault();
         }
 
-        for (int i = 0; i < validateArr.Length; i++)
+        for (int i = 0; i < fileLines.Length; i++)
         {
             LORVIBEXDeduction lorvibexDed = new LORVIBEXDeduction();
-            LORVIBEXDeduction formerrorList = new LORVIBEXDeduction();
+            LORVIBEXDeduction warningDed = new LORVIBEXDeduction();
 
 
             warnError = false;
             lorvibexDed.DeducteeID = -1;
             lorvibexDed.DeducteePANReference = string.Empty;
-            formerrorList.DeducteePANReference = string.Empty;
+            warningDed.DeducteePANReference = string.Empty;
             lorvibexDed.NonEmployeeID = -1;
             lorvibexDed.EmployeeID = -1;
             lorvibexDed.PhoneNumber = string.Empty;
@@ -111,7 +110,7 @@ public partial class Customization_Import_F005 : BasePage
             lorvibexDed.Gender = 0;
             lorvibexDed.DeductedDate = Framework.Common.DefaultDate;
 
-            formerrorList.FormType = lorvibexDed.FormType = FormType.Form16A;
+            warningDed.FormType = lorvibexDed.FormType = FormType.Form16A;
 
             if (rdbImportTDS.Checked == true || rdbDailyImport.Checked == true)
             {
@@ -123,7 +122,7 @@ public partial class Customization_Import_F005 : BasePage
                     ? Quarter.QuarterII : rdbForm15GHQ3.Checked == true ? Quarter.QuarterIII : Quarter.QuarterIV;
             }
 
-            formerrorList.Quarter = lorvibexDed.Quarter;
+            warningDed.Quarter = lorvibexDed.Quarter;
 
             LORVIBEXChallan challan = new LORVIBEXChallan();
             Form16A objForm16A = new Form16A();
@@ -139,14 +138,14 @@ public partial class Customization_Import_F005 : BasePage
 
             if (rdbImportTDS.Checked == true)
             {
-                formerrorList.BranchId = lorvibexDed.BranchId = SessionHelper.Current.SelectedBranchID;
+                warningDed.BranchId = lorvibexDed.BranchId = SessionHelper.Current.SelectedBranchID;
                 challan.BranchID = SessionHelper.Current.SelectedBranchID;
             }
 
             int j = 0;
 
             separator = new string[] { "||" };
-            string[] arrValues = validateArr[i].Split(separator, StringSplitOptions.None);
+            string[] arrValues = fileLines[i].Split(separator, StringSplitOptions.None);
 
             while (j < arrValues.Length)
             {
@@ -179,7 +178,7 @@ public partial class Customization_Import_F005 : BasePage
                             {
                                 lorvibexDed.BranchCode = branchCode;
                                 lorvibexDed.BranchId = branches[branches.FindIndex(item => item.Code == branchCode)].ID;
-                                formerrorList.BranchId = lorvibexDed.BranchId;
+                                warningDed.BranchId = lorvibexDed.BranchId;
                             }
                         }
                     }
@@ -258,13 +257,13 @@ public partial class Customization_Import_F005 : BasePage
                 if (pan.Trim().Length == 0)
                 {
                     lorvibexDed.DeducteePAN = "PANNOTAVBL";
-                    formerrorList.DeducteePAN = "PANNOTAVBL";
+                    warningDed.DeducteePAN = "PANNOTAVBL";
                 }
 
                 else if (ValidatePAN(pan).Length == 0)
                 {
                     lorvibexDed.DeducteePAN = pan.Trim().ToUpper();
-                    formerrorList.DeducteePAN = pan.Trim().ToUpper();
+                    warningDed.DeducteePAN = pan.Trim().ToUpper();
 
                 }
 
@@ -284,7 +283,7 @@ public partial class Customization_Import_F005 : BasePage
                         if (name.Trim().Length <= 75)
                         {
                             lorvibexDed.DeducteeName = name.Trim();
-                            formerrorList.DeducteeName = name.Trim();
+                            warningDed.DeducteeName = name.Trim();
                         }
                         else
                         {
@@ -314,7 +313,7 @@ public partial class Customization_Import_F005 : BasePage
                         if (ValidateAlphaNumeric(add1))
                         {
                             lorvibexDed.Address1 = add1.Trim();
-                            formerrorList.Address1 = add1.Trim();
+                            warningDed.Address1 = add1.Trim();
                         }
                         else
                         {
@@ -331,7 +330,7 @@ public partial class Customization_Import_F005 : BasePage
                 else
                 {
                     lorvibexDed.Address1 = string.Empty;
-                    formerrorList.Address1 = string.Empty;
+                    warningDed.Address1 = string.Empty;
                 }
 
                 j++;
@@ -444,9 +443,9 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     if (state.Length > 0)
                     {
-                        int _stateIndex = bankCountryCodeList.FindIndex(item => item.BankCountryCode.Trim().ToUpper() == state.Trim().ToUpper());
+                        int countryIndex = bankCountryCodeList.FindIndex(item => item.BankCountryCode.Trim().ToUpper() == state.Trim().ToUpper());
 
-                        if (_stateIndex == -1)
+                        if (countryIndex == -1)
                         {
                             errorList.Add(CreateError(i + 1, j + 1, "Specified Country Code not mapped to NSDL Country Code."));
                             hasError = true;
@@ -490,10 +489,10 @@ public partial class Customization_Import_F005 : BasePage
                     {
                         if (lorvibexDed.BranchId > -1)
                         {
-                            int stateid = new DeductorFacade().GetDeductorState(lorvibexDed.BranchId);
-                            if (stateid > 0)
+                            int branchStateId = new DeductorFacade().GetDeductorState(lorvibexDed.BranchId);
+                            if (branchStateId > 0)
                             {
-                                lorvibexDed.StateID = stateid;
+                                lorvibexDed.StateID = branchStateId;
                             }
                             else
                             {
@@ -569,7 +568,7 @@ public partial class Customization_Import_F005 : BasePage
                     }
                     else
                     {
-                        formerrorList.PaymentMade = lorvibexDed.PaymentMade = amount;
+                        warningDed.PaymentMade = lorvibexDed.PaymentMade = amount;
                         lorvibexDed.OriginalPaymentMade = amount;
                     }
                 }
@@ -592,7 +591,7 @@ public partial class Customization_Import_F005 : BasePage
                     }
                     else if (ValidatePaidCreditedDate(creditedDate))
                     {
-                        formerrorList.PaymentDate = lorvibexDed.PaymentDate = creditedDate;
+                        warningDed.PaymentDate = lorvibexDed.PaymentDate = creditedDate;
                     }
                     else
                     {
@@ -747,15 +746,15 @@ public partial class Customization_Import_F005 : BasePage
                 {
                     if (lorvibexDed.DeductedDate != Framework.Common.DefaultDate)
                     {
-                        formerrorList.Quarter = challan.Quarter = GetQuarter(lorvibexDed.DeductedDate);
+                        warningDed.Quarter = challan.Quarter = GetQuarter(lorvibexDed.DeductedDate);
                     }
                 }
                 if (rdbImportTDS.Checked == true)
                 {
                     objForm16A.BranchID = SessionHelper.Current.SelectedBranchID;
-                    DateTime wDateTimeConvert = new DateTime();
+                    DateTime certDate = new DateTime();
 
-                    if (DateTime.TryParse(arrValues[j].Trim(), out wDateTimeConvert))
+                    if (DateTime.TryParse(arrValues[j].Trim(), out certDate))
                     {
                         objForm16A.CertificateDate = Convert.ToDateTime(arrValues[j].Trim());
                     }
@@ -806,9 +805,9 @@ public partial class Customization_Import_F005 : BasePage
                     {
                         if (bsrcode != "")
                         {
-                            string temp = ValidateCertificateNo(bsrcode);
+                            string certNoError = ValidateCertificateNo(bsrcode);
 
-                            if (temp != "")
+                            if (certNoError != "")
                             {
                                 hasError = true;
                                 errorList.Add(CreateError(i + 1, j + 1, "Specify valid Non Deduction Certificate No."));
@@ -822,18 +821,18 @@ public partial class Customization_Import_F005 : BasePage
                 }
                 j++;
 
-                string vno = arrValues[j].Trim();
+                string bankChallanNo = arrValues[j].Trim();
                 if (rdbImportTDS.Checked == true)
                 {
-                    if (vno.Length > 0)
+                    if (bankChallanNo.Length > 0)
                     {
-                        int vNo;
-                        if (Int32.TryParse(vno, out vNo))
+                        int bankChallanNoValue;
+                        if (Int32.TryParse(bankChallanNo, out bankChallanNoValue))
                         {
-                            if (vno.Length == 5)
+                            if (bankChallanNo.Length == 5)
                             {
-                                challan.BankChallanNumber = vno.Trim();
-                                challan.LastBankChallanNumber = vno.Trim();
+                                challan.BankChallanNumber = bankChallanNo.Trim();
+                                challan.LastBankChallanNumber = bankChallanNo.Trim();
                             }
                             else
                             {
@@ -911,7 +910,7 @@ public partial class Customization_Import_F005 : BasePage
                         else
                         {
                             hasError = true;
-                            errorList.Add(CreateError(i + 1, j + 1, " Challan  with challan  Date less than '" + oldconstDate + "' are allowed."));
+                            errorList.Add(CreateError(i + 1, j + 1, " Challan  with challan  Date less than '" + maxChallanDate + "' are allowed."));
                         }
                     }
                     else
@@ -933,13 +932,13 @@ public partial class Customization_Import_F005 : BasePage
                         else
                         {
                             lorvibexDed.URN = urn;
-                            formerrorList.URN = urn;
+                            warningDed.URN = urn;
                         }
                     }
                     else
                     {
                         lorvibexDed.URN = string.Empty;
-                        formerrorList.URN = string.Empty;
+                        warningDed.URN = string.Empty;
                     }
                 }
                 j++;
@@ -957,7 +956,7 @@ public partial class Customization_Import_F005 : BasePage
                         else
                         {
                             lorvibexDed.CustomerID = customerRecNumber;
-                            formerrorList.CustomerID = customerRecNumber;
+                            warningDed.CustomerID = customerRecNumber;
                         }
                     }
                     else
@@ -1070,45 +1069,44 @@ public partial class Customization_Import_F005 : BasePage
             if (warnError == true)
             {
                 count = count + 1;
-                warningDedList.Add(formerrorList);
+                warningDedList.Add(warningDed);
             }
         } //end of for loop
 
-        validateArr = null;
+        fileLines = null;
 
         if (hasError == true)
         {
-            DataSet pdfDS = Framework.Utils.ListConvertor.ConvertToDataSet(errorList.GetType().GetGenericArguments()[0], errorList);
+            DataSet errorDS = Framework.Utils.ListConvertor.ConvertToDataSet(errorList.GetType().GetGenericArguments()[0], errorList);
             DataSet exlDs = new DataSet();
-            DataTable resultTable = pdfDS.Tables[0].Copy();
+            DataTable resultTable = errorDS.Tables[0].Copy();
             resultTable.TableName = "Errors";
             exlDs.Tables.Add(resultTable);
 
             GenerateErrorFile(exlDs, path);
 
-            string message = "Some Error(s) Found.Click on View Error(s) for more Details";
-            ShowAlertMessage(message);
+            ShowAlertMessage("Some Error(s) Found.Click on View Error(s) for more Details");
             return false;
         }
 
         if (rdbDailyImport.Checked)
         {
-            List<string> Branchlist = lorvibexDedList.Select(item => item.BranchCode).Distinct().ToList();
+            List<string> branchCodeList = lorvibexDedList.Select(item => item.BranchCode).Distinct().ToList();
             int k = 0;
             int pad = 5;
             int totalrecords = 1;
             int totalrec = 0;
             List<LORVIBEXDeduction> alldata = null;
 
-            while (Branchlist.Skip(k).Take(pad).Count() > 0)
+            while (branchCodeList.Skip(k).Take(pad).Count() > 0)
             {
                 string branchlist = string.Empty;
-                foreach (string b in Branchlist.Skip(k).Take(pad))
+                foreach (string b in branchCodeList.Skip(k).Take(pad))
                 {
                     branchlist = branchlist + ',' + b;
                 }
 
-                alldata = lorvibexDedList.Join(Branchlist.Skip(k).Take(pad), all => new BranchKey<string>(all.BranchCode), branch => new BranchKey<string>(branch.ToString()), (all, branch) => all).ToList();
+                alldata = lorvibexDedList.Join(branchCodeList.Skip(k).Take(pad), deduction => new BranchKey<string>(deduction.BranchCode), branch => new BranchKey<string>(branch.ToString()), (deduction, branch) => deduction).ToList();
                 totalrec += alldata.Count();
 
                 if (!BulkImportOther(alldata, rdbImportTDS.Checked))
