@@ -707,7 +707,7 @@ public partial class Customization_Import_F005 : BasePage
         }
         for (int intRowCount = 0; intRowCount < strAllLines.Length; intRowCount++)
         {
-            string[] strIncompleteRecord = strAllLines[intRowCount].Split(strValues, StringSplitOptions.None);
+            string[] strIncomeInfo = strAllLines[intRowCount].Split(strValues, StringSplitOptions.None);
             if ((strAllLines[intRowCount].Length) == 0)
             {
                 ShowAlertMessage("Blank row not accepted check line No. " + (intRowCount + 1).ToString());
@@ -715,11 +715,11 @@ public partial class Customization_Import_F005 : BasePage
                 return;
             }
             int expectedNoOfParameters = 6;
-            if (expectedNoOfParameters != strIncompleteRecord.Length)
+            if (expectedNoOfParameters != strIncomeInfo.Length)
             {
                 errorList.Add(CreateErrorF15GH(intRowCount + 1, "Income", "NA", "Invalid no. of parameters present in Row No." +
                                             (intRowCount + 1) + ". Excepted parameters(excluding ^) are 6."
-                                            + "No. of parameters present:" + strIncompleteRecord.Length));
+                                            + "No. of parameters present:" + strIncomeInfo.Length));
                 hasValidIncome = false;
             }
             if (Regex.IsMatch(strAllLines[intRowCount], @"[^\u0020-\u007F]"))
@@ -891,8 +891,8 @@ public partial class Customization_Import_F005 : BasePage
     }
     private void GenerateErrorFileF15GH(DataSet errorset, string filepath)
     {
-        DirectoryInfo fileStream = Directory.GetParent(filepath);
-        string strPath = fileStream.FullName;
+        DirectoryInfo parentDir = Directory.GetParent(filepath);
+        string strPath = parentDir.FullName;
         errorset.DataSetName = "DocumentElement";
         errorset.WriteXml(strPath + "\\Errors1.xml"); // exports to xml
         string path = Server.MapPath("~") + "\\Customization\\F15GH_ErrorList.xsl";
@@ -930,18 +930,18 @@ public partial class Customization_Import_F005 : BasePage
             filepath = filepath.Substring(0, filepath.Length - 9);
 
         } 
-        DirectoryInfo fileStream = Directory.GetParent(filepath);
-        string strPath = fileStream.FullName;
+        DirectoryInfo parentDir = Directory.GetParent(filepath);
+        string strPath = parentDir.FullName;
         if (File.Exists(strPath + "\\errorF15GH.zip"))
             File.Delete(strPath + "\\errorF15GH.zip");
 
-        StreamWriter sw = new StreamWriter(strPath + "\\errorBasic.txt");
-        StreamWriter sw1 = new StreamWriter(strPath + "\\errorIncome.txt");
-        string strlinepara = "";
-        string strline1para = "";
+        StreamWriter basicWriter = new StreamWriter(strPath + "\\errorBasic.txt");
+        StreamWriter incomeWriter = new StreamWriter(strPath + "\\errorIncome.txt");
+        string basicLine = "";
+        string incomeLine = "";
         foreach (Form15HBasic errBasic in errorListBaisc)
         {
-            strlinepara = "|"
+            basicLine = "|"
                      + errBasic.BranchCode.ToString()
                      + "|"
                       + errBasic.CustomerID.ToString()
@@ -972,12 +972,12 @@ public partial class Customization_Import_F005 : BasePage
                       + "| "
                       + errBasic.AssesseeDOB.ToString().PadRight(10);
 
-            sw.WriteLine(strlinepara);
+            basicWriter.WriteLine(basicLine);
         }
-        sw.Dispose();
+        basicWriter.Dispose();
         foreach (Form15HIncome errIncome in errorListIncome)
         {
-            strline1para = "|"
+            incomeLine = "|"
                     + errIncome.BranchCode.ToString().PadLeft(6)
                      + "|"
                      + errIncome.CustomerID.ToString().PadLeft(9)
@@ -987,10 +987,10 @@ public partial class Customization_Import_F005 : BasePage
                      + errIncome.SectionName.PadLeft(4)
                      + "||"
                      + errIncome.AmtOfInc.ToString();
-            sw1.WriteLine(strline1para);
+            incomeWriter.WriteLine(incomeLine);
 
         }
-        sw1.Dispose();
+        incomeWriter.Dispose();
         if (File.Exists(strPath + "\\errorBasic.txt") && File.Exists(strPath + "\\errorIncome.txt"))
         {
             string ZipToDownload = Path.Combine(strPath, string.Format("errorF15GH.zip", DateTime.Now.ToString("yyyymmDD")));

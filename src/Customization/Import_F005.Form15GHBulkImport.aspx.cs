@@ -25,27 +25,27 @@ public partial class Customization_Import_F005 : BasePage
 
     private bool BulkImportForm15GH(List<Form15HBasic> BasicDetailList)
     {
-        bool b = true;
+        bool isSuccess = true;
         var distinctBr = BasicDetailList.Select(line => new { line.BranchCode }).ToList().Distinct();
         var distinctRef = BasicDetailList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
 
-        string s = "";
+        string branchCodes = "";
         foreach (var l in distinctBr)
         {
-            s = s + l.BranchCode + ",";
+            branchCodes = branchCodes + l.BranchCode + ",";
         }
-        string r = "";
+        string referenceNos = "";
         foreach (var l in distinctRef)
         {
-            r = r + l.ReferenceNo + ",";
+            referenceNos = referenceNos + l.ReferenceNo + ",";
         }
         distinctRef = null;
         CompanyBranch branch = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
 
 
-        var DeducteeDatatable = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbForm15GHFileImport.Checked ? s.EndsWith(",") ? s.Remove(s.Length - 1) : s : branch.Code, r.EndsWith(",") ? r.Remove(r.Length - 1) : r, true);
+        var DeducteeDatatable = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbForm15GHFileImport.Checked ? branchCodes.EndsWith(",") ? branchCodes.Remove(branchCodes.Length - 1) : branchCodes : branch.Code, referenceNos.EndsWith(",") ? referenceNos.Remove(referenceNos.Length - 1) : referenceNos, true);
 
-        var DtBranch = BasicDetailList.OrderBy(c => c.BranchCode).Select(list => new Branch { BranchCode = list.BranchCode, ReferenceNo = list.CustomerID.ToUpper() }).ToList().Distinct();
+        var fileBranches = BasicDetailList.OrderBy(c => c.BranchCode).Select(list => new Branch { BranchCode = list.BranchCode, ReferenceNo = list.CustomerID.ToUpper() }).ToList().Distinct();
 
         var ExistBranch = DeducteeDatatable.AsEnumerable().Select(db => new Branch
         {
@@ -53,12 +53,12 @@ public partial class Customization_Import_F005 : BasePage
             ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper()
         }).ToList();
 
-        var result = DtBranch.Except(ExistBranch);//New Tagged
-        var result1 = DtBranch.Intersect(ExistBranch);//To be updated
+        var newBranches = fileBranches.Except(ExistBranch);//New Tagged
+        var existingBranches = fileBranches.Intersect(ExistBranch);//To be updated
 
         string updateRef = string.Empty;
-        DataTable refcount = new F006_ImportFacade().GetNonEmployeeMaxPanReference();
-        if (result1.Count() > 0)
+        DataTable panRefTable = new F006_ImportFacade().GetNonEmployeeMaxPanReference();
+        if (existingBranches.Count() > 0)
         {
             int j = 0;
             var fixdedlist = BasicDetailList.Select(list => new
@@ -95,7 +95,7 @@ public partial class Customization_Import_F005 : BasePage
 
             var fixdedlist1 = (from distinct in fixdedlist
                                join add in slnoList on distinct.SlNo equals add.SlNo
-                               join PanRef in refcount.AsEnumerable()
+                               join PanRef in panRefTable.AsEnumerable()
                                    on new { BranchCode = Common.ConvertToInt(distinct.BranchCode).ToString() }
                                    equals new { BranchCode = PanRef.Field<string>("BRANCHCODE") }
                                select new
@@ -136,14 +136,14 @@ public partial class Customization_Import_F005 : BasePage
                 updateRef = updateRef.Substring(0, updateRef.Length - 1);
             }
 
-            DataTable duplicateDeductee = new Form15GHImportFacade().GetExistingDeductees(rdbForm15GHFileImport.Checked ? s.EndsWith(",") ? s.Remove(s.Length - 1) : s : branch.Code, updateRef);
+            DataTable duplicateDeductee = new Form15GHImportFacade().GetExistingDeductees(rdbForm15GHFileImport.Checked ? branchCodes.EndsWith(",") ? branchCodes.Remove(branchCodes.Length - 1) : branchCodes : branch.Code, updateRef);
             DataTable ExistdedTable = ToNullDataTable(fixdedlist1);
-            if (b)
+            if (isSuccess)
             {
-                b = new Form15GHImportFacade().UpdateExistingDeductees(ExistdedTable, duplicateDeductee);
+                isSuccess = new Form15GHImportFacade().UpdateExistingDeductees(ExistdedTable, duplicateDeductee);
             }
             updateRef = string.Empty;
-            result1 = null;
+            existingBranches = null;
         }
         ExistBranch = null;
 
@@ -204,10 +204,10 @@ public partial class Customization_Import_F005 : BasePage
         newSlnoList = null;
 
         var DeducteeList = (from dist in DuplicateDedCode
-                            join refe in result
+                            join refe in newBranches
                                 on new { ReferenceNo = dist.ReferenceNo.ToString().ToUpper(), dist.BranchCode }
                                 equals new { ReferenceNo = refe.ReferenceNo.ToString(), refe.BranchCode }
-                            join PanRef in refcount.AsEnumerable()
+                            join PanRef in panRefTable.AsEnumerable()
                                 on new { BranchCode = Common.ConvertToInt(dist.BranchCode).ToString() }
                                 equals new { BranchCode = PanRef.Field<string>("BRANCHCODE") }
                             select new
@@ -232,16 +232,16 @@ public partial class Customization_Import_F005 : BasePage
                                 EmailID = dist.EmailID
                             }).ToList();
 
-        if (b && !DB.BulkInsert(ToNullDataTable(DeducteeList), "DEDUCTEE"))
+        if (isSuccess && !DB.BulkInsert(ToNullDataTable(DeducteeList), "DEDUCTEE"))
         {
-            b = false;
+            isSuccess = false;
         }
         DeducteeList = null;
 
-        DataTable DeducteeIDTable = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbForm15GHFileImport.Checked ? s.EndsWith(",") ? s.Remove(s.Length - 1) : s : branch.Code, r.EndsWith(",") ? r.Remove(r.Length - 1) : r, false);
-        DataTable SerNoTable = new F006_ImportFacade().SerialNoTable(rdbForm15GHFileImport.Checked ? s.EndsWith(",") ? s.Remove(s.Length - 1) : s : branch.Code);
+        DataTable DeducteeIDTable = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbForm15GHFileImport.Checked ? branchCodes.EndsWith(",") ? branchCodes.Remove(branchCodes.Length - 1) : branchCodes : branch.Code, referenceNos.EndsWith(",") ? referenceNos.Remove(referenceNos.Length - 1) : referenceNos, false);
+        DataTable SerNoTable = new F006_ImportFacade().SerialNoTable(rdbForm15GHFileImport.Checked ? branchCodes.EndsWith(",") ? branchCodes.Remove(branchCodes.Length - 1) : branchCodes : branch.Code);
 
-        var NonEmpList = (from li in result
+        var NonEmpList = (from li in newBranches
                           join dedID in DeducteeIDTable.AsEnumerable()
                               on new { BranchCode = li.BranchCode.ToUpper(), ReferenceNo = li.ReferenceNo.Trim().ToUpper() }
                               equals new { BranchCode = dedID.Field<string>("BRANCHCODE").ToUpper(), ReferenceNo = dedID.Field<string>("ReferenceNo").Trim().ToUpper() }
@@ -277,11 +277,11 @@ public partial class Customization_Import_F005 : BasePage
                           }).ToList();
         DeducteeIDTable = null;
         SerNoTable = null;
-        r = null;
+        referenceNos = null;
 
-        if (b && !DB.BulkInsert(ToNullDataTable(NonEmpList), "NONEMPLOYEE"))
+        if (isSuccess && !DB.BulkInsert(ToNullDataTable(NonEmpList), "NONEMPLOYEE"))
         {
-            b = false;
+            isSuccess = false;
         }
 
         int QuarterValue = rdbForm15GHQ1.Checked ? 1 : rdbForm15GHQ2.Checked ? 2 : rdbForm15GHQ3.Checked ? 3 : rdbForm15GHQ4.Checked ? 4 : 1;
@@ -295,7 +295,7 @@ public partial class Customization_Import_F005 : BasePage
         {
             updateRef = updateRef.Substring(0, updateRef.Length - 1);
         }
-        DataTable Form15GHExistDeductee = new F005_ImportFacade().GetExistingDeductees(rdbForm15GHFileImport.Checked ? s.EndsWith(",") ? s.Remove(s.Length - 1) : s : branch.Code, updateRef);
+        DataTable Form15GHExistDeductee = new F005_ImportFacade().GetExistingDeductees(rdbForm15GHFileImport.Checked ? branchCodes.EndsWith(",") ? branchCodes.Remove(branchCodes.Length - 1) : branchCodes : branch.Code, updateRef);
         var Form15Hlist = Form15GHExistDeductee.AsEnumerable().Join(BasicDetailList,
           list => new { BRANCHCODE = list.Field<string>("BRANCHCODE"), ReferenceNo = list.Field<string>("REFERENCENO").Trim() },
           add => new { BRANCHCODE = add.BranchCode, ReferenceNo = add.CustomerID.ToString().ToUpper() },
@@ -346,18 +346,18 @@ public partial class Customization_Import_F005 : BasePage
         {
             if (!DB.BulkInsert(ToNullDataTable(Form15Hlist), "FORM15HBASIC"))
             {
-                b = false;
+                isSuccess = false;
             }
         }
         if (Form15Glist.Count() > 0)
         {
             if (!DB.BulkInsert(ToNullDataTable(Form15Glist), "FORM15GBASIC"))
             {
-                b = false;
+                isSuccess = false;
             }
         }
 
-        return b;
+        return isSuccess;
     }
 
     #endregion

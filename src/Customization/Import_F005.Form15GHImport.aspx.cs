@@ -41,7 +41,7 @@ public partial class Customization_Import_F005 : BasePage
         List<Form15HIncome> Income = new List<Form15HIncome>();
         List<Form15HIncome> InvalidPanIncome = new List<Form15HIncome>();
 
-        Dictionary<string, string> CustomerID = new Dictionary<string, string>();
+        Dictionary<string, string> CustomerIDs = new Dictionary<string, string>();
         Dictionary<string, string> PANNoValid = new Dictionary<string, string>();
         Dictionary<string, string> PANNoInvalid = new Dictionary<string, string>();
         Dictionary<string, string> PANFromDB = new Form15GHImportFacade().GetAllPan();
@@ -104,7 +104,7 @@ public partial class Customization_Import_F005 : BasePage
                                 }
                                 else
                                 {
-                                    int branchindex = branches.FindIndex(item1 => item1.Code == branchCode);
+                                    int branchindex = branches.FindIndex(branch => branch.Code == branchCode);
                                     if (branchindex == -1)
                                     {
                                         hasError = true;
@@ -114,7 +114,7 @@ public partial class Customization_Import_F005 : BasePage
                                     {
                                         // Get the branch Code
                                         item.BranchCode = branchCode;
-                                        item.BranchID = branches[branches.FindIndex(item2 => item2.Code == branchCode)].ID;
+                                        item.BranchID = branches[branches.FindIndex(branch => branch.Code == branchCode)].ID;
                                     }
                                 }
                             }
@@ -141,7 +141,7 @@ public partial class Customization_Import_F005 : BasePage
                             }
                             else
                             {
-                                if (CustomerID.ContainsKey(item.BranchCode + "-" + CustomerId))
+                                if (CustomerIDs.ContainsKey(item.BranchCode + "-" + CustomerId))
                                 {
                                     hasError = true;
                                     errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), "Specified Customer ID (" + CustomerId + ") record already exist in text file"));
@@ -149,9 +149,9 @@ public partial class Customization_Import_F005 : BasePage
                                 else
                                 {
                                     item.CustomerID = CustomerId;
-                                    if (!CustomerID.ContainsKey(item.BranchCode + "-" + CustomerId))
+                                    if (!CustomerIDs.ContainsKey(item.BranchCode + "-" + CustomerId))
                                     {
-                                        CustomerID.Add(item.BranchCode + "-" + CustomerId, CustomerId);
+                                        CustomerIDs.Add(item.BranchCode + "-" + CustomerId, CustomerId);
                                     }
                                 }
                             }
@@ -205,10 +205,10 @@ public partial class Customization_Import_F005 : BasePage
                         }
                         else if (ValidatePAN(pan).Length == 0)
                         {
-                            string[] ReValue = PANFromDB.Where(q => q.Key.Contains((Convert.ToString(item.BranchID) + "-" + pan))).Select(q => q.Value).ToArray();
-                            if (ReValue.Count() != 0)
+                            string[] panMatches = PANFromDB.Where(q => q.Key.Contains((Convert.ToString(item.BranchID) + "-" + pan))).Select(q => q.Value).ToArray();
+                            if (panMatches.Count() != 0)
                             {
-                                if (ReValue.Contains(pan))
+                                if (panMatches.Contains(pan))
                                 {
                                     item.AssesseePAN = pan.Trim().ToUpper();
                                     if (!PANNoValid.ContainsKey(item.BranchCode + "-" + CustomerId))
@@ -435,15 +435,15 @@ public partial class Customization_Import_F005 : BasePage
                         #endregion
                         j++;
                         #region PinCode
-                        string iPinCode = fields[j].Trim();
-                        if (iPinCode.Length > 0)
+                        string PinCode = fields[j].Trim();
+                        if (PinCode.Length > 0)
                         {
                             int codeSpecified;
-                            if (int.TryParse(iPinCode, out codeSpecified))
+                            if (int.TryParse(PinCode, out codeSpecified))
                             {
-                                if (ValidateLength(iPinCode, "Pincode"))
+                                if (ValidateLength(PinCode, "Pincode"))
                                 {
-                                    item.PinCode = iPinCode;
+                                    item.PinCode = PinCode;
                                 }
                                 else
                                 {
@@ -467,18 +467,18 @@ public partial class Customization_Import_F005 : BasePage
                         j++;
                         #region Email ID
                         string Email = fields[j];
-                        string tempValid = string.Empty;
+                        string emailError = string.Empty;
                         if (Email.Trim().Length > 0)
                         {
-                            tempValid = ValidateEmailID(Email);
-                            if (tempValid.Length == 0)
+                            emailError = ValidateEmailID(Email);
+                            if (emailError.Length == 0)
                             {
                                 item.EmailID = Email.Trim().ToUpper();
                             }
                             else
                             {
                                 hasError = true;
-                                errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), tempValid));
+                                errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), emailError));
                             }
                         }
                         else
@@ -519,22 +519,22 @@ public partial class Customization_Import_F005 : BasePage
                         #endregion
                         j++;
                         #region DateOfBirth
-                        string tempDOB = fields[j].Trim();
+                        string DOB = fields[j].Trim();
                         if (Form == "H")
                         {
-                            if (tempDOB.Trim().Length > 0)
+                            if (DOB.Trim().Length > 0)
                             {
                                 bool _isValidDOB;
-                                string _value = ValidateDOB(tempDOB, out _isValidDOB);
+                                string _dobResult = ValidateDOB(DOB, out _isValidDOB);
 
                                 if (_isValidDOB)
                                 {
-                                    item.AssesseeDOB = Convert.ToDateTime(_value);
+                                    item.AssesseeDOB = Convert.ToDateTime(_dobResult);
                                 }
                                 else
                                 {
                                     hasError = true;
-                                    errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), _value));
+                                    errorList.Add(CreateErrorF15GH((k + 1), "Basic", (j + 1).ToString(), _dobResult));
                                 }
                             }
                             else
@@ -581,7 +581,7 @@ public partial class Customization_Import_F005 : BasePage
                             }
                             else
                             {
-                                int branchindex = branches.FindIndex(item1 => item1.Code == branchCode);
+                                int branchindex = branches.FindIndex(branch => branch.Code == branchCode);
                                 if (branchindex == -1)
                                 {
                                     hasError = true;
@@ -590,7 +590,7 @@ public partial class Customization_Import_F005 : BasePage
                                 else
                                 {
                                     item.BranchCode = branchCode;
-                                    item.BranchID = branches[branches.FindIndex(item2 => item2.Code == branchCode)].ID; 
+                                    item.BranchID = branches[branches.FindIndex(branch => branch.Code == branchCode)].ID; 
                                 }
                             }
                         }
@@ -616,17 +616,17 @@ public partial class Customization_Import_F005 : BasePage
                             }
                             else
                             {
-                                string[] result = PANNoValid.Where(q => q.Key == (Convert.ToString(item.BranchCode) + "-" + Customer)).Select(q => q.Value).ToArray();
-                                if (result.Count() != 0)
+                                string[] validPanCustomerIDs = PANNoValid.Where(q => q.Key == (Convert.ToString(item.BranchCode) + "-" + Customer)).Select(q => q.Value).ToArray();
+                                if (validPanCustomerIDs.Count() != 0)
                                 {
                                     item.CustomerID = Customer;
                                 }
                                 else
                                 {
-                                    string[] result1 = CustomerID.Where(q => q.Key.Contains((Convert.ToString(item.BranchCode) + "-" + Customer))).Select(q => q.Value).ToArray();
-                                    if (result1.Count() != 0)
+                                    string[] basicCustomerIDs = CustomerIDs.Where(q => q.Key.Contains((Convert.ToString(item.BranchCode) + "-" + Customer))).Select(q => q.Value).ToArray();
+                                    if (basicCustomerIDs.Count() != 0)
                                     {
-                                        if (result1.Contains(Customer))
+                                        if (basicCustomerIDs.Contains(Customer))
                                         {
                                             item.CustomerID = Customer;
                                         }

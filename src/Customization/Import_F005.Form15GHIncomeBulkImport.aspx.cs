@@ -39,43 +39,43 @@ public partial class Customization_Import_F005 : BasePage
     /// <param name="IncomeDetailList">List contains the deductee income from the file</param>
     private bool BulkImportForm15GHIncome(List<Form15HIncome> IncomeDetailList)
     {
-        bool error = true;
+        bool isSuccess = true;
 
         #region With the help of file N00001
 
-        var distinctdesignation = IncomeDetailList.Select(line => new { BranchCode = line.BranchCode }).ToList().Distinct();
+        var distinctBranches = IncomeDetailList.Select(line => new { BranchCode = line.BranchCode }).ToList().Distinct();
 
-        var distinctqual = IncomeDetailList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
+        var distinctRefs = IncomeDetailList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
 
-        string companyBranch = "";
+        string branchCodes = "";
 
-        foreach (var item in distinctdesignation)
+        foreach (var item in distinctBranches)
         {
-            companyBranch = companyBranch + item.BranchCode + ",";
+            branchCodes = branchCodes + item.BranchCode + ",";
         }
 
-        string deductee = "";
-        foreach (var item in distinctqual)
+        string referenceNos = "";
+        foreach (var item in distinctRefs)
         {
-            deductee = deductee + item.ReferenceNo + ",";
+            referenceNos = referenceNos + item.ReferenceNo + ",";
         }
 
-        distinctqual = null;
+        distinctRefs = null;
         CompanyFacade CompanyFacade = new CompanyFacade();
         CompanyBranch CompanyBranch = CompanyFacade.GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
 
         DeducteeFacade DeducteeFacade = new DeducteeFacade();
-        DataTable dtdeducteeidbasedonreference = DeducteeFacade.GetDeducteeIDBasedonReferenceAndBranch(rdbForm15GHFileImport.Checked ? companyBranch.EndsWith(",") ? companyBranch.Remove(companyBranch.Length - 1) : companyBranch : CompanyBranch.Code, deductee.EndsWith(",") ? deductee.Remove(deductee.Length - 1) : deductee, true);
+        DataTable dtdeducteeidbasedonreference = DeducteeFacade.GetDeducteeIDBasedonReferenceAndBranch(rdbForm15GHFileImport.Checked ? branchCodes.EndsWith(",") ? branchCodes.Remove(branchCodes.Length - 1) : branchCodes : CompanyBranch.Code, referenceNos.EndsWith(",") ? referenceNos.Remove(referenceNos.Length - 1) : referenceNos, true);
 
-        List<Branch> join =
+        List<Branch> deducteeBranches =
             dtdeducteeidbasedonreference.AsEnumerable().Join(IncomeDetailList, db => new { ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper(), BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper() },
                                                              add => new { ReferenceNo = add.CustomerID.ToString().ToUpper(), BranchCode = add.BranchCode },
                                                              (db, add) => new Branch { DeducteeID = db.Field<int>("DEDUCTEEID"), BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper(), ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper() }).Distinct().ToList();
-        deductee = null;
+        referenceNos = null;
 
         string DeducteeIDs = string.Empty;
 
-        foreach (Branch bridge in join)
+        foreach (Branch bridge in deducteeBranches)
         {
             DeducteeIDs = DeducteeIDs + bridge.DeducteeID + ',';
         }
@@ -102,7 +102,7 @@ public partial class Customization_Import_F005 : BasePage
 
         DataTable dtSection = form15GHImportFacade.GetSectionIDBasedonSectionName(SectionName);
 
-        var billingInfoQuery = IncomeDetailList.Join(join,
+        var form15GIncomeList = IncomeDetailList.Join(deducteeBranches,
                                                      list => new { BranchCode = list.BranchCode.ToUpper(), ReferenceNo = list.CustomerID.Trim().ToUpper() },
                                                      add => new { BranchCode = add.BranchCode.ToUpper(), ReferenceNo = add.ReferenceNo.Trim().ToUpper() },
                                                      (list, add) => new { list, add })
@@ -124,7 +124,7 @@ public partial class Customization_Import_F005 : BasePage
                                                            INCOMEAMT = b.b.list.AmtOfInc
                                                        }).ToList();
 
-        var billingInfoQuery2 = IncomeDetailList.Join(join,
+        var form15HIncomeList = IncomeDetailList.Join(deducteeBranches,
                                                       list => new { BranchCode = list.BranchCode.ToUpper(), ReferenceNo = list.CustomerID.Trim().ToUpper() },
                                                       add => new { BranchCode = add.BranchCode.ToUpper(), ReferenceNo = add.ReferenceNo.Trim().ToUpper() },
                                                       (list, add) => new { list, add })
@@ -146,16 +146,16 @@ public partial class Customization_Import_F005 : BasePage
                                                            INCOMEAMT = b.b.list.AmtOfInc
                                                        }).ToList();
 
-        if (billingInfoQuery.Count() > 0)
+        if (form15GIncomeList.Count() > 0)
         {
-            if (!DB.BulkInsert(ToNullDataTable(billingInfoQuery), "FORM15GINCOME"))
-                error = false;
+            if (!DB.BulkInsert(ToNullDataTable(form15GIncomeList), "FORM15GINCOME"))
+                isSuccess = false;
         }
 
-        if (billingInfoQuery2.Count() > 0)
+        if (form15HIncomeList.Count() > 0)
         {
-            if (!DB.BulkInsert(ToNullDataTable(billingInfoQuery2), "FORM15HINCOME"))
-                error = false;
+            if (!DB.BulkInsert(ToNullDataTable(form15HIncomeList), "FORM15HINCOME"))
+                isSuccess = false;
         }
 
         form15GHImportFacade.UpdateTotalNoOfForm(CreatedDateToStore, 1);
@@ -163,7 +163,7 @@ public partial class Customization_Import_F005 : BasePage
         form15GHImportFacade.UpdateAmtToIncomeAmt(CreatedDateToStore, 1);
         form15GHImportFacade.UpdateAmtToIncomeAmt(CreatedDateToStore, 2);
 
-        return error;
+        return isSuccess;
     }
     #endregion
 

@@ -335,12 +335,12 @@ public partial class Customization_Import_F005 : BasePage
         public int SerialNo { get; set; }
         public int FormID { get; set; }
 
-        public bool Equals(Branch nonemployee)
+        public bool Equals(Branch other)
         {
-            if (Object.ReferenceEquals(nonemployee, null)) return false;
-            if (Object.ReferenceEquals(this, nonemployee)) return false;
+            if (Object.ReferenceEquals(other, null)) return false;
+            if (Object.ReferenceEquals(this, other)) return false;
 
-            return ReferenceNo.Equals(nonemployee.ReferenceNo) && Name.Equals(nonemployee.Name) && Pan.Equals(nonemployee.Pan) && BranchCode.Equals(nonemployee.BranchCode) && SerialNo.Equals(nonemployee.SerialNo) && FormID.Equals(nonemployee.FormID);
+            return ReferenceNo.Equals(other.ReferenceNo) && Name.Equals(other.Name) && Pan.Equals(other.Pan) && BranchCode.Equals(other.BranchCode) && SerialNo.Equals(other.SerialNo) && FormID.Equals(other.FormID);
         }
 
         public override int GetHashCode()
@@ -359,12 +359,12 @@ public partial class Customization_Import_F005 : BasePage
         public string BranchCode { get; set; }
         public int FormID { get; set; }
         public int SerialNo { get; set; }
-        public bool Equals(BranchOther nonemployee)
+        public bool Equals(BranchOther other)
         {
-            if (Object.ReferenceEquals(nonemployee, null)) return false;
-            if (Object.ReferenceEquals(this, nonemployee)) return false;
+            if (Object.ReferenceEquals(other, null)) return false;
+            if (Object.ReferenceEquals(this, other)) return false;
 
-            return Pan.Equals(nonemployee.Pan) && BranchCode.Equals(nonemployee.BranchCode) && FormID.Equals(nonemployee.FormID) && SerialNo.Equals(nonemployee.SerialNo);
+            return Pan.Equals(other.Pan) && BranchCode.Equals(other.BranchCode) && FormID.Equals(other.FormID) && SerialNo.Equals(other.SerialNo);
         }
 
         public override int GetHashCode()
@@ -391,8 +391,8 @@ public partial class Customization_Import_F005 : BasePage
         public override int GetHashCode()
         {
             int hashBranchCode = BranchCode == null ? 0 : BranchCode.GetHashCode();
-            int hashBranchId = FormID.GetHashCode();
-            return hashBranchCode ^ hashBranchId;
+            int hashFormID = FormID.GetHashCode();
+            return hashBranchCode ^ hashFormID;
         }
     }
 
