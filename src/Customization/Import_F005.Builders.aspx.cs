@@ -23,7 +23,7 @@ public partial class Customization_Import_F005 : BasePage
 {
     private sealed partial class ChallanBuilder
     {
-        public Challan BuildChallan(IGrouping<ChallanKey<DateTime, string, string>, LORVIBEXDeduction> temp)
+        public Challan BuildChallan(IGrouping<ChallanKey<DateTime, string, string>, LORVIBEXDeduction> challanGroup)
         {
             return new Challan
             {
@@ -36,32 +36,32 @@ public partial class Customization_Import_F005 : BasePage
                 IsNillChallan = "N",
                 IsUpdateChallan = 0,
                 ModeOfPayment = Jalsano.Framework.ModeOfPayment.BankChallan,
-                BankChallanNumber = temp.Key.BankChallanNumber,
-                LastBankChallanNumber = temp.Key.BankChallanNumber,
+                BankChallanNumber = challanGroup.Key.BankChallanNumber,
+                LastBankChallanNumber = challanGroup.Key.BankChallanNumber,
                 TransferVoucherNumber = "",
                 LastTransferVoucherNumber = "",
-                BankBSRCode = temp.Key.BankBSRCode,
-                ChallanPaidDate = temp.Key.ChallanPaidDate,
-                LastChallanPaidDate = temp.Key.ChallanPaidDate,
+                BankBSRCode = challanGroup.Key.BankBSRCode,
+                ChallanPaidDate = challanGroup.Key.ChallanPaidDate,
+                LastChallanPaidDate = challanGroup.Key.ChallanPaidDate,
                 SectionID = 5,
-                IncomeTax = temp.Sum(item => item.IncomeTax),
-                Surcharge = temp.Sum(item => item.Surcharge),
-                EducationCess = temp.Sum(item => item.EducationCess),
-                TotalChallanAmount = temp.Sum(item => item.TaxDeducted),
-                LastTotalChallanAmount = temp.Sum(item => item.TaxDeducted),
+                IncomeTax = challanGroup.Sum(item => item.IncomeTax),
+                Surcharge = challanGroup.Sum(item => item.Surcharge),
+                EducationCess = challanGroup.Sum(item => item.EducationCess),
+                TotalChallanAmount = challanGroup.Sum(item => item.TaxDeducted),
+                LastTotalChallanAmount = challanGroup.Sum(item => item.TaxDeducted),
                 TVReceiptNo = "",
                 TransactionReferenceNumber = ""
             };
         }
 
-        public BranchFormKey2<string, int> BuildBranchFormKey(LORVIBEXDeduction all)
+        public BranchFormKey2<string, int> BuildBranchFormKey(LORVIBEXDeduction deduction)
         {
-            return new BranchFormKey2<string, int>(Page.rdbDailyImport.Checked ? all.BranchCode : branch.Code, (int)all.FormType);
+            return new BranchFormKey2<string, int>(Page.rdbDailyImport.Checked ? deduction.BranchCode : branch.Code, (int)deduction.FormType);
         }
 
-        public CustomerBranchKey2<string, string> BuildCustomerBranchKey(DeductionPair b)
+        public CustomerBranchKey2<string, string> BuildCustomerBranchKey(DeductionPair pair)
         {
-            return new CustomerBranchKey2<string, string>(b.all.CustomerID, Page.rdbDailyImport.Checked ? b.all.BranchCode : branch.Code);
+            return new CustomerBranchKey2<string, string>(pair.all.CustomerID, Page.rdbDailyImport.Checked ? pair.all.BranchCode : branch.Code);
         }
 
         public DeductionRowValues BuildDeductionRow(DeductionPairRow b)
@@ -183,7 +183,7 @@ public partial class Customization_Import_F005 : BasePage
 
         public bool IsNewBranch(string item)
         {
-            return !distinctCodes.Any(item2 => item2.BranchCode == item.Split('^')[0]);
+            return !distinctCodes.Any(branch => branch.BranchCode == item.Split('^')[0]);
         }
 
         public bool HasBranchCode(string item)
@@ -291,13 +291,13 @@ public partial class Customization_Import_F005 : BasePage
             return new CustomerKey<string>(line.Split(seperator, StringSplitOptions.None)[22].Trim().ToUpper());
         }
 
-        public Branch ToBranch(string list)
+        public Branch ToBranch(string line)
         {
             return new Branch
             {
-                Name = list.Split(seperator, StringSplitOptions.None)[4].Trim().ToUpper(),
-                Pan = list.Split(seperator, StringSplitOptions.None)[3].Trim().ToUpper(),
-                BranchCode = list.Split(seperator, StringSplitOptions.None)[0].Trim().Substring(1)
+                Name = line.Split(seperator, StringSplitOptions.None)[4].Trim().ToUpper(),
+                Pan = line.Split(seperator, StringSplitOptions.None)[3].Trim().ToUpper(),
+                BranchCode = line.Split(seperator, StringSplitOptions.None)[0].Trim().Substring(1)
             };
         }
 
@@ -306,14 +306,14 @@ public partial class Customization_Import_F005 : BasePage
             return item.Split(seperator, StringSplitOptions.None)[0].Trim().Substring(1);
         }
 
-        public BranchFormKey2<string, int> ToBranchFormKey(string all)
+        public BranchFormKey2<string, int> ToBranchFormKey(string line)
         {
-            return new BranchFormKey2<string, int>(all.Split(seperator, StringSplitOptions.None)[0].Trim().ToUpper().Substring(1), 1);
+            return new BranchFormKey2<string, int>(line.Split(seperator, StringSplitOptions.None)[0].Trim().ToUpper().Substring(1), 1);
         }
 
-        public BranchInfo<string, string, string> BuildBranchInfo(SerialLine b)
+        public BranchInfo<string, string, string> BuildBranchInfo(SerialLine serialLine)
         {
-            string[] fields = b.all.Split(seperator, StringSplitOptions.None);
+            string[] fields = serialLine.all.Split(seperator, StringSplitOptions.None);
             return new BranchInfo<string, string, string>(fields[4].Trim().ToUpper(), fields[3], fields[0].Trim().ToUpper().Substring(1));
         }
 
@@ -401,10 +401,10 @@ public partial class Customization_Import_F005 : BasePage
                 string.Empty);
         }
 
-        public DeductionDetailValues BuildDeductionDetail(CheckedTaxLine b)
+        public DeductionDetailValues BuildDeductionDetail(CheckedTaxLine row)
         {
             var page = RowParser.Page;
-            var amounts = b.AmountSum;
+            var amounts = row.AmountSum;
             var serialPair = amounts.AmountRow.CodeRow.SerialPair;
             var deductee = amounts.AmountRow.CodeRow.deducteId;
             string[] fields = serialPair.all.Split(RowParser.seperator, StringSplitOptions.None);

@@ -37,23 +37,23 @@ public partial class Customization_Import_F005 : BasePage
             Regex CSVParser = new Regex(",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))");
             List<ErrorList> lstErrors = new List<ErrorList>();
             rowNo = 0;
-            string[] mm = (from all in contents.Where(x => x.ToString().StartsWith("281,")) select all).ToArray();
-            if (mm[0].EndsWith(",") && mm[0].Contains("=UPPER(\""))
+            string[] cinLines = (from all in contents.Where(x => x.ToString().StartsWith("281,")) select all).ToArray();
+            if (cinLines[0].EndsWith(",") && cinLines[0].Contains("=UPPER(\""))
                 return ImportCINFile(filePath);
             contents = (from all in contents select all + "," + GetRowNo()).ToArray();
 
             contents = (from all in contents.Where(x => x.ToString().StartsWith("281,")) select all).ToArray();
 
-            for (int arr = 0; arr < contents.Length; arr++)
+            for (int rowIndex = 0; rowIndex < contents.Length; rowIndex++)
             {
-                if (CSVParser.Split(contents[arr]).Count() != 26)
+                if (CSVParser.Split(contents[rowIndex]).Count() != 26)
                 {
-                    lstErrors.Add(CreateError(Common.ConvertToInt((CSVParser.Split(contents[arr]))[(CSVParser.Split(contents[arr]).Count()) - 1]), 0, "Invalid no. of parameters present in Row No." + Common.ConvertToInt((CSVParser.Split(contents[arr]))[(CSVParser.Split(contents[arr]).Count()) - 1]) + ". Excepted parameters are 25. No. of parameters present:" + (CSVParser.Split(contents[arr]).Count() - 1)));
+                    lstErrors.Add(CreateError(Common.ConvertToInt((CSVParser.Split(contents[rowIndex]))[(CSVParser.Split(contents[rowIndex]).Count()) - 1]), 0, "Invalid no. of parameters present in Row No." + Common.ConvertToInt((CSVParser.Split(contents[rowIndex]))[(CSVParser.Split(contents[rowIndex]).Count()) - 1]) + ". Excepted parameters are 25. No. of parameters present:" + (CSVParser.Split(contents[rowIndex]).Count() - 1)));
                     hasError = true;
                 }
-                if (Regex.IsMatch(contents[arr], @"[^\u0020-\u007F]"))
+                if (Regex.IsMatch(contents[rowIndex], @"[^\u0020-\u007F]"))
                 {
-                    lstErrors.Add(CreateError(arr + 1, 0, " Unknown characters found"));
+                    lstErrors.Add(CreateError(rowIndex + 1, 0, " Unknown characters found"));
                     hasError = true;
                 }
             }
@@ -62,9 +62,9 @@ public partial class Customization_Import_F005 : BasePage
             {
                 DataSet dataSetError = ListConvertor.ConvertToDataSet(lstErrors.GetType().GetGenericArguments()[0], lstErrors);
                 DataSet dataSetExportError = new DataSet();
-                DataTable callbackError = dataSetError.Tables[0].Copy();
-                callbackError.TableName = "Errors";
-                dataSetExportError.Tables.Add(callbackError);
+                DataTable errorTable = dataSetError.Tables[0].Copy();
+                errorTable.TableName = "Errors";
+                dataSetExportError.Tables.Add(errorTable);
 
                 GenerateErrorFile(dataSetExportError, filePath);
                 ShowAlertMessage("Some Error(s) Found.Click on View Error(s) for more Details");
@@ -107,21 +107,21 @@ public partial class Customization_Import_F005 : BasePage
             DataTable dtDBChallanIDs = new F007_ImportFacade().GetCINTable(challanIds);
             var dbChallanIds = dtDBChallanIDs.AsEnumerable().Select(challan => new { ChallanID = challan.Field<int>("CHALLANID") }).ToList();
 
-            var enumerableremote = from challan in challanList select new { challan.ChallanID };
-            var mmremote = enumerableremote.Except(dbChallanIds);
+            var fileChallanIds = from challan in challanList select new { challan.ChallanID };
+            var missingChallanIds = fileChallanIds.Except(dbChallanIds);
 
-            if (mmremote.Count() > 0)
+            if (missingChallanIds.Count() > 0)
             {
-                var Errorremote = (from line in contents
-                                   join rem in mmremote on new { ChallanID = Common.ConvertToInt(CSVParser.Split(line)[20]) } equals new { rem.ChallanID }
+                var errorLines = (from line in contents
+                                   join missing in missingChallanIds on new { ChallanID = Common.ConvertToInt(CSVParser.Split(line)[20]) } equals new { missing.ChallanID }
                                    where line.ToString().StartsWith("281,")
                                    select line.Substring(0, line.LastIndexOf(",") + 1)).ToArray();
-                if (Errorremote.Count() > 0)
+                if (errorLines.Count() > 0)
                 {
                     //challan exists but not mapped with project
                     lstErrors.Add(CreateError(0, 0, "Given Challan ID does not exist. Click on download to get filtered Error Lines and update the records manually"));
                     hasError = true;
-                    File.WriteAllLines(Directory.GetParent(filePath) + @"\CINErrorLines.txt", Errorremote);
+                    File.WriteAllLines(Directory.GetParent(filePath) + @"\CINErrorLines.txt", errorLines);
                     hlnkErrorLines.Visible = true;
                     hlnkErrorLines.Text = "Download";
                     hlnkErrorLines.NavigateUrl = @"..\Download\Download.aspx?URL=" + Directory.GetParent(filePath) + @"\CINErrorLines.txt";
@@ -136,9 +136,9 @@ public partial class Customization_Import_F005 : BasePage
             {
                 DataSet dataSetError = ListConvertor.ConvertToDataSet(lstErrors.GetType().GetGenericArguments()[0], lstErrors);
                 DataSet dataSetExportError = new DataSet();
-                DataTable callbackError = dataSetError.Tables[0].Copy();
-                callbackError.TableName = "Errors";
-                dataSetExportError.Tables.Add(callbackError);
+                DataTable errorTable = dataSetError.Tables[0].Copy();
+                errorTable.TableName = "Errors";
+                dataSetExportError.Tables.Add(errorTable);
                 GenerateErrorFile(dataSetExportError, filePath);
             }
 
@@ -156,7 +156,7 @@ public partial class Customization_Import_F005 : BasePage
     private string ValidateCertificateNo(string certNo)
     {
         string error = string.Empty;
-        string count;
+        string fourthChar;
         string validation = "Non Deduction Certificate No. entered is not correct." + "\n";
         if (certNo.Trim().Length != 10)
         {
@@ -167,12 +167,11 @@ public partial class Customization_Import_F005 : BasePage
             return validation + "Non Deduction Certificate No. should not contain blank space(s).";
         }
         Regex RegExp = new Regex(@"[0-9A-Za-z]{10}");
-        var match1 = RegExp.IsMatch(certNo);
-        if (!match1)
+        if (!RegExp.IsMatch(certNo))
         {
             error = "Should be alphanumeric of 10 digits.";
         }
-        count = certNo.Substring(3, 1);
+        fourthChar = certNo.Substring(3, 1);
 
         if (!string.IsNullOrEmpty(error))
         {
@@ -239,7 +238,7 @@ public partial class Customization_Import_F005 : BasePage
 
         #endregion ConnectionString through Encrypted Password.
 
-        var clientID = (int)SessionHelper.Current.ClientName;
+        var clientID = SessionHelper.Current.ClientName;
 
         string msmqData = importFilePath + '^' + branchId.ToString() + '^' + priorityValue.ToString() + '^' +
             branchName + '^' + quarter.ToString() + '^' + connString + '^' +
@@ -250,7 +249,7 @@ public partial class Customization_Import_F005 : BasePage
 
         var storePath = new StreamWriter(importFilePath + "\\log.txt");
 
-        Dictionary<string, int> lst = new Dictionary<string, int>();
+        Dictionary<string, int> queueLengths = new Dictionary<string, int>();
         try
         {
             storePath.Write("queuepath :" + queuepath);
@@ -273,13 +272,13 @@ public partial class Customization_Import_F005 : BasePage
                 storePath.WriteLine("queue : .\\" + item.Path.Substring(item.Path.IndexOf("\\") + 1));
                 myQueue = new MessageQueue(".\\" + item.Path.Substring(item.Path.IndexOf("\\") + 1));
                 storePath.WriteLine("Length : " + myQueue.GetAllMessages().Length);
-                lst.Add(".\\" + item.Path.Substring(item.Path.IndexOf("\\") + 1), myQueue.GetAllMessages().Length);
+                queueLengths.Add(".\\" + item.Path.Substring(item.Path.IndexOf("\\") + 1), myQueue.GetAllMessages().Length);
             }
-            IEnumerable<KeyValuePair<string, int>> minitemqueue =
-                from item in lst
-                where item.Value == lst.Min(item1 => item1.Value)
+            IEnumerable<KeyValuePair<string, int>> shortestQueues =
+                from item in queueLengths
+                where item.Value == queueLengths.Min(entry => entry.Value)
                 select item;
-            queuepath = minitemqueue.Select(item1 => item1.Key).First();
+            queuepath = shortestQueues.Select(queue => queue.Key).First();
             storePath.Write("queuepath : " + queuepath);
             myQueue = new MessageQueue(queuepath);
             myQueue.Send(messageObj);
@@ -317,16 +316,16 @@ public partial class Customization_Import_F005 : BasePage
 
     private void GenerateErrorFile(DataSet dataSet, string filePath, string branchCode, bool IsNewBranch)
     {
-        string dataFile = "";
+        string xslPath = "";
 
         DirectoryInfo parentDirectory = Directory.GetParent(filePath);
         string errorFilePath = parentDirectory.FullName;
         dataSet.DataSetName = "DocumentElement";
         dataSet.WriteXml(errorFilePath + "\\Errors" + branchCode + ".xml");
 
-        dataFile = this.Server.MapPath("~") + "\\Customization\\ParkedAmount.xsl";
+        xslPath = this.Server.MapPath("~") + "\\Customization\\ParkedAmount.xsl";
 
-        if (File.Exists(dataFile))
+        if (File.Exists(xslPath))
         {
             if (File.Exists(errorFilePath + "\\Errors.xml"))
             {
@@ -336,7 +335,7 @@ public partial class Customization_Import_F005 : BasePage
                     {
                         XslCompiledTransform transformator = new XslCompiledTransform();
                         XsltSettings xsltSettings = new XsltSettings { EnableScript = true };
-                        transformator.Load(dataFile, xsltSettings, null);
+                        transformator.Load(xslPath, xsltSettings, null);
                         XPathDocument myXPathDoc = new XPathDocument(errorFilePath + "\\Errors.xml");
                         transformator.Transform(myXPathDoc, errorWriter);
                     }

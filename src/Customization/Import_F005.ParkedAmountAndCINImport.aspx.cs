@@ -45,8 +45,8 @@ public partial class Customization_Import_F005 : BasePage
                         XsltSettings setting = new XsltSettings();
                         setting.EnableScript = true;
                         transform.Load(xslPath, setting, null);
-                        XPathDocument xmlPath = new XPathDocument(folderPath + "\\Errors.xml");
-                        transform.Transform(xmlPath, writer);
+                        XPathDocument xmlDocument = new XPathDocument(folderPath + "\\Errors.xml");
+                        transform.Transform(xmlDocument, writer);
                     }
                 }
             }
@@ -247,7 +247,7 @@ public partial class Customization_Import_F005 : BasePage
             {
                 Lines = new string[0];
             }
-            bool isSomeExists = false;
+            bool hasMissingBranch = false;
             for (int i = 0; i < Lines.Length; i++)
             {
                 ParkedAmount amt = new ParkedAmount();
@@ -304,7 +304,7 @@ public partial class Customization_Import_F005 : BasePage
                     {
                         if (!UserBranchList.Exists(item => item.BranchCode == allValues[0].Trim().ToString()))
                         {
-                            isSomeExists = true;
+                            hasMissingBranch = true;
                             lstErrors.Add(CreateErrors(i + 1,  branchCode,  "Branch Code does not Exist in Branch Master"));
                         }
                         else
@@ -328,17 +328,17 @@ public partial class Customization_Import_F005 : BasePage
             Lines = null;
             if (lstErrors.Count > 0)
             {
-                DataSet centralTaxonomy = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(lstErrors.GetType().GetGenericArguments()[0], lstErrors);
+                DataSet errorDataSet = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(lstErrors.GetType().GetGenericArguments()[0], lstErrors);
                 DataSet ds = new DataSet();
-                DataTable dtErr = centralTaxonomy.Tables[0].Copy();
+                DataTable dtErr = errorDataSet.Tables[0].Copy();
                 dtErr.TableName = "Errors";
                 ds.Tables.Add(dtErr);
                 GenerateErrorFile(ds, filePath, string.Empty,false);
                 ds.Dispose();
-                centralTaxonomy.Dispose();
+                errorDataSet.Dispose();
             }
             
-            if (isSomeExists)
+            if (hasMissingBranch)
             {
                 ShowAlertMessage("Some Error(s) Found.Click View Error(s) for More Details");
                 return false;
@@ -406,9 +406,9 @@ public partial class Customization_Import_F005 : BasePage
 
         if (hasError)
         {
-            DataSet centralTaxonomy = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errorlist.GetType().GetGenericArguments()[0], errorlist);
+            DataSet errorDataSet = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errorlist.GetType().GetGenericArguments()[0], errorlist);
             DataSet ds = new DataSet();
-            DataTable dtErr = centralTaxonomy.Tables[0].Copy();
+            DataTable dtErr = errorDataSet.Tables[0].Copy();
             dtErr.TableName = "Errors";
             ds.Tables.Add(dtErr);
             GenerateErrorFile(ds, filePath);
@@ -446,15 +446,15 @@ public partial class Customization_Import_F005 : BasePage
         {
             ChallanIDList += "," + challan.ChallanID;
         }
-        DataTable entityTable = new F007_ImportFacade().GetCINTable(ChallanIDList);
+        DataTable dbChallanTable = new F007_ImportFacade().GetCINTable(ChallanIDList);
 
-        System.Collections.Generic.IEnumerable<ChallanKey2<int>> listOfIDs = entityTable.AsEnumerable().Select(challan => new ChallanKey2<int>(challan.Field<int>("CHALLANID"))).ToList();
+        System.Collections.Generic.IEnumerable<ChallanKey2<int>> dbChallanIds = dbChallanTable.AsEnumerable().Select(challan => new ChallanKey2<int>(challan.Field<int>("CHALLANID"))).ToList();
 
-        IEnumerable<ChallanKey2<int>> validatedOfIDs = ChallanDetailsList.Select(challan => new ChallanKey2<int>(challan.ChallanID));
-        IEnumerable<ChallanKey2<int>> ddd = validatedOfIDs.Except(listOfIDs);
-        if (ddd.Count() > 0)
+        IEnumerable<ChallanKey2<int>> fileChallanIds = ChallanDetailsList.Select(challan => new ChallanKey2<int>(challan.ChallanID));
+        IEnumerable<ChallanKey2<int>> missingChallanIds = fileChallanIds.Except(dbChallanIds);
+        if (missingChallanIds.Count() > 0)
         {
-            string[] filteredLines = Lines.Join(ddd, (line) => new ChallanKey2<int>(Common.ConvertToInt(line.Split(seperator, StringSplitOptions.None)[21])), (rem) => new ChallanKey2<int>(rem.ChallanID), (line, rem) => new JoinedRow<string, ChallanKey2<int>>(line, rem)).Where(b => (b.line.ToString().StartsWith("281,"))).Select(b => b.line.Substring(0, b.line.LastIndexOf(",") + 1)).ToArray();
+            string[] filteredLines = Lines.Join(missingChallanIds, (line) => new ChallanKey2<int>(Common.ConvertToInt(line.Split(seperator, StringSplitOptions.None)[21])), (missing) => new ChallanKey2<int>(missing.ChallanID), (line, missing) => new JoinedRow<string, ChallanKey2<int>>(line, missing)).Where(joined => (joined.line.ToString().StartsWith("281,"))).Select(joined => joined.line.Substring(0, joined.line.LastIndexOf(",") + 1)).ToArray();
             if (filteredLines.Count() > 0)
             {
                 errorlist.Add(CreateError(0, 0, "Given Challan ID does not exist. Click on download to get filtered Error Lines and update the records manually"));
@@ -472,9 +472,9 @@ public partial class Customization_Import_F005 : BasePage
         
         if (hasError)
         {
-            DataSet centralTaxonomy = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errorlist.GetType().GetGenericArguments()[0], errorlist);
+            DataSet errorDataSet = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(errorlist.GetType().GetGenericArguments()[0], errorlist);
             DataSet ds = new DataSet();
-            DataTable dtErr = centralTaxonomy.Tables[0].Copy();
+            DataTable dtErr = errorDataSet.Tables[0].Copy();
             dtErr.TableName = "Errors";
             ds.Tables.Add(dtErr);
             GenerateErrorFile(ds, filePath);

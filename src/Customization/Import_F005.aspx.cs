@@ -40,11 +40,11 @@ public partial class Customization_Import_F005 : BasePage
     /// <param name="e"></param>
     protected void Page_Load(object sender, EventArgs e)
     {
-        Literal ltl1 = new Literal()
+        Literal themeLink = new Literal()
              {
                  Text = "<link href=\"" + Page.ResolveUrl("~/App_Themes/Standard/" + Session["SelectTheme"].ToString()) + "\"  \r\n            type=\"text/css\" rel=\"stylesheet\" />"
              };
-        Page.Header.Controls.Add(ltl1);
+        Page.Header.Controls.Add(themeLink);
 
         if (Request["__EVENTTARGET"] == "EmployeeCheck")
         {
@@ -277,9 +277,9 @@ public partial class Customization_Import_F005 : BasePage
 
                         filename = string.Empty;
 
-                        string ErrorMsz = UnZipFiles(myPath + "\\" + uploadfile.FileName, myPath + "\\", "", false, out filename);
+                        string unzipResult = UnZipFiles(myPath + "\\" + uploadfile.FileName, myPath + "\\", "", false, out filename);
 
-                        if (ErrorMsz.Equals(String.Empty))
+                        if (unzipResult.Equals(String.Empty))
                         {
 
                             BasePage.ShowAlertMessage("Invalid Zip File");
@@ -533,7 +533,7 @@ public partial class Customization_Import_F005 : BasePage
             CheckExcellProcesses();
             brimpPath = Server.MapPath("~") + "\\UserFiles" + "\\brimp.txt";
 
-            int Bid = Convert.ToInt32(SessionHelper.Current.SelectedBranchID);
+            int branchId = Convert.ToInt32(SessionHelper.Current.SelectedBranchID);
             string _FinYear = Common.ConvertToString(FY) + "-" + Common.ConvertToString(FY + 1).Substring(2);
 
             //excel file save
@@ -544,18 +544,18 @@ public partial class Customization_Import_F005 : BasePage
 
             myPathDaily = myPathDaily + "\\" + _FinYear;
             CreateFolder(myPathDaily);
-            myPathDaily = myPathDaily + "\\" + Bid;
+            myPathDaily = myPathDaily + "\\" + branchId;
             CreateFolder(myPathDaily);
             myPathDaily += "\\ExcelImport";
             CreateFolder(myPathDaily);
 
-            string filepath = "";
-            filepath = myPathDaily + "\\" + System.DateTime.Now.ToString("ddMMyyHHmmss") + ".xls"; // file name is date time 
+            string excelFilePath = "";
+            excelFilePath = myPathDaily + "\\" + System.DateTime.Now.ToString("ddMMyyHHmmss") + ".xls"; // file name is date time 
 
             //file validation
             if (uploadfile.FileName.Length > 0)
             {
-                uploadfile.SaveAs(filepath);
+                uploadfile.SaveAs(excelFilePath);
                 DeleteErrorFile(myPathDaily);
             }
             else
@@ -569,8 +569,8 @@ public partial class Customization_Import_F005 : BasePage
             }
 
             string errorMsg = string.Empty;
-            this.ViewState["filePath"] = filepath;
-            if (ImportSalaryDetails(filepath, out salaryDetails, out errorMsg))
+            this.ViewState["filePath"] = excelFilePath;
+            if (ImportSalaryDetails(excelFilePath, out salaryDetails, out errorMsg))
             {
                 if (salaryDetails.Count > 0)
                 {
