@@ -81,19 +81,19 @@ public partial class Customization_Import_F005 : BasePage
                 importContext.LineBuilder = lineBuilder;
                 importContext.Importer = context;
 
-                var dedctU = alreadyExist.Select(l => new NamePanRecord(l.Name, l.Pan, l.BranchCode)).ToList().OrderBy(item => item.BranchCode);
+                var existingNamePans = alreadyExist.Select(l => new NamePanRecord(l.Name, l.Pan, l.BranchCode)).ToList().OrderBy(item => item.BranchCode);
 
                 importContext.LineCounter = 0;
-                var modeSpan = allLines.Select(l => importContext.ParseDeducteeLine(l)).Distinct().ToList().OrderBy(item => item.BranchCode);
+                var deducteeLines = allLines.Select(l => importContext.ParseDeducteeLine(l)).Distinct().ToList().OrderBy(item => item.BranchCode);
 
-                var latestLines = modeSpan
+                var latestLines = deducteeLines
                     .GroupBy(list => new BranchPanKey<string, string>(list.BranchCode, list.Pan))
                     .Select(SlList => new LineGroupSerial(SlList, SlList.Max(item => item.SlNo)))
                     .Select(b => new ChallanCountRecord<string, string, string, string, int, int, int>(b.SlList.Key.BranchCode, b.SlList.Key.Pan, b.SlList.Max(item => item.EmploymentFrom), b.SlList.Max(item => item.EmploymentTo), b.SlList.Max(item => item.Gender), b.SlList.Max(item => item.IsSeniorCitizen), b.SlNo))
                     .ToList()
                     .OrderBy(item => item.BranchCode);
 
-                var modeDistinctMerge = modeSpan
+                var deducteeLineDetails = deducteeLines
                     .Join(latestLines, distinct => distinct.SlNo, add => add.SlNo, (distinct, add) => new LineDetail(distinct.BranchCode, distinct.ReferenceNo, distinct.Name, distinct.Pan == string.Empty ? "PANNOTAVBL" : distinct.Pan, distinct.Address1, distinct.Address2, distinct.Address3, distinct.Address4, distinct.City, distinct.StateCode, distinct.PinCode, distinct.EmploymentFrom, distinct.EmploymentTo, distinct.Gender, distinct.IsSeniorCitizen))
                     .OrderBy(item => item.BranchCode)
                     .ToList();
@@ -101,12 +101,12 @@ public partial class Customization_Import_F005 : BasePage
 
                 var maxPanRef = new DeducteeFacade().GetEmployeeMaxPanRef();
 
-                var dedEmplExist = dedctU
+                var dedEmplExist = existingNamePans
                     .Join(dedctUNamePan.AsEnumerable(),
                         remain => new BranchPanKey<string, string>(remain.BranchCode.ToUpper(), remain.Pan.Trim().ToUpper()),
                         ded => new BranchPanKey<string, string>(ded.Field<string>("BranchCode").ToUpper(), ded.Field<string>("PAN").Trim().ToUpper()),
                         (remain, ded) => new ExistingRowMatch(remain, ded))
-                    .Join(modeDistinctMerge,
+                    .Join(deducteeLineDetails,
                         b => new BranchPanKey<string, string>(b.remain.BranchCode.ToUpper(), b.remain.Pan.Trim().ToUpper()),
                         dist => new BranchPanKey<string, string>(dist.BranchCode.ToUpper(), dist.Pan.Trim().ToUpper()),
                         (b, dist) => new ExistingDetailMatch(b, dist))
@@ -126,9 +126,9 @@ public partial class Customization_Import_F005 : BasePage
 
                 spanReference = 0; sPanBranchCode = 0; serialno = 0; dedserialNo = 0; dedsNoBranchCode = "0"; dedformid = 0; bsrcode = "";
 
-                string pancode = string.Join(",", PanReferenceList.Select(item => item.ReferenceNo).Distinct().ToArray());
+                string referenceNos = string.Join(",", PanReferenceList.Select(item => item.ReferenceNo).Distinct().ToArray());
 
-                var exList = new F011_ImportFacade().GetExistingDeducteesF011(dbc, pancode);
+                var exList = new F011_ImportFacade().GetExistingDeducteesF011(dbc, referenceNos);
                 var batch = ToNullDataTable(PanReferenceList);
                 if (!(new F011_ImportFacade().UpdateExistingDeducteesF011(batch, exList, true)))
                     return false;
@@ -138,7 +138,7 @@ public partial class Customization_Import_F005 : BasePage
 
             #region Insert Deductee
 
-            var newd = newDeductee.Select(l => new NamePanRecord(l.Name, l.Pan, l.BranchCode)).ToList().OrderBy(item => item.BranchCode);
+            var newNamePans = newDeductee.Select(l => new NamePanRecord(l.Name, l.Pan, l.BranchCode)).ToList().OrderBy(item => item.BranchCode);
 
             lineBuilder.LineCounter = 0;
             var newLines = allLines.Select(l => lineBuilder.BuildDeducteeLine(l)).Distinct().ToList().OrderBy(item => item.BranchCode);
@@ -158,7 +158,7 @@ public partial class Customization_Import_F005 : BasePage
 
             var nonEmployeePanRef = new F006_ImportFacade().GetNonEmployeeMaxPanReference();
 
-            var dedEmpl = newd
+            var dedEmpl = newNamePans
                 .Join(empl,
                     remain => new ChallanTextRecord<string, string, string>(remain.BranchCode.ToUpper(), remain.Name.Trim().ToUpper(), remain.Pan.Trim().ToUpper()),
                     dist => new ChallanTextRecord<string, string, string>(dist.BranchCode.ToUpper(), dist.Name.Trim().ToUpper(), dist.Pan.Trim().ToUpper()),
@@ -176,7 +176,7 @@ public partial class Customization_Import_F005 : BasePage
                 .Select(b => new NewPanRefCheck(b, b.BranchMatch.DetailMatch.dist.Pan.Trim() == "PANNOTAVBL" || b.BranchMatch.DetailMatch.dist.Pan.Trim() == "PANAPPLIED" || string.IsNullOrEmpty(ValidatePAN(b.BranchMatch.DetailMatch.dist.Pan.Trim()))))
                 .Select(b => lineBuilder.BuildDeductorRow(b))
                 .ToList();
-            newd = null;
+            newNamePans = null;
             nonEmployeePanRef = null;
 
             if (!(DB.BulkInsert(ToNullDataTable(deductees), "DEDUCTEE")))
@@ -185,11 +185,11 @@ public partial class Customization_Import_F005 : BasePage
 
             spanReference = 0; sPanBranchCode = 0; serialno = 0; dedserialNo = 0; dedsNoBranchCode = "0"; dedformid = 0; bsrcode = "";
 
-            var dedector = new DeducteeFacade().GetDeducteeIDBasedonNamePanF005(dbc, false);
+            var newDeducteeIds = new DeducteeFacade().GetDeducteeIDBasedonNamePanF005(dbc, false);
             var serialnumber = new DeducteeFacade().GetEmployeeSerialNo(dbc);
 
             var deducteeSerials = newDeductee.OrderBy(item => item.BranchCode)
-                .Join(dedector.AsEnumerable(),
+                .Join(newDeducteeIds.AsEnumerable(),
                     li => new ChallanTextRecord<string, string, string>(li.BranchCode.ToUpper(), li.Name.Trim().ToUpper(), li.Pan.Trim().ToUpper()),
                     dedID => new ChallanTextRecord<string, string, string>(dedID.Field<string>("BRANCHCODE").ToUpper(), dedID.Field<string>("NAME").Trim().ToUpper(), dedID.Field<string>("PAN").Trim().ToUpper()),
                     (li, dedID) => new BranchDataRowPair<Branch, DataRow>(li, dedID))
@@ -198,18 +198,18 @@ public partial class Customization_Import_F005 : BasePage
                     srno => new BranchCodeKey<string>(srno.Field<string>("BRANCHCODE")),
                     (b, srno) => new ChallanRowTextMergeRecord<BranchDataRowPair<Branch, DataRow>, DataRow>(b, srno));
 
-            var dedEmplExistw = deducteeSerials
+            var employees = deducteeSerials
                 .Join(empl,
                     b => new ChallanTextRecord<string, string, string>(b.DeducteeMatch.li.BranchCode.ToUpper(), b.DeducteeMatch.li.Name.Trim().ToUpper(), b.DeducteeMatch.li.Pan.Trim().ToUpper()),
                     dedCode => new ChallanTextRecord<string, string, string>(dedCode.BranchCode.ToUpper(), dedCode.Name.Trim().ToUpper(), dedCode.Pan.Trim().ToUpper()),
                     (b, dedCode) => new EmployeeSerialRow<int, int, int, string, string, string, int, int>(GetSerialNo(b.srno.Field<string>("BRANCHCODE"), b.srno.Field<int>("SERIALNO")), 1, b.DeducteeMatch.dedID.Field<int>("DEDUCTEEID"), string.Empty, dedCode.EmploymentFrom, dedCode.EmploymentTo, dedCode.Gender, dedCode.IsSeniorCitizen))
                 .ToList();
-            dedector = null;
+            newDeducteeIds = null;
             serialnumber = null;
 
-            if (!(DB.BulkInsert(ToNullDataTable(dedEmplExistw), "EMPLOYEE")))
+            if (!(DB.BulkInsert(ToNullDataTable(employees), "EMPLOYEE")))
                 isSuccess = false;
-            dedEmplExistw = null;
+            employees = null;
             lineBuilder.nullString = null;
 
             #endregion

@@ -66,11 +66,11 @@ public partial class Customization_Import_F005 : BasePage
             {
                 var errorBranches = (from b in releatedNonDeductorData
                                      join c in NotFoundBranches on b.branchCode equals c.BranchCode
-                                     group b by new { b.branchCode } into gg
+                                     group b by new { b.branchCode } into branchGroup
                                      select new
                                      {
-                                         ErrorCode = gg.Key.branchCode,
-                                         ErrorRow = gg.Min(item => item.lineNo)
+                                         ErrorCode = branchGroup.Key.branchCode,
+                                         ErrorRow = branchGroup.Min(item => item.lineNo)
 
                                      }).ToList();
 
@@ -99,8 +99,8 @@ public partial class Customization_Import_F005 : BasePage
 
                 var errorDeductors = (from di in releatedNonDeductorData
                                       join e in existingDeductors on di.branchCode equals e.ToString()
-                                      group di by new { di.branchCode } into gg
-                                      select new { ErrorCode = gg.Key.branchCode, ErrorRow = gg.Min(item => item.lineNo) }).ToList();//Deductor check
+                                      group di by new { di.branchCode } into branchGroup
+                                      select new { ErrorCode = branchGroup.Key.branchCode, ErrorRow = branchGroup.Min(item => item.lineNo) }).ToList();//Deductor check
                 existingDeductors = null;
 
                 foreach (var err in errorDeductors)
@@ -117,7 +117,7 @@ public partial class Customization_Import_F005 : BasePage
                 var existingNonDeductors = new F011_ImportFacade().GetDeductionCount(BranchCodesToDeductors, Convert.ToInt32(ddlMonth.SelectedValue));
 
                 var matchingRecords = (from b in releatedNonDeductorData
-                                       join c in existingNonDeductors.AsEnumerable() on new { h = b.branchCode, w = b.formId } equals new { h = c.Field<string>("BRANCHCODE"), w = c.Field<int>("FORMID") }
+                                       join nonDeductor in existingNonDeductors.AsEnumerable() on new { BranchCode = b.branchCode, FormId = b.formId } equals new { BranchCode = nonDeductor.Field<string>("BRANCHCODE"), FormId = nonDeductor.Field<int>("FORMID") }
                                        select new
                                        {
                                            lineNo = b.lineNo,
@@ -172,8 +172,8 @@ public partial class Customization_Import_F005 : BasePage
                                 {
                                     if (allPan.ContainsValue(branchCode + "-" + pan))
                                     {
-                                        var matchingRecords1 = allPan.Where(q => q.Value == branchCode + "-" + pan);
-                                        foreach (var match in matchingRecords1)
+                                        var panMatches = allPan.Where(q => q.Value == branchCode + "-" + pan);
+                                        foreach (var match in panMatches)
                                         {
                                             var result = match.Key.Split('-');
                                             errorList.Add(CreateError(i + 1, 4, "Given PAN " + pan + " is already specified for " + result[1] + " 'Reference No.' in master.  'Reference No.' given in Import file is " + referenceNo + "."));
@@ -181,13 +181,13 @@ public partial class Customization_Import_F005 : BasePage
                                         }
                                     }
                                 }
-                                var matchingRecords11 = allBranchTransactionPANRefInfo.Where(q => q.Key.Contains("D_") && q.Value == branchCode + "-" + pan).Select(q => q.Value).ToArray();
-                                if (matchingRecords11.Count() == 0)
+                                var importMatchingRecords = allBranchTransactionPANRefInfo.Where(q => q.Key.Contains("D_") && q.Value == branchCode + "-" + pan).Select(q => q.Value).ToArray();
+                                if (importMatchingRecords.Count() == 0)
                                 {
                                     if (allBranchTransactionPANRefInfo.ContainsValue(branchCode + "-" + pan))
                                     {
-                                        var matchingRecords1 = allBranchTransactionPANRefInfo.Where(q => q.Value == branchCode + "-" + pan);
-                                        foreach (var match in matchingRecords1)
+                                        var panMatches = allBranchTransactionPANRefInfo.Where(q => q.Value == branchCode + "-" + pan);
+                                        foreach (var match in panMatches)
                                         {
                                             var result = match.Key.Split('-');
                                             errorList.Add(CreateError(i + 1, 4, "Given PAN " + pan + " is already specified for " + result[1] + " 'Reference No.' in import file for same branch.  'Reference No.' given in Import file is " + referenceNo + "."));
@@ -428,20 +428,20 @@ public partial class Customization_Import_F005 : BasePage
                         }
                         else
                         {
-                            var err = true;
+                            var isValid = true;
                             if (Convert.ToDouble(itAmount) < 0)
                             {
                                 errorList.Add(CreateError(i + 1, 18, " IT Amount can't be negative"));
-                                err = false;
+                                isValid = false;
                                 hasError = true;
                             }
                             if (Convert.ToDouble(itAmount) > amountPayment)
                             {
                                 errorList.Add(CreateError(i + 1, 18, " IT Amount can't be greater than Amount of Payment"));
-                                err = false;
+                                isValid = false;
                                 hasError = true;
                             }
-                            if (err == true)
+                            if (isValid == true)
                             {
                                 taxDeducted = amount;
                             }
@@ -589,8 +589,7 @@ public partial class Customization_Import_F005 : BasePage
                 distinctCodes = Session["distinctCodes"] != null ? (IEnumerable<Branch>)Session["distinctCodes"] : null;
                 hasError = Session["hasError"] != null ? Convert.ToBoolean(Session["hasError"]) : false;
 
-                int incError = errorList.Count;
-                if (incError > 0)
+                if (errorList.Count > 0)
                 {
                     if (hasError)
                     {
@@ -659,8 +658,7 @@ public partial class Customization_Import_F005 : BasePage
 
         #endregion
 
-        int countError = errorList.Count;
-        if (countError > 0)
+        if (errorList.Count > 0)
         {
             GenerateErrorFile(errorList, filePath);
             errorList = null;

@@ -49,28 +49,28 @@ public partial class Customization_Import_F005 : BasePage
 
         //ACTUAL REFERENCE IDs
         DataTable existingDeducteeReferences = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code, getReferenceNo.EndsWith(",") ? getReferenceNo.Remove(getReferenceNo.Length - 1) : getReferenceNo, true);
-        var selectedBranch = deductionList.Select(list => new Branch { BranchCode = list.BranchCode, ReferenceNo = list.CustomerID.ToUpper() }).ToList().Distinct();
+        var fileReferences = deductionList.Select(list => new Branch { BranchCode = list.BranchCode, ReferenceNo = list.CustomerID.ToUpper() }).ToList().Distinct();
 
-        var existCompanyId = (from db in existingDeducteeReferences.AsEnumerable()
+        var existingReferences = (from db in existingDeducteeReferences.AsEnumerable()
                               select new Branch
                               {
                                   BranchCode = db.Field<string>("BRANCHCODE").Trim().ToUpper(),
                                   ReferenceNo = db.Field<string>("REFERENCENO").Trim().ToUpper(),
                               }).ToList();
 
-        var removingDistinct = selectedBranch.Except(existCompanyId);
-        var distinctDedRefNo = selectedBranch.Intersect(existCompanyId);
+        var newReferences = fileReferences.Except(existingReferences);
+        var matchedReferences = fileReferences.Intersect(existingReferences);
         var duplicateSrcNumbers = "";
 
         //Existing deductee details update block
         var getMaxPAN = new F006_ImportFacade().GetNonEmployeeMaxPanReference();
 
-        if (distinctDedRefNo.Count() > 0)
+        if (matchedReferences.Count() > 0)
         {
-            int getInt = 0;
+            int existingRowIndex = 0;
             var previousList = deductionList.Select(l => new
             {
-                SlNo = ++getInt,
+                SlNo = ++existingRowIndex,
                 BranchCode = l.BranchCode,
                 BranchId = l.WorkLocation,
                 ReferenceNo = l.CustomerID,
@@ -92,9 +92,9 @@ public partial class Customization_Import_F005 : BasePage
                 .Select(b => new { BranchCode = b.SlList.Key.BranchCode, ReferenceNo = b.SlList.Key.ReferenceNo, DeducteeCode = b.SlList.Max(item => item.DeducteeCode), SlNo = b.SlNo })
                 .ToList();
 
-            var differentBranches = previousList.Join(divisionWiseDistinct, distinct => distinct.SlNo, add => add.SlNo, (distinct, add) => new { distinct, add });
+            var latestRows = previousList.Join(divisionWiseDistinct, distinct => distinct.SlNo, add => add.SlNo, (distinct, add) => new { distinct, add });
 
-            var existingDeductees = differentBranches.Join(getMaxPAN.AsEnumerable(),
+            var existingDeductees = latestRows.Join(getMaxPAN.AsEnumerable(),
                 b => new { BranchCode = rdbDailyImport.Checked ? b.distinct.BranchCode : _branch.Code },
                 PanRef => new { BranchCode = PanRef.Field<string>("BRANCHCODE") },
                 (b, PanRef) => new
@@ -137,7 +137,7 @@ public partial class Customization_Import_F005 : BasePage
         }
         // Existing deductee details update block ends here
 
-        existCompanyId = null;
+        existingReferences = null;
 
         //Inserting the new deductees
         int rowCounter = 0;
@@ -185,7 +185,7 @@ public partial class Customization_Import_F005 : BasePage
 
         branchWiseDistinct = null;
 
-        var newDeductees = deducteeDetails.Join(removingDistinct, dist => new { dist.BranchCode, ReferenceNo = dist.ReferenceNo.ToUpper() }, refe => new { refe.BranchCode, ReferenceNo = refe.ReferenceNo.ToUpper() }, (dist, refe) => new { dist, refe })
+        var newDeductees = deducteeDetails.Join(newReferences, dist => new { dist.BranchCode, ReferenceNo = dist.ReferenceNo.ToUpper() }, refe => new { refe.BranchCode, ReferenceNo = refe.ReferenceNo.ToUpper() }, (dist, refe) => new { dist, refe })
             .Join(getMaxPAN.AsEnumerable(),
                 b => new { BranchCode = rdbDailyImport.Checked ? b.dist.BranchCode : _branch.Code },
                 PanRef => new { BranchCode = PanRef.Field<string>("BRANCHCODE") },
@@ -252,11 +252,11 @@ public partial class Customization_Import_F005 : BasePage
         DataTable getNewNonEmployee = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code, getReferenceNo.EndsWith(",") ? getReferenceNo.Remove(getReferenceNo.Length - 1) : getReferenceNo, false);
 
 
-        var newnon = new F006_ImportFacade().SerialNoTable(rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code);
+        var serialTable = new F006_ImportFacade().SerialNoTable(rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code);
 
-        var newNonEmployee = (from li in removingDistinct
+        var newNonEmployee = (from li in newReferences
                               join dedID in getNewNonEmployee.AsEnumerable() on new { BranchCode = li.BranchCode.ToUpper(), ReferenceNo = li.ReferenceNo.Trim().ToUpper() } equals new { BranchCode = dedID.Field<string>("BRANCHCODE").ToUpper(), ReferenceNo = dedID.Field<string>("ReferenceNo").Trim().ToUpper() }
-                              join srno in newnon.AsEnumerable() on dedID.Field<string>("BRANCHCODE") equals srno.Field<string>("BRANCHCODE")
+                              join srno in serialTable.AsEnumerable() on dedID.Field<string>("BRANCHCODE") equals srno.Field<string>("BRANCHCODE")
                               join dedCode in deducteeDetails on new { BranchCode = li.BranchCode.ToUpper(), ReferenceNo = li.ReferenceNo.Trim().ToUpper() } equals new { BranchCode = dedCode.BranchCode, ReferenceNo = dedCode.ReferenceNo.ToUpper() }
                               select new
                               {
@@ -270,7 +270,7 @@ public partial class Customization_Import_F005 : BasePage
                               }).ToList();
 
         getNewNonEmployee = null;
-        newnon = null;
+        serialTable = null;
         if (flag)
             flag = Jalsano.TDS.DataLayer.DataObjects.DB.BulkInsert(ToNullDataTable(newNonEmployee), "NONEMPLOYEE");
 
@@ -279,21 +279,21 @@ public partial class Customization_Import_F005 : BasePage
 
         DataTable deducteeIds = new DeducteeFacade().GetDeducteeIDBasedonReferenceAndBranch(rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code, getReferenceNo.EndsWith(",") ? getReferenceNo.Remove(getReferenceNo.Length - 1) : getReferenceNo, true);
 
-        string extinctCompanyIds = rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code;
+        string branchCodeList = rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code;
 
         List<Branch> branches = new List<Branch>();
 
         var deductionSerialNos = new DeductionFacade().GetTextFilesDeductionSerialNo(rdbDailyImport.Checked == true ? getBranchCode.EndsWith(",") ? getBranchCode.Remove(getBranchCode.Length - 1) : getBranchCode : _branch.Code, quarter);
 
-        foreach (var branchCode in extinctCompanyIds.Split(','))
+        foreach (var branchCode in branchCodeList.Split(','))
         {
 
-            for (var result = 2; result <= 3; result++)
+            for (var formId = 2; formId <= 3; formId++)
             {
                 branches.Add(new Branch
                 {
                     BranchCode = branchCode.ToString(),
-                    FormID = result,
+                    FormID = formId,
                     SerialNo = 0
                 });
             }
@@ -387,11 +387,11 @@ public partial class Customization_Import_F005 : BasePage
 
         if (isTDSData)
         {
-            DataTable RPUPAN = new F005_ImportFacade().GetDeductionDetailF005(SessionHelper.Current.SelectedBranchID, quarter);
-            DataTable RPUChallan = new F005_ImportFacade().GetChallanDetailF005(SessionHelper.Current.SelectedBranchID, 2, quarter, 5);
+            DataTable deductionDetails = new F005_ImportFacade().GetDeductionDetailF005(SessionHelper.Current.SelectedBranchID, quarter);
+            DataTable challanDetails = new F005_ImportFacade().GetChallanDetailF005(SessionHelper.Current.SelectedBranchID, 2, quarter, 5);
 
             var result = from deduction in deductionList
-                         join dedTable in RPUPAN.AsEnumerable()
+                         join dedTable in deductionDetails.AsEnumerable()
                          on new
                          {
                              CustomerID = deduction.CustomerID,
@@ -409,7 +409,7 @@ public partial class Customization_Import_F005 : BasePage
                               DeductedDate = dedTable.Field<DateTime>("DEDUCTEDDATE")
                           }
 
-                          join chalTable in RPUChallan.AsEnumerable()
+                          join chalTable in challanDetails.AsEnumerable()
                           on new { BankBSRCode = deduction.challan.BankBSRCode, 
                           BankChallanNo = deduction.challan.BankChallanNumber, ChallanPaidDate = deduction.challan.ChallanPaidDate }
                           equals new
@@ -427,8 +427,8 @@ public partial class Customization_Import_F005 : BasePage
                              BranchId = SessionHelper.Current.SelectedBranchID
                          };
 
-            RPUPAN.Dispose();
-            RPUChallan.Dispose();
+            deductionDetails.Dispose();
+            challanDetails.Dispose();
 
             if(flag)
                 flag = Jalsano.TDS.DataLayer.DataObjects.DB.BulkInsert(ToNullDataTable(result.Distinct()), "DEDCHALINK");

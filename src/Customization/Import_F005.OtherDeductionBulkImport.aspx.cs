@@ -18,26 +18,26 @@ public partial class Customization_Import_F005 : BasePage
     {
         bool result = true;
         int quarter = Convert.ToInt32(hdnQuarter.Value);
-        var BranchCode = deductionList.Select((LORVIBEXDeduction line) =>
+        var branchCodes = deductionList.Select((LORVIBEXDeduction line) =>
         {
             return new { BranchCode = line.BranchCode };
         }).ToList().Distinct();
 
         string Branchcode = "";
-        foreach (var item in BranchCode)
+        foreach (var item in branchCodes)
         {
             Branchcode = Branchcode + item.BranchCode + ",";
         }
 
-        var PanrefernceFormat = deductionList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
+        var referenceNos = deductionList.Select(line => new { ReferenceNo = line.CustomerID.ToUpper() }).Distinct().ToList();
         string panRefernce = "";
 
-        foreach (var item in PanrefernceFormat)
+        foreach (var item in referenceNos)
         {
             panRefernce += item.ReferenceNo + ",";
         }
 
-        PanrefernceFormat = null;
+        referenceNos = null;
 
         var branch = new CompanyFacade().GetCompanyBranch(SessionHelper.Current.SelectedBranchID);
 
@@ -61,7 +61,7 @@ public partial class Customization_Import_F005 : BasePage
             };
         }).ToList();
 
-        var branIfonlyinFile = deductedList.Except(deductedListDB);
+        var fileOnlyDeductees = deductedList.Except(deductedListDB);
         var BrnFileAndDB = deductedList.Intersect(deductedListDB);
 
         DataTable gNonEmployee = new F006_ImportFacade().GetNonEmployeeMaxPanReference();
@@ -101,9 +101,9 @@ public partial class Customization_Import_F005 : BasePage
                 SlNo = b.SlNo
             }).ToList();
 
-            var AandB = panExist.Join(deductee, distinct => distinct.SlNo, add => add.SlNo, (distinct, add) => new { distinct, add });
+            var latestRows = panExist.Join(deductee, distinct => distinct.SlNo, add => add.SlNo, (distinct, add) => new { distinct, add });
 
-            var DeducteeIDNumber = AandB.Join(gNonEmployee.AsEnumerable(),
+            var existingDeducteeDetails = latestRows.Join(gNonEmployee.AsEnumerable(),
                 b => new { BranchCode = b.distinct.BranchCode },
                 PanRef => new { BranchCode = PanRef.Field<string>("BRANCHCODE") },
                 (b, PanRef) => new
@@ -127,10 +127,10 @@ public partial class Customization_Import_F005 : BasePage
             DataTable dtMaxPanReference = new F006_ImportFacade().GetNonEmployeeMaxPanReference();
 
             //Join Deductee
-            var deducteeID = (from remain in diffchangeList
+            var updatedDeductees = (from remain in diffchangeList
                               join ded in dtExistingDeducteesLIST.AsEnumerable()
                               on new { BranchCode = remain.BranchCode.ToUpper(), Pan = remain.Pan.Trim().ToUpper() } equals new { BranchCode = ded.Field<string>("BranchCode").ToUpper(), Pan = ded.Field<string>("PAN").Trim().ToUpper() }
-                              join dist in DeducteeIDNumber
+                              join dist in existingDeducteeDetails
                               on new { BranchCode = remain.BranchCode.ToUpper(), Pan = remain.Pan.Trim().ToUpper() } equals new { BranchCode = dist.BranchCode.ToUpper(), Pan = dist.Pan.Trim().ToUpper() }
                               join branchid in branchTable.AsEnumerable()
                               on new { BranchCode = remain.BranchCode } equals new { BranchCode = branchid.Field<string>("BRANCHCODE") }
@@ -163,16 +163,16 @@ public partial class Customization_Import_F005 : BasePage
             dedformid = 0;
             bsrcode = "";
 
-            string Name = string.Join(",", deducteeID.Select(item => item.NAME).Distinct().ToArray());
-            string panno = string.Join(",", deducteeID.Select(item => item.PAN).Distinct().ToArray());
+            string names = string.Join(",", updatedDeductees.Select(item => item.NAME).Distinct().ToArray());
+            string pans = string.Join(",", updatedDeductees.Select(item => item.PAN).Distinct().ToArray());
             string selectedBranchCodes = (Branchcode.EndsWith(",") ? Branchcode.Remove(Branchcode.Length - 1) : Branchcode);
-            DataTable dt = new F011_ImportFacade().GetExistingDeducteesF011BasedOnNamePan(selectedBranchCodes, Name, panno);
-            DataTable dtNew = ToNullDataTable(deducteeID);
+            DataTable existingRecords = new F011_ImportFacade().GetExistingDeducteesF011BasedOnNamePan(selectedBranchCodes, names, pans);
+            DataTable updatedDeducteeTable = ToNullDataTable(updatedDeductees);
 
             //DB Updates
             if (result)
             {
-                result = new F005_ImportFacade().UpdateExistingDeducteesKB(dtNew, dt);
+                result = new F005_ImportFacade().UpdateExistingDeducteesKB(updatedDeducteeTable, existingRecords);
             }
         }
 
@@ -229,7 +229,7 @@ public partial class Customization_Import_F005 : BasePage
 
         notLoadedGroups = null;
 
-        var newDeductees = notLoadedDeductees.Join(branIfonlyinFile,
+        var newDeductees = notLoadedDeductees.Join(fileOnlyDeductees,
             dist => new { BranchCode = dist.BranchCode.ToUpper(), Pan = dist.Pan.Trim().ToUpper() },
             remain => new { BranchCode = remain.BranchCode.ToUpper(), Pan = remain.Pan.Trim().ToUpper() },
             (dist, remain) => new
@@ -314,7 +314,7 @@ public partial class Customization_Import_F005 : BasePage
 
         DataTable dtExistingDeducteesNONLIST = new DeducteeFacade().GetDeducteeIDBasedonNamePanAndbranch(Branchcode.EndsWith(",") ? Branchcode.Remove(Branchcode.Length - 1) : Branchcode, panRefernce.EndsWith(",") ? panRefernce.Remove(panRefernce.Length - 1) : panRefernce, false);
 
-        var nonempLoyee = (from li in branIfonlyinFile
+        var nonEmployees = (from li in fileOnlyDeductees
                            join dedID in dtExistingDeducteesNONLIST.AsEnumerable()
                            on new { BranchCode = li.BranchCode.Trim().ToUpper(), Pan = li.Pan.Trim().ToUpper() } equals new { BranchCode = dedID.Field<string>("BRANCHCODE").Trim().ToUpper(), Pan = dedID.Field<string>("PAN").Trim().ToUpper() }
                            join srno in serialTable.AsEnumerable()
@@ -335,36 +335,35 @@ public partial class Customization_Import_F005 : BasePage
         dtExistingDeducteesNONLIST = null;
         serialTable = null;
         //DB Updates
-        if (result && !DB.BulkInsert(ToNullDataTable(nonempLoyee), "NONEMPLOYEE"))
+        if (result && !DB.BulkInsert(ToNullDataTable(nonEmployees), "NONEMPLOYEE"))
         {
             result = false;
         }
-        nonempLoyee = null;
+        nonEmployees = null;
         string nullString = null;
 
         DataTable dtExistingDeducteesLIST1 = new DeducteeFacade().GetDeducteeIDBasedonNamePanAndbranch(Branchcode.EndsWith(",") ? Branchcode.Remove(Branchcode.Length - 1) : Branchcode, panRefernce.EndsWith(",") ? panRefernce.Remove(panRefernce.Length - 1) : panRefernce, true);
 
-        string line1 = rdbDailyImport.Checked ? Branchcode.EndsWith(",") ? Branchcode.Remove(Branchcode.Length - 1) : Branchcode : branch.Code;
+        string branchCodeList = rdbDailyImport.Checked ? Branchcode.EndsWith(",") ? Branchcode.Remove(Branchcode.Length - 1) : Branchcode : branch.Code;
 
-        List<Branch> Branch = new List<Branch>();
+        List<Branch> branches = new List<Branch>();
 
         DataTable dtExistingDeductionSerialNo = new DeductionFacade().GetTextFilesDeductionSerialNo(rdbDailyImport.Checked ? Branchcode.EndsWith(",") ? Branchcode.Remove(Branchcode.Length - 1) : Branchcode : branch.Code, quarter);
-        string ss = line1;
 
-        int id;
+        int formId;
 
-        foreach (var BranchCodes in ss.Split(','))
+        foreach (var branchCode in branchCodeList.Split(','))
         {
 
-            for (id = 2; id <= 2; id++)
+            for (formId = 2; formId <= 2; formId++)
             {
 
-                Branch.Add(new Branch { BranchCode = BranchCodes.ToString(), FormID = id, SerialNo = 0 });
+                branches.Add(new Branch { BranchCode = branchCode.ToString(), FormID = formId, SerialNo = 0 });
 
             }
         }
 
-        var deducteeMAX = (from r in Branch
+        var branchSerialNos = (from r in branches
                            join ui in dtExistingDeductionSerialNo.AsEnumerable()
                            on new { BranchCode = r.BranchCode, FormID = r.FormID } equals new { BranchCode = ui.Field<string>("BRANCHCODE"), FormID = ui.Field<int>("FORMID") } into g
                            from ur in g.DefaultIfEmpty()
@@ -377,7 +376,7 @@ public partial class Customization_Import_F005 : BasePage
         DateTime? nullDate = null;
 
         var deductionDetailList = (from all in deductionList
-                                   join dedSrno in deducteeMAX on new { BranchCode = all.BranchCode, FormType = 2 } equals new { BranchCode = dedSrno.BranchCode, FormType = 2 }
+                                   join dedSrno in branchSerialNos on new { BranchCode = all.BranchCode, FormType = 2 } equals new { BranchCode = dedSrno.BranchCode, FormType = 2 }
 
                                    join deducteId in dtExistingDeducteesLIST1.AsEnumerable() on new { Pan = all.DeducteePAN.Trim().ToUpper(), BranchCode = all.BranchCode.ToUpper() } equals new { Pan = deducteId.Field<string>("PAN").Trim().ToUpper(), BranchCode = deducteId.Field<string>("BRANCHCODE").ToUpper() }
 
