@@ -8,14 +8,14 @@ using Jalsano.Framework;
 using BranchLineValues = BranchLine<int, string, int, string, string, string, string, int, string, string, string, string, string, int, string>;
 using DeductionPair = DeductionSerialPair<Jalsano.TDS.BusinessObjects.Customization.LORVIBEXDeduction, DeductionCountRecord<string, int, int>>;
 using DeductionPairRow = DeductionCountRowRecord<DeductionSerialPair<Jalsano.TDS.BusinessObjects.Customization.LORVIBEXDeduction, DeductionCountRecord<string, int, int>>, System.Data.DataRow>;
-using DeductionRowValues = DeductionDetailRecord2<int, int, int, int, int, int, int, string, string, string, string, string, double, double, double, double, double, System.DateTime, System.DateTime?, int, decimal?, decimal, double, decimal?, int, int, int, string, int, int, double, double, double, double, int, double, string, int, int, int?, int?, int?, string, int?, double?, double?, double?, System.DateTime?, System.DateTime?, int?, int?, int, int?, int, double?, double?, string, System.DateTime?, string, string, string, int?, int?, int?, int?, int, string>;
+using DeductionRowValues = DeductionDetailRecord<int, int, int, int, int, int, int, string, string, string, string, string, double, double, double, double, double, System.DateTime, System.DateTime?, int, decimal?, decimal, double, decimal?, int, int, int, string, int, int, double, double, double, double, int, double, string, int, int, int?, int?, int?, string, int?, double?, double?, double?, System.DateTime?, System.DateTime?, int?, int?, int, int?, int, double?, double?, string, System.DateTime?, string, string, string, int?, int?, int?, int?, int, string>;
 using SerialLine = DeductionSerialPair<string, BranchOtherRecord<string, int, int>>;
 using SerialLineRow = CodeRowRecord<DeductionSerialPair<string, BranchOtherRecord<string, int, int>>, System.Data.DataRow>;
 using IncomeTaxLine = AmountRow<CodeRowRecord<DeductionSerialPair<string, BranchOtherRecord<string, int, int>>, System.Data.DataRow>, decimal>;
 using TaxLine = DeducteeAmountSum<AmountRow<CodeRowRecord<DeductionSerialPair<string, BranchOtherRecord<string, int, int>>, System.Data.DataRow>, decimal>, decimal>;
 using CheckedTaxLine = DeducteeDetailFilter<DeducteeAmountSum<AmountRow<CodeRowRecord<DeductionSerialPair<string, BranchOtherRecord<string, int, int>>, System.Data.DataRow>, decimal>, decimal>, bool>;
-using DeducteeValues = ChallanRecord<int, string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>;
-using DeductorMatch = BranchDedFilter<BranchDedMatch<BranchMatch<ChallanRowTextRecord<BranchChallanRecord<string, string, string>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
+using DeducteeValues = DeducteeLineRecord<int, string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>;
+using DeductorMatch = BranchDedFilter<BranchDedMatch<BranchMatch<NamePanDetailPair<NamePanBranchRecord<string, string, string>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
 using DeducteeRowValues = DeducteeInsertRow<int, int, int, string, string, string, string, string, string, string, string, int, string, string, string, string>;
 using DeductionDetailValues = DeductionDetailRow<int, int, int, int, int, int, int, string, string, string, string, string, decimal, double, decimal, decimal, decimal, System.DateTime, System.DateTime?, int, double, double, double, double, int?, int, int, string, int, int, decimal, double, decimal, decimal, int, decimal, int?, int, int, int?, int?, int?, string, int?, double?, double?, double?, System.DateTime?, System.DateTime?, int?, int?, int, int?, int, double?, double?, string, System.DateTime?, string>;
 
@@ -54,14 +54,14 @@ public partial class Customization_Import_F005 : BasePage
             };
         }
 
-        public BranchFormKey2<string, int> BuildBranchFormKey(LORVIBEXDeduction deduction)
+        public BranchFormKey<string, int> BuildBranchFormKey(LORVIBEXDeduction deduction)
         {
-            return new BranchFormKey2<string, int>(Page.rdbDailyImport.Checked ? deduction.BranchCode : branch.Code, (int)deduction.FormType);
+            return new BranchFormKey<string, int>(Page.rdbDailyImport.Checked ? deduction.BranchCode : branch.Code, (int)deduction.FormType);
         }
 
-        public CustomerBranchKey2<string, string> BuildCustomerBranchKey(DeductionPair pair)
+        public CustomerBranchKey<string, string> BuildCustomerBranchKey(DeductionPair pair)
         {
-            return new CustomerBranchKey2<string, string>(pair.all.CustomerID, Page.rdbDailyImport.Checked ? pair.all.BranchCode : branch.Code);
+            return new CustomerBranchKey<string, string>(pair.all.CustomerID, Page.rdbDailyImport.Checked ? pair.all.BranchCode : branch.Code);
         }
 
         public DeductionRowValues BuildDeductionRow(DeductionPairRow b)
@@ -264,10 +264,10 @@ public partial class Customization_Import_F005 : BasePage
         public BranchCatalog BranchSource;
         public int inc;
 
-        public BranchRecord2<int, string, string, string, string> BuildBranchRecord(string line)
+        public BranchRecord<int, string, string, string, string> BuildBranchRecord(string line)
         {
             string[] seperator = BranchSource.seperator;
-            return new BranchRecord2<int, string, string, string, string>(
+            return new BranchRecord<int, string, string, string, string>(
                 ++inc,
                 line.Split(seperator, StringSplitOptions.None)[0].Trim(),
                 line.Split(seperator, StringSplitOptions.None)[22].Trim().ToUpper(),
@@ -306,9 +306,9 @@ public partial class Customization_Import_F005 : BasePage
             return item.Split(seperator, StringSplitOptions.None)[0].Trim().Substring(1);
         }
 
-        public BranchFormKey2<string, int> ToBranchFormKey(string line)
+        public BranchFormKey<string, int> ToBranchFormKey(string line)
         {
-            return new BranchFormKey2<string, int>(line.Split(seperator, StringSplitOptions.None)[0].Trim().ToUpper().Substring(1), 1);
+            return new BranchFormKey<string, int>(line.Split(seperator, StringSplitOptions.None)[0].Trim().ToUpper().Substring(1), 1);
         }
 
         public BranchInfo<string, string, string> BuildBranchInfo(SerialLine serialLine)

@@ -15,18 +15,18 @@ using System.Collections.Generic;
 using Jalsano.TDS.DataLayer.DataObjects;
 using Excel;
 using Jalsano.TDS.BusinessObjects.OperationalBE;
-using NamePanRecord = BranchChallanRecord<string, string, string>;
-using LineDetail = ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>;
-using LineGroupSerial = GroupMaxSerial<System.Linq.IGrouping<BranchPanKey<string, string>, ChallanRecord<int, string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, int>;
-using ExistingRowMatch = ChallanRowRecord<BranchChallanRecord<string, string, string>, System.Data.DataRow>;
-using ExistingDetailMatch = ChallanRowDetailRecord<ChallanRowRecord<BranchChallanRecord<string, string, string>, System.Data.DataRow>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>;
-using ExistingBranchRowMatch = BranchRemainMatch<ChallanRowDetailRecord<ChallanRowRecord<BranchChallanRecord<string, string, string>, System.Data.DataRow>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>;
-using ExistingPanRefRow = ChallanRowDetailMergeRecord<BranchRemainMatch<ChallanRowDetailRecord<ChallanRowRecord<BranchChallanRecord<string, string, string>, System.Data.DataRow>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>;
-using ExistingPanRefCheck = PanRefFilter<ChallanRowDetailMergeRecord<BranchRemainMatch<ChallanRowDetailRecord<ChallanRowRecord<BranchChallanRecord<string, string, string>, System.Data.DataRow>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
-using NewDetailMatch = ChallanRowTextRecord<BranchChallanRecord<string, string, string>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>;
-using NewBranchRowMatch = BranchMatch<ChallanRowTextRecord<BranchChallanRecord<string, string, string>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>;
-using NewPanRefRow = BranchDedMatch<BranchMatch<ChallanRowTextRecord<BranchChallanRecord<string, string, string>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>;
-using NewPanRefCheck = BranchDedFilter<BranchDedMatch<BranchMatch<ChallanRowTextRecord<BranchChallanRecord<string, string, string>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
+using NamePanRecord = NamePanBranchRecord<string, string, string>;
+using LineDetail = DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>;
+using LineGroupSerial = GroupMaxSerial<System.Linq.IGrouping<BranchPanKey<string, string>, DeducteeLineRecord<int, string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, int>;
+using ExistingRowMatch = NamePanRowPair<NamePanBranchRecord<string, string, string>, System.Data.DataRow>;
+using ExistingDetailMatch = ExistingDetailPair<NamePanRowPair<NamePanBranchRecord<string, string, string>, System.Data.DataRow>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>;
+using ExistingBranchRowMatch = BranchRemainMatch<ExistingDetailPair<NamePanRowPair<NamePanBranchRecord<string, string, string>, System.Data.DataRow>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>;
+using ExistingPanRefRow = BranchPanRefPair<BranchRemainMatch<ExistingDetailPair<NamePanRowPair<NamePanBranchRecord<string, string, string>, System.Data.DataRow>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>;
+using ExistingPanRefCheck = PanRefFilter<BranchPanRefPair<BranchRemainMatch<ExistingDetailPair<NamePanRowPair<NamePanBranchRecord<string, string, string>, System.Data.DataRow>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
+using NewDetailMatch = NamePanDetailPair<NamePanBranchRecord<string, string, string>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>;
+using NewBranchRowMatch = BranchMatch<NamePanDetailPair<NamePanBranchRecord<string, string, string>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>;
+using NewPanRefRow = BranchDedMatch<BranchMatch<NamePanDetailPair<NamePanBranchRecord<string, string, string>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>;
+using NewPanRefCheck = BranchDedFilter<BranchDedMatch<BranchMatch<NamePanDetailPair<NamePanBranchRecord<string, string, string>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
 
 public partial class Customization_Import_F005 : BasePage
 {
@@ -89,7 +89,7 @@ public partial class Customization_Import_F005 : BasePage
                 var latestLines = deducteeLines
                     .GroupBy(list => new BranchPanKey<string, string>(list.BranchCode, list.Pan))
                     .Select(SlList => new LineGroupSerial(SlList, SlList.Max(item => item.SlNo)))
-                    .Select(b => new ChallanCountRecord<string, string, string, string, int, int, int>(b.SlList.Key.BranchCode, b.SlList.Key.Pan, b.SlList.Max(item => item.EmploymentFrom), b.SlList.Max(item => item.EmploymentTo), b.SlList.Max(item => item.Gender), b.SlList.Max(item => item.IsSeniorCitizen), b.SlNo))
+                    .Select(b => new EmploymentSerialRecord<string, string, string, string, int, int, int>(b.SlList.Key.BranchCode, b.SlList.Key.Pan, b.SlList.Max(item => item.EmploymentFrom), b.SlList.Max(item => item.EmploymentTo), b.SlList.Max(item => item.Gender), b.SlList.Max(item => item.IsSeniorCitizen), b.SlNo))
                     .ToList()
                     .OrderBy(item => item.BranchCode);
 
@@ -146,7 +146,7 @@ public partial class Customization_Import_F005 : BasePage
             var newLatestLines = newLines
                 .GroupBy(list => new BranchPanKey<string, string>(list.BranchCode, list.Pan))
                 .Select(SlList => new LineGroupSerial(SlList, SlList.Max(item => item.SlNo)))
-                .Select(b => new ChallanCountRecord<string, string, string, string, int, int, int>(b.SlList.Key.BranchCode, b.SlList.Key.Pan, b.SlList.Max(item => item.EmploymentFrom), b.SlList.Max(item => item.EmploymentTo), b.SlList.Max(item => item.Gender), b.SlList.Max(item => item.IsSeniorCitizen), b.SlNo))
+                .Select(b => new EmploymentSerialRecord<string, string, string, string, int, int, int>(b.SlList.Key.BranchCode, b.SlList.Key.Pan, b.SlList.Max(item => item.EmploymentFrom), b.SlList.Max(item => item.EmploymentTo), b.SlList.Max(item => item.Gender), b.SlList.Max(item => item.IsSeniorCitizen), b.SlNo))
                 .ToList()
                 .OrderBy(item => item.BranchCode);
 
@@ -160,8 +160,8 @@ public partial class Customization_Import_F005 : BasePage
 
             var dedEmpl = newNamePans
                 .Join(empl,
-                    remain => new ChallanTextRecord<string, string, string>(remain.BranchCode.ToUpper(), remain.Name.Trim().ToUpper(), remain.Pan.Trim().ToUpper()),
-                    dist => new ChallanTextRecord<string, string, string>(dist.BranchCode.ToUpper(), dist.Name.Trim().ToUpper(), dist.Pan.Trim().ToUpper()),
+                    remain => new BranchNamePanKey<string, string, string>(remain.BranchCode.ToUpper(), remain.Name.Trim().ToUpper(), remain.Pan.Trim().ToUpper()),
+                    dist => new BranchNamePanKey<string, string, string>(dist.BranchCode.ToUpper(), dist.Name.Trim().ToUpper(), dist.Pan.Trim().ToUpper()),
                     (remain, dist) => new NewDetailMatch(remain, dist))
                 .Join(branchTable.AsEnumerable(),
                     b => new BranchKey<string>(b.remain.BranchCode),
@@ -190,18 +190,18 @@ public partial class Customization_Import_F005 : BasePage
 
             var deducteeSerials = newDeductee.OrderBy(item => item.BranchCode)
                 .Join(newDeducteeIds.AsEnumerable(),
-                    li => new ChallanTextRecord<string, string, string>(li.BranchCode.ToUpper(), li.Name.Trim().ToUpper(), li.Pan.Trim().ToUpper()),
-                    dedID => new ChallanTextRecord<string, string, string>(dedID.Field<string>("BRANCHCODE").ToUpper(), dedID.Field<string>("NAME").Trim().ToUpper(), dedID.Field<string>("PAN").Trim().ToUpper()),
+                    li => new BranchNamePanKey<string, string, string>(li.BranchCode.ToUpper(), li.Name.Trim().ToUpper(), li.Pan.Trim().ToUpper()),
+                    dedID => new BranchNamePanKey<string, string, string>(dedID.Field<string>("BRANCHCODE").ToUpper(), dedID.Field<string>("NAME").Trim().ToUpper(), dedID.Field<string>("PAN").Trim().ToUpper()),
                     (li, dedID) => new BranchDataRowPair<Branch, DataRow>(li, dedID))
                 .Join(serialnumber.AsEnumerable(),
                     b => new BranchCodeKey<string>(b.dedID.Field<string>("BRANCHCODE")),
                     srno => new BranchCodeKey<string>(srno.Field<string>("BRANCHCODE")),
-                    (b, srno) => new ChallanRowTextMergeRecord<BranchDataRowPair<Branch, DataRow>, DataRow>(b, srno));
+                    (b, srno) => new DeducteeSerialPair<BranchDataRowPair<Branch, DataRow>, DataRow>(b, srno));
 
             var employees = deducteeSerials
                 .Join(empl,
-                    b => new ChallanTextRecord<string, string, string>(b.DeducteeMatch.li.BranchCode.ToUpper(), b.DeducteeMatch.li.Name.Trim().ToUpper(), b.DeducteeMatch.li.Pan.Trim().ToUpper()),
-                    dedCode => new ChallanTextRecord<string, string, string>(dedCode.BranchCode.ToUpper(), dedCode.Name.Trim().ToUpper(), dedCode.Pan.Trim().ToUpper()),
+                    b => new BranchNamePanKey<string, string, string>(b.DeducteeMatch.li.BranchCode.ToUpper(), b.DeducteeMatch.li.Name.Trim().ToUpper(), b.DeducteeMatch.li.Pan.Trim().ToUpper()),
+                    dedCode => new BranchNamePanKey<string, string, string>(dedCode.BranchCode.ToUpper(), dedCode.Name.Trim().ToUpper(), dedCode.Pan.Trim().ToUpper()),
                     (b, dedCode) => new EmployeeSerialRow<int, int, int, string, string, string, int, int>(GetSerialNo(b.srno.Field<string>("BRANCHCODE"), b.srno.Field<int>("SERIALNO")), 1, b.DeducteeMatch.dedID.Field<int>("DEDUCTEEID"), string.Empty, dedCode.EmploymentFrom, dedCode.EmploymentTo, dedCode.Gender, dedCode.IsSeniorCitizen))
                 .ToList();
             newDeducteeIds = null;
@@ -229,8 +229,8 @@ public partial class Customization_Import_F005 : BasePage
 
             var maxSerialNoDeducteeBaseFormId = formWithMaxSerials
                 .GroupJoin(existingDeducteesSrnos.AsEnumerable(),
-                    r => new BranchFormKey3<string, int>(r.BranchCode, r.FormID),
-                    ui => new BranchFormKey3<string, int>(ui.Field<string>("BRANCHCODE"), ui.Field<int>("FORMID")),
+                    r => new BranchFormKey<string, int>(r.BranchCode, r.FormID),
+                    ui => new BranchFormKey<string, int>(ui.Field<string>("BRANCHCODE"), ui.Field<int>("FORMID")),
                     (r, g) => new BranchGroup<Branch, IEnumerable<DataRow>>(r, g))
                 .SelectMany(b => b.g.DefaultIfEmpty(),
                     (b, ur) => new BranchOtherRecord<string, int, int>(b.r.BranchCode, b.r.FormID, ur == null ? 0 : ur.Field<int>("SERIALNO")))
@@ -242,7 +242,7 @@ public partial class Customization_Import_F005 : BasePage
 
             var deducteesWithMaxSerialNo = allLinesOrdered.Join(maxSerialNoDeducteeBaseFormId,
                 all => context.ToBranchFormKey(all),
-                dedSrno => new BranchFormKey2<string, int>(dedSrno.BranchCode, dedSrno.FormID),
+                dedSrno => new BranchFormKey<string, int>(dedSrno.BranchCode, dedSrno.FormID),
                 (all, dedSrno) => new DeductionSerialPair<string, BranchOtherRecord<string, int, int>>(all, dedSrno));
 
             var existingDeductee1 = deducteesWithMaxSerialNo.Join(existingDeductees.AsEnumerable(),

@@ -52,10 +52,10 @@ public partial class Customization_Import_F005 : BasePage
 
             _quarter = quarter;
 
-            List<ImportBranch1> allBranches = fileLines.Select(line => new ImportBranch1() { BranchCode = line.Substring(line.IndexOf("^") + 1).Split(sep, StringSplitOptions.None)[0].Substring(1).Trim(), FormID = (int)FormType.Form26Q }).Distinct().ToList();
+            List<ImportBranch> allBranches = fileLines.Select(line => new ImportBranch() { BranchCode = line.Substring(line.IndexOf("^") + 1).Split(sep, StringSplitOptions.None)[0].Substring(1).Trim(), FormID = (int)FormType.Form26Q }).Distinct().ToList();
 
             string ids = "";
-            foreach (ImportBranch1 branch in allBranches)
+            foreach (ImportBranch branch in allBranches)
             {
                 ids += "," + branch.BranchCode;
             }

@@ -56,7 +56,7 @@ public partial class Customization_Import_F005 : BasePage
             quarter = rdbForm15GHQ1.Checked == true ? 1 : rdbForm15GHQ2.Checked == true ? 2 : rdbForm15GHQ3.Checked == true ? 3 : 4;
             _quarter = quarter;
 
-            List<ImportBranch1> importBranches = fileLines.Select(line => new ImportBranch1
+            List<ImportBranch> importBranches = fileLines.Select(line => new ImportBranch
             {
                 BranchCode = line.Substring(line.IndexOf("^") + 1).Split(separator, StringSplitOptions.None)[0].Substring(1).Trim(),
                 FormID = (int)FormType.Form16A
@@ -64,7 +64,7 @@ public partial class Customization_Import_F005 : BasePage
             .Distinct()
             .ToList();
             string branchCodes = "";
-            foreach (ImportBranch1 branch in importBranches)
+            foreach (ImportBranch branch in importBranches)
             {
                 branchCodes += "," + branch.BranchCode;
             }

@@ -448,13 +448,13 @@ public partial class Customization_Import_F005 : BasePage
         }
         DataTable dbChallanTable = new F007_ImportFacade().GetCINTable(ChallanIDList);
 
-        System.Collections.Generic.IEnumerable<ChallanKey2<int>> dbChallanIds = dbChallanTable.AsEnumerable().Select(challan => new ChallanKey2<int>(challan.Field<int>("CHALLANID"))).ToList();
+        System.Collections.Generic.IEnumerable<ChallanIDKey<int>> dbChallanIds = dbChallanTable.AsEnumerable().Select(challan => new ChallanIDKey<int>(challan.Field<int>("CHALLANID"))).ToList();
 
-        IEnumerable<ChallanKey2<int>> fileChallanIds = ChallanDetailsList.Select(challan => new ChallanKey2<int>(challan.ChallanID));
-        IEnumerable<ChallanKey2<int>> missingChallanIds = fileChallanIds.Except(dbChallanIds);
+        IEnumerable<ChallanIDKey<int>> fileChallanIds = ChallanDetailsList.Select(challan => new ChallanIDKey<int>(challan.ChallanID));
+        IEnumerable<ChallanIDKey<int>> missingChallanIds = fileChallanIds.Except(dbChallanIds);
         if (missingChallanIds.Count() > 0)
         {
-            string[] filteredLines = Lines.Join(missingChallanIds, (line) => new ChallanKey2<int>(Common.ConvertToInt(line.Split(seperator, StringSplitOptions.None)[21])), (missing) => new ChallanKey2<int>(missing.ChallanID), (line, missing) => new JoinedRow<string, ChallanKey2<int>>(line, missing)).Where(joined => (joined.line.ToString().StartsWith("281,"))).Select(joined => joined.line.Substring(0, joined.line.LastIndexOf(",") + 1)).ToArray();
+            string[] filteredLines = Lines.Join(missingChallanIds, (line) => new ChallanIDKey<int>(Common.ConvertToInt(line.Split(seperator, StringSplitOptions.None)[21])), (missing) => new ChallanIDKey<int>(missing.ChallanID), (line, missing) => new JoinedRow<string, ChallanIDKey<int>>(line, missing)).Where(joined => (joined.line.ToString().StartsWith("281,"))).Select(joined => joined.line.Substring(0, joined.line.LastIndexOf(",") + 1)).ToArray();
             if (filteredLines.Count() > 0)
             {
                 errorlist.Add(CreateError(0, 0, "Given Challan ID does not exist. Click on download to get filtered Error Lines and update the records manually"));

@@ -57,9 +57,9 @@ public sealed class CustomerKey<T1> : ValueRecord
     public T1 CustomerID { get; private set; }
 }
 
-public sealed class ChallanKey2<T1> : ValueRecord
+public sealed class ChallanIDKey<T1> : ValueRecord
 {
-    public ChallanKey2(T1 value1)
+    public ChallanIDKey(T1 value1)
         : base(value1)
     {
         ChallanID = value1;
@@ -81,9 +81,9 @@ public sealed class BranchPanKey<T1, T2> : ValueRecord
     public T2 Pan { get; private set; }
 }
 
-public sealed class BranchFormKey2<T1, T2> : ValueRecord
+public sealed class BranchFormKey<T1, T2> : ValueRecord
 {
-    public BranchFormKey2(T1 value1, T2 value2)
+    public BranchFormKey(T1 value1, T2 value2)
         : base(value1, value2)
     {
         BranchCode = value1;
@@ -94,22 +94,9 @@ public sealed class BranchFormKey2<T1, T2> : ValueRecord
     public T2 FormID { get; private set; }
 }
 
-public sealed class BranchFormKey3<T1, T2> : ValueRecord
+public sealed class CustomerBranchKey<T1, T2> : ValueRecord
 {
-    public BranchFormKey3(T1 value1, T2 value2)
-        : base(value1, value2)
-    {
-        BranchCode = value1;
-        FormID = value2;
-    }
-
-    public T1 BranchCode { get; private set; }
-    public T2 FormID { get; private set; }
-}
-
-public sealed class CustomerBranchKey2<T1, T2> : ValueRecord
-{
-    public CustomerBranchKey2(T1 value1, T2 value2)
+    public CustomerBranchKey(T1 value1, T2 value2)
         : base(value1, value2)
     {
         CustomerID = value1;
@@ -135,9 +122,9 @@ public sealed class ChallanKey<T1, T2, T3> : ValueRecord
     public T3 BankBSRCode { get; private set; }
 }
 
-public sealed class ChallanTextRecord<T1, T2, T3> : ValueRecord
+public sealed class BranchNamePanKey<T1, T2, T3> : ValueRecord
 {
-    public ChallanTextRecord(T1 value1, T2 value2, T3 value3)
+    public BranchNamePanKey(T1 value1, T2 value2, T3 value3)
         : base(value1, value2, value3)
     {
         BranchCode = value1;
@@ -165,9 +152,9 @@ public sealed class BranchInfo<T1, T2, T3> : ValueRecord
     public T3 BranchCode { get; private set; }
 }
 
-public sealed class BranchChallanRecord<T1, T2, T3> : ValueRecord
+public sealed class NamePanBranchRecord<T1, T2, T3> : ValueRecord
 {
-    public BranchChallanRecord(T1 value1, T2 value2, T3 value3)
+    public NamePanBranchRecord(T1 value1, T2 value2, T3 value3)
         : base(value1, value2, value3)
     {
         Name = value1;
@@ -268,9 +255,9 @@ public sealed class BranchNameRecord<T1, T2, T3> : ValueRecord
     public T3 FormID { get; private set; }
 }
 
-public sealed class BranchRecord2<T1, T2, T3, T4, T5> : ValueRecord
+public sealed class BranchRecord<T1, T2, T3, T4, T5> : ValueRecord
 {
-    public BranchRecord2(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5)
+    public BranchRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5)
         : base(value1, value2, value3, value4, value5)
     {
         RowNo = value1;
@@ -378,9 +365,9 @@ public sealed class DeducteeDetailFilter<T1, T2> : ValueRecord
     public T2 validPAN { get; private set; }
 }
 
-public sealed class ChallanRowTextRecord<T1, T2> : ValueRecord
+public sealed class NamePanDetailPair<T1, T2> : ValueRecord
 {
-    public ChallanRowTextRecord(T1 value1, T2 value2)
+    public NamePanDetailPair(T1 value1, T2 value2)
         : base(value1, value2)
     {
         remain = value1;
@@ -430,9 +417,9 @@ public sealed class BranchDedFilter<T1, T2> : ValueRecord
     public T2 validPAN { get; private set; }
 }
 
-public sealed class ChallanRowRecord<T1, T2> : ValueRecord
+public sealed class NamePanRowPair<T1, T2> : ValueRecord
 {
-    public ChallanRowRecord(T1 value1, T2 value2)
+    public NamePanRowPair(T1 value1, T2 value2)
         : base(value1, value2)
     {
         remain = value1;
@@ -443,9 +430,9 @@ public sealed class ChallanRowRecord<T1, T2> : ValueRecord
     public T2 ded { get; private set; }
 }
 
-public sealed class ChallanRowDetailRecord<T1, T2> : ValueRecord
+public sealed class ExistingDetailPair<T1, T2> : ValueRecord
 {
-    public ChallanRowDetailRecord(T1 value1, T2 value2)
+    public ExistingDetailPair(T1 value1, T2 value2)
         : base(value1, value2)
     {
         ExistingMatch = value1;
@@ -469,9 +456,9 @@ public sealed class BranchRemainMatch<T1, T2> : ValueRecord
     public T2 branchid { get; private set; }
 }
 
-public sealed class ChallanRowDetailMergeRecord<T1, T2> : ValueRecord
+public sealed class BranchPanRefPair<T1, T2> : ValueRecord
 {
-    public ChallanRowDetailMergeRecord(T1 value1, T2 value2)
+    public BranchPanRefPair(T1 value1, T2 value2)
         : base(value1, value2)
     {
         BranchMatch = value1;
@@ -521,9 +508,9 @@ public sealed class BranchDataRowPair<T1, T2> : ValueRecord
     public T2 dedID { get; private set; }
 }
 
-public sealed class ChallanRowTextMergeRecord<T1, T2> : ValueRecord
+public sealed class DeducteeSerialPair<T1, T2> : ValueRecord
 {
-    public ChallanRowTextMergeRecord(T1 value1, T2 value2)
+    public DeducteeSerialPair(T1 value1, T2 value2)
         : base(value1, value2)
     {
         DeducteeMatch = value1;
@@ -547,9 +534,9 @@ public sealed class BranchGroup<T1, T2> : ValueRecord
     public T2 g { get; private set; }
 }
 
-public sealed class ChallanCountRecord<T1, T2, T3, T4, T5, T6, T7> : ValueRecord
+public sealed class EmploymentSerialRecord<T1, T2, T3, T4, T5, T6, T7> : ValueRecord
 {
-    public ChallanCountRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7)
+    public EmploymentSerialRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7)
         : base(value1, value2, value3, value4, value5, value6, value7)
     {
         BranchCode = value1;
@@ -570,9 +557,9 @@ public sealed class ChallanCountRecord<T1, T2, T3, T4, T5, T6, T7> : ValueRecord
     public T7 SlNo { get; private set; }
 }
 
-public sealed class ChallanRecord<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16> : ValueRecord
+public sealed class DeducteeLineRecord<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16> : ValueRecord
 {
-    public ChallanRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15, T16 value16)
+    public DeducteeLineRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15, T16 value16)
         : base(value1, value2, value3, value4, value5, value6, value7, value8, value9, value10, value11, value12, value13, value14, value15, value16)
     {
         SlNo = value1;
@@ -611,9 +598,9 @@ public sealed class ChallanRecord<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, 
     public T16 IsSeniorCitizen { get; private set; }
 }
 
-public sealed class ChallanDetailRecord<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15> : ValueRecord
+public sealed class DeducteeDetailRecord<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15> : ValueRecord
 {
-    public ChallanDetailRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15)
+    public DeducteeDetailRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15)
         : base(value1, value2, value3, value4, value5, value6, value7, value8, value9, value10, value11, value12, value13, value14, value15)
     {
         BranchCode = value1;
@@ -755,9 +742,9 @@ public sealed class EmployeeSerialRow<T1, T2, T3, T4, T5, T6, T7, T8> : ValueRec
     public T8 SeniorCitizen { get; private set; }
 }
 
-public sealed class DeductionDetailRecord2<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16, T17, T18, T19, T20, T21, T22, T23, T24, T25, T26, T27, T28, T29, T30, T31, T32, T33, T34, T35, T36, T37, T38, T39, T40, T41, T42, T43, T44, T45, T46, T47, T48, T49, T50, T51, T52, T53, T54, T55, T56, T57, T58, T59, T60, T61, T62, T63, T64, T65, T66, T67> : ValueRecord
+public sealed class DeductionDetailRecord<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16, T17, T18, T19, T20, T21, T22, T23, T24, T25, T26, T27, T28, T29, T30, T31, T32, T33, T34, T35, T36, T37, T38, T39, T40, T41, T42, T43, T44, T45, T46, T47, T48, T49, T50, T51, T52, T53, T54, T55, T56, T57, T58, T59, T60, T61, T62, T63, T64, T65, T66, T67> : ValueRecord
 {
-    public DeductionDetailRecord2(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15, T16 value16, T17 value17, T18 value18, T19 value19, T20 value20, T21 value21, T22 value22, T23 value23, T24 value24, T25 value25, T26 value26, T27 value27, T28 value28, T29 value29, T30 value30, T31 value31, T32 value32, T33 value33, T34 value34, T35 value35, T36 value36, T37 value37, T38 value38, T39 value39, T40 value40, T41 value41, T42 value42, T43 value43, T44 value44, T45 value45, T46 value46, T47 value47, T48 value48, T49 value49, T50 value50, T51 value51, T52 value52, T53 value53, T54 value54, T55 value55, T56 value56, T57 value57, T58 value58, T59 value59, T60 value60, T61 value61, T62 value62, T63 value63, T64 value64, T65 value65, T66 value66, T67 value67)
+    public DeductionDetailRecord(T1 value1, T2 value2, T3 value3, T4 value4, T5 value5, T6 value6, T7 value7, T8 value8, T9 value9, T10 value10, T11 value11, T12 value12, T13 value13, T14 value14, T15 value15, T16 value16, T17 value17, T18 value18, T19 value19, T20 value20, T21 value21, T22 value22, T23 value23, T24 value24, T25 value25, T26 value26, T27 value27, T28 value28, T29 value29, T30 value30, T31 value31, T32 value32, T33 value33, T34 value34, T35 value35, T36 value36, T37 value37, T38 value38, T39 value39, T40 value40, T41 value41, T42 value42, T43 value43, T44 value44, T45 value45, T46 value46, T47 value47, T48 value48, T49 value49, T50 value50, T51 value51, T52 value52, T53 value53, T54 value54, T55 value55, T56 value56, T57 value57, T58 value58, T59 value59, T60 value60, T61 value61, T62 value62, T63 value63, T64 value64, T65 value65, T66 value66, T67 value67)
         : base(value1, value2, value3, value4, value5, value6, value7, value8, value9, value10, value11, value12, value13, value14, value15, value16, value17, value18, value19, value20, value21, value22, value23, value24, value25, value26, value27, value28, value29, value30, value31, value32, value33, value34, value35, value36, value37, value38, value39, value40, value41, value42, value43, value44, value45, value46, value47, value48, value49, value50, value51, value52, value53, value54, value55, value56, value57, value58, value59, value60, value61, value62, value63, value64, value65, value66, value67)
     {
         Item1 = value1;

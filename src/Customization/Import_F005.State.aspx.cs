@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using Jalsano.Framework;
 using Jalsano.TDS.BusinessObjects;
-using LineDetail = ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>;
-using ExistingPanRefCheck = PanRefFilter<ChallanRowDetailMergeRecord<BranchRemainMatch<ChallanRowDetailRecord<ChallanRowRecord<BranchChallanRecord<string, string, string>, System.Data.DataRow>, ChallanDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
+using LineDetail = DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>;
+using ExistingPanRefCheck = PanRefFilter<BranchPanRefPair<BranchRemainMatch<ExistingDetailPair<NamePanRowPair<NamePanBranchRecord<string, string, string>, System.Data.DataRow>, DeducteeDetailRecord<string, string, string, string, string, string, string, string, string, string, string, string, string, int, int>>, System.Data.DataRow>, System.Data.DataRow>, bool>;
 
 /// <summary>
 /// The state and helpers that the other parts of the page use.
@@ -64,7 +64,7 @@ public partial class Customization_Import_F005 : BasePage
 
     private sealed partial class DeducteeImportContext
     {
-        public ChallanRecord<int, string, string, string, string, string, string, string, string, string, string, string, string, string, int, int> ParseDeducteeLine(string line)
+        public DeducteeLineRecord<int, string, string, string, string, string, string, string, string, string, string, string, string, string, int, int> ParseDeducteeLine(string line)
         {
             LineBuilder.LineCounter = LineCounter++;
             return LineBuilder.BuildDeducteeLine(line);

@@ -376,12 +376,12 @@ public partial class Customization_Import_F005 : BasePage
         }
     }
 
-    public struct ImportBranch1
+    public struct ImportBranch
     {
         public string BranchCode { get; set; }
         public int FormID { get; set; }
 
-        public bool Equals(ImportBranch1 branch)
+        public bool Equals(ImportBranch branch)
         {
             if (Object.ReferenceEquals(branch, null)) return false;
             if (Object.ReferenceEquals(this, branch)) return false;
