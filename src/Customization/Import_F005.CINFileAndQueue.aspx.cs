@@ -502,12 +502,12 @@ public partial class Customization_Import_F005 : BasePage
     {
         Process[] AllProcesses = Process.GetProcessesByName("excel");
 
-        myHashtable = new Hashtable();
+        excelProcesses = new Hashtable();
         int iCount = 0;
 
         foreach (Process ExcelProcess in AllProcesses)
         {
-            myHashtable.Add(ExcelProcess.Id, iCount);
+            excelProcesses.Add(ExcelProcess.Id, iCount);
             iCount = iCount + 1;
         }
     }

@@ -919,7 +919,7 @@ public partial class Customization_Import_F005 : BasePage
         UpdateErrorLinkF15Gh(strPath + "\\Errors1.html");
     }
 
-    private void GenerateErrorTestFileF15GH(List<Form15HBasic> errorListBaisc, List<Form15HIncome> errorListIncome, string filepath)
+    private void GenerateErrorTextFileF15GH(List<Form15HBasic> errorListBaisc, List<Form15HIncome> errorListIncome, string filepath)
     {
         if (filePath.Substring(filePath.LastIndexOf("\\") + 1) == "basic.txt")
         {

@@ -740,7 +740,7 @@ public partial class Customization_Import_F005 : BasePage
         if (InvalidPan.Count > 0)
         {
             hasPanError = true;
-            GenerateErrorTestFileF15GH(InvalidPan, InvalidPanIncome, pathList[0]);
+            GenerateErrorTextFileF15GH(InvalidPan, InvalidPanIncome, pathList[0]);
         }
         if (hasError)
         {

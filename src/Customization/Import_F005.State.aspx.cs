@@ -30,7 +30,7 @@ public partial class Customization_Import_F005 : BasePage
     private List<CompanyBranch> branches;
     private DataTable branchTable;
     private List<ImportExportSalary> salaryDetails;
-    private Hashtable myHashtable;
+    private Hashtable excelProcesses;
 
     private DateTime? GetDate(DateTime date)
     {
