@@ -114,7 +114,7 @@ public partial class Customization_Import_F005 : BasePage
             }
             else
             {
-                lorvibexDed.Quarter = rdbForm15GHQ1.Checked ? Quarter.QuarterOne : rdbForm15GHQ2.Checked ? Quarter.QuarterTwo : rdbForm15GHQ3.Checked ? Quarter.QuarterThree : Quarter.QuarterFour;
+                lorvibexDed.Quarter = rdbForm15GHQ1.Checked ? Quarter.Quarter1 : rdbForm15GHQ2.Checked ? Quarter.Quarter2 : rdbForm15GHQ3.Checked ? Quarter.Quarter3 : Quarter.Quarter4;
             }
 
             warningDed.Quarter = lorvibexDed.Quarter;

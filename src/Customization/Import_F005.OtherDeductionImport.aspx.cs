@@ -118,8 +118,8 @@ public partial class Customization_Import_F005 : BasePage
             }
             else
             {
-                lorvibexDed.Quarter = rdbForm15GHQ1.Checked == true ? Quarter.QuarterI : rdbForm15GHQ2.Checked == true
-                    ? Quarter.QuarterII : rdbForm15GHQ3.Checked == true ? Quarter.QuarterIII : Quarter.QuarterIV;
+                lorvibexDed.Quarter = rdbForm15GHQ1.Checked == true ? Quarter.Quarter1 : rdbForm15GHQ2.Checked == true
+                    ? Quarter.Quarter2 : rdbForm15GHQ3.Checked == true ? Quarter.Quarter3 : Quarter.Quarter4;
             }
 
             warningDed.Quarter = lorvibexDed.Quarter;

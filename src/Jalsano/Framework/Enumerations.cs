@@ -5,15 +5,7 @@ namespace Jalsano.Framework
         Quarter1 = 1,
         Quarter2 = 2,
         Quarter3 = 3,
-        Quarter4 = 4,
-        QuarterOne = 1,
-        QuarterTwo = 2,
-        QuarterThree = 3,
-        QuarterFour = 4,
-        QuarterI = 1,
-        QuarterII = 2,
-        QuarterIII = 3,
-        QuarterIV = 4
+        Quarter4 = 4
     }
 
     /// <summary>
