@@ -139,7 +139,7 @@ public partial class Customization_Import_F005 : BasePage
             }
             #endregion
 
-            #region F_98_ROW_COUNT
+            #region For Each Row
             if (!hasError)
             {
                 for (int i = 0; i < allLines.Length; i++)
