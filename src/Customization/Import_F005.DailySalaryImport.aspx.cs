@@ -245,12 +245,12 @@ public partial class Customization_Import_F005 : BasePage
                 dedSrno => new BranchFormKey<string, int>(dedSrno.BranchCode, dedSrno.FormID),
                 (all, dedSrno) => new DeductionSerialPair<string, BranchOtherRecord<string, int, int>>(all, dedSrno));
 
-            var existingDeductee1 = deducteesWithMaxSerialNo.Join(existingDeductees.AsEnumerable(),
+            var linesWithDeductee = deducteesWithMaxSerialNo.Join(existingDeductees.AsEnumerable(),
                 b => context.BuildBranchInfo(b),
                 deducteId => new BranchInfo<string, string, string>(deducteId.Field<string>("NAME").Trim().ToUpper(), deducteId.Field<string>("PAN").Trim().ToUpper(), deducteId.Field<string>("BRANCHCODE").ToUpper()),
                 (b, deducteId) => new CodeRowRecord<DeductionSerialPair<string, BranchOtherRecord<string, int, int>>, DataRow>(b, deducteId));
 
-            var deductionDetail = existingDeductee1
+            var deductionDetail = linesWithDeductee
                 .Select(b => context.BuildAmountRow(b))
                 .Select(b => context.BuildTaxRow(b))
                 .Select(b => context.BuildPanCheckRow(b))

@@ -1546,15 +1546,15 @@ public partial class Customization_Import_F005 : BasePage
         {
             DataSet finaldsError = Jalsano.Framework.Utils.ListConvertor.ConvertToDataSet(lstError.GetType().GetGenericArguments()[0], lstError);
 
-            DataSet finaldsError1 = new DataSet();
+            DataSet exportError = new DataSet();
 
-            DataTable dt2 = finaldsError.Tables[0].Copy();
+            DataTable errorTable = finaldsError.Tables[0].Copy();
 
-            dt2.TableName = "Errors";
+            errorTable.TableName = "Errors";
 
-            finaldsError1.Tables.Add(dt2);
+            exportError.Tables.Add(errorTable);
 
-            GenerateErrorFile(finaldsError1, path);
+            GenerateErrorFile(exportError, path);
             BasePage.ShowAlertMessage("Some Error(s) Found.Click on View Error(s) for more Details");
 
 

@@ -129,7 +129,7 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
             {
                 dtEmployees = new ImportFVUFacade().GetDeducteeDetail(0, false, false, branchIDPassed);
 
-                var addEmps2 = salaryDetails
+                var addEmployeeRows = salaryDetails
                     .Where(item => item.employee.DeducteeID == -1)
                     .Join(dtEmployees.AsEnumerable(),
                             sal => new { BranchID = sal.employee.BranchID.ToString(), Name = sal.employee.DeducteeName.Trim().ToUpper(), PAN = sal.employee.PAN.Trim().ToUpper(), PANReference = (sal.employee.PANReference == null ? "" : sal.employee.PANReference.Trim().ToUpper()) },
@@ -147,9 +147,9 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                             }
                     ).ToList();
 
-                if (addEmps2.Count < addEmps.Count)
+                if (addEmployeeRows.Count < addEmps.Count)
                 {
-                    addEmps2 =
+                    addEmployeeRows =
                             salaryDetails
                             .Where(item => item.employee.DeducteeID == -1)
                         .Join(dtEmployees.AsEnumerable(),
@@ -169,8 +169,8 @@ public partial class Customization_Import_F005 : BasePage, System.Web.SessionSta
                             ).ToList();
                 }
 
-                bError = !DB.BulkInsert(ToNullDataTable(addEmps2), "EMPLOYEE");
-                addEmps = null; addEmps2 = null; dtEmployees = null;
+                bError = !DB.BulkInsert(ToNullDataTable(addEmployeeRows), "EMPLOYEE");
+                addEmps = null; addEmployeeRows = null; dtEmployees = null;
                 if (bError) return bError;
             }
 
