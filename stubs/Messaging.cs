@@ -21,7 +21,7 @@ namespace System.Messaging
         public string Id { get; internal set; }
     }
 
-    public class MessageQueue
+    public class MessageQueue : System.ComponentModel.Component
     {
         private readonly string folder;
 

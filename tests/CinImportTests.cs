@@ -67,6 +67,16 @@ public class CinImportTests
     }
 
     [Fact]
+    public async Task UnknownCharacterIsReportedWithTheRowOfItsLineInTheFile()
+    {
+        using PageSession page = await ImportCin(Line(true, 501, "63900091505202512345"), Line(true, 502, "63900091505202512346").Replace("Branch 1", "Branch\t1"));
+
+        Assert.Equal(new[] { "Some Error(s) Found.Click on View Error(s) for more Details", "Failed During Importing" }, page.Alerts);
+        Assert.Contains("<tr><td>3</td><td>0</td><td> Unknown characters found</td></tr>", File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html")));
+        Assert.Equal(DBNull.Value, Site.Scalar("SELECT BANKCHALLANNO FROM CHALLAN WHERE CHALLANID = 501"));
+    }
+
+    [Fact]
     public async Task FileThatIsNotTextIsRefusedAndNotSavedWhicheverFileTypeIsChosen()
     {
         using PageSession page = await PageSession.Open();

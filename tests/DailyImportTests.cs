@@ -212,6 +212,19 @@ public class DailyImportTests
     }
 
     [Fact]
+    public async Task EmploymentDateInAnotherFormatIsReportedAndNothingIsWritten()
+    {
+        string[] line = Salary("101", "EMP001", "ABCPE1234F", "40000", "4000", "120");
+        line[23] = "2025-04-01";
+
+        using PageSession page = await ImportSalaries(TestData.Lines(line));
+
+        Assert.Contains("Some Error(s) occured while validating file\nClick on View Error(s) to see error(s) in File.", page.Alerts);
+        Assert.Contains("<tr><td>1</td><td>24</td><td>Eployment From date should be in DD/MM/YYYY format</td></tr>", File.ReadAllText(Path.Combine(Site.KBImport, "Errors.html")));
+        Assert.Empty(Site.Query(Employees));
+    }
+
+    [Fact]
     public async Task SalaryReferenceGivenAnotherPanThanTheMasterOrAnEarlierLineIsWarned()
     {
         using (await ImportSalaries(TestData.Lines(Salary("101", "EMP001", "ABCPE1234F", "40000", "4000", "120"))))

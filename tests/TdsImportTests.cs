@@ -54,6 +54,7 @@ public class TdsImportTests
         Assert.Contains(page.Alerts, alert => alert.StartsWith("Importing request has been initiated."));
         string message = Assert.Single(Directory.GetFiles(TestData.Queue));
         Assert.Equal("tds.txt", File.ReadAllText(message).Split('^')[10]);
+        Assert.True(File.Exists(Path.Combine(Site.KBImport, "tds.zip")));
     }
 
     [Fact]

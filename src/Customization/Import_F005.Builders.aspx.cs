@@ -188,7 +188,7 @@ public partial class Customization_Import_F005 : BasePage
 
         public bool HasBranchCode(string item)
         {
-            return item.Split(seperator, StringSplitOptions.None)[0].Substring(1) != null;
+            return item.Split(seperator, StringSplitOptions.None)[0].Substring(1) != string.Empty;
         }
 
         public string ExtractBranchCode(string item)

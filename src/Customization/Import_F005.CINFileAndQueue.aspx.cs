@@ -273,6 +273,7 @@ public partial class Customization_Import_F005 : BasePage
                 myQueue = new MessageQueue(".\\" + item.Path.Substring(item.Path.IndexOf("\\") + 1));
                 storePath.WriteLine("Length : " + myQueue.GetAllMessages().Length);
                 queueLengths.Add(".\\" + item.Path.Substring(item.Path.IndexOf("\\") + 1), myQueue.GetAllMessages().Length);
+                myQueue.Dispose();
             }
             IEnumerable<KeyValuePair<string, int>> shortestQueues =
                 from item in queueLengths
@@ -282,6 +283,7 @@ public partial class Customization_Import_F005 : BasePage
             storePath.Write("queuepath : " + queuepath);
             myQueue = new MessageQueue(queuepath);
             myQueue.Send(messageObj);
+            myQueue.Dispose();
 
             ImportStatus importStatus = new ImportStatus();
             importStatus.BranchID = branchId;
@@ -327,7 +329,7 @@ public partial class Customization_Import_F005 : BasePage
 
         if (File.Exists(xslPath))
         {
-            if (File.Exists(errorFilePath + "\\Errors.xml"))
+            if (File.Exists(errorFilePath + "\\Errors" + branchCode + ".xml"))
             {
                 using (XmlWriter errorWriter = XmlWriter.Create(errorFilePath + "\\Errors.html"))
                 {
@@ -336,7 +338,7 @@ public partial class Customization_Import_F005 : BasePage
                         XslCompiledTransform transformator = new XslCompiledTransform();
                         XsltSettings xsltSettings = new XsltSettings { EnableScript = true };
                         transformator.Load(xslPath, xsltSettings, null);
-                        XPathDocument myXPathDoc = new XPathDocument(errorFilePath + "\\Errors.xml");
+                        XPathDocument myXPathDoc = new XPathDocument(errorFilePath + "\\Errors" + branchCode + ".xml");
                         transformator.Transform(myXPathDoc, errorWriter);
                     }
                 }
@@ -495,7 +497,7 @@ public partial class Customization_Import_F005 : BasePage
     private bool TryParseExactFormat(string date, string format)
     {
         DateTime dt;
-        return DateTime.TryParse(date, out dt);
+        return DateTime.TryParseExact(date, format, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
     }
 
     private void CheckExcellProcesses()
@@ -562,11 +564,18 @@ public partial class Customization_Import_F005 : BasePage
         }
         else
         {
-            using (StreamWriter outfile = new StreamWriter(brimpPath, false))
+            try
             {
-                outfile.Write(branchCode);
+                using (StreamWriter outfile = new StreamWriter(new FileStream(brimpPath, FileMode.CreateNew)))
+                {
+                    outfile.Write(branchCode);
+                }
+                message = "";
             }
-            message = "";
+            catch (IOException)
+            {
+                message = "Import is in use by another Branch.\\nTry again after some time.";
+            }
         }
         return message;
     }

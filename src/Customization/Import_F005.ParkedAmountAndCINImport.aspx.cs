@@ -129,7 +129,10 @@ public partial class Customization_Import_F005 : BasePage
             }
             finally
             {
-                File.Delete(zipPathAndFile);
+                if (deleteZipFile)
+                {
+                    File.Delete(zipPathAndFile);
+                }
             }
         }
         return result;
@@ -399,7 +402,7 @@ public partial class Customization_Import_F005 : BasePage
             }
             if (Regex.IsMatch(Lines[i], @"[^\u0020-\u007F]"))
             {
-                errorlist.Add(CreateError(i + 1, 0, " Unknown characters found"));
+                errorlist.Add(CreateError(Common.ConvertToInt(Lines[i].Split(seperator, StringSplitOptions.None).Last()), 0, " Unknown characters found"));
                 hasError = true;
             }
         }
