@@ -89,6 +89,8 @@ public class Form15GHImportTests
         "<td>1</td><td>Basic</td><td>NA</td><td>Invalid no. of parameters present in Row No.1. Excepted parameters(excluding |) are 15. No. of parameters present: 14</td>")]
     [InlineData("|9|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|",
         "<td>1</td><td>Basic</td><td>1</td><td>Branch Code (9) doesn't exist</td>")]
+    [InlineData("|1|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053|ramesh@example.com, ramesh|9820012345|",
+        "<td>1</td><td>Basic</td><td>13</td><td>EmailID is not correct. Check for Email Address is in an valid format.</td>")]
     [InlineData("|1|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|\r\n|1|C1003|RAMESH K|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|",
         "<td>2</td><td>Basic</td><td>4</td><td>Specified Customer Detail is already present in import file in another line</td>")]
     [InlineData("|30|C1001|RAMESH KUMAR|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|\r\n|30|C1003|RAMESH K|ABCPK1234E|G|12|SHANTI APTS|MG ROAD|ANDHERI|MUMBAI|27|400053||9820012345|",

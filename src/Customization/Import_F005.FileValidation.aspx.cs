@@ -284,11 +284,11 @@ public partial class Customization_Import_F005 : BasePage
                 if (j == 2)
                 {
                     if (intDate[j].ToString().Length == 1)
-                        intDate[j] = 200 + intDate[j];
+                        intDate[j] = 2000 + intDate[j];
                     else if (intDate[j].ToString().Length == 2)
-                        intDate[j] = 20 + intDate[j];
+                        intDate[j] = 2000 + intDate[j];
                     else if (intDate[j].ToString().Length == 3)
-                        intDate[j] = 2 + intDate[j];
+                        intDate[j] = 2000 + intDate[j];
 
                 }
             }
@@ -326,8 +326,8 @@ public partial class Customization_Import_F005 : BasePage
         {
             return returnvalueRex + "EmailID should be of 125 characters.";
         }
-        Regex rexBasedValidator = new Regex(@"[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]");
-        if (!rexBasedValidator.IsMatch(EmailID))
+        Regex rexBasedValidator = new Regex(@"^[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$");
+        if (!rexBasedValidator.IsMatch(EmailID.Trim()))
             returnvalue = "Check for Email Address is in an valid format.";
         if (!string.IsNullOrEmpty(returnvalue))
             returnvalue = returnvalueRex + returnvalue;

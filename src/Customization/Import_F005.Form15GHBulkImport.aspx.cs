@@ -342,14 +342,14 @@ public partial class Customization_Import_F005 : BasePage
               REMARKS = string.Empty
           }).ToList();
 
-        if (Form15Hlist.Count() > 0)
+        if (isSuccess && Form15Hlist.Count() > 0)
         {
             if (!DB.BulkInsert(ToNullDataTable(Form15Hlist), "FORM15HBASIC"))
             {
                 isSuccess = false;
             }
         }
-        if (Form15Glist.Count() > 0)
+        if (isSuccess && Form15Glist.Count() > 0)
         {
             if (!DB.BulkInsert(ToNullDataTable(Form15Glist), "FORM15GBASIC"))
             {

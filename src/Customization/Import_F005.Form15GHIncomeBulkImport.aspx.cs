@@ -90,7 +90,7 @@ public partial class Customization_Import_F005 : BasePage
             SectionName = SectionName + list.SectionName + ',';
         }
 
-        if (!string.IsNullOrEmpty(DeducteeIDs))
+        if (!string.IsNullOrEmpty(SectionName))
             SectionName = SectionName.Substring(0, SectionName.Length - 1);
 
         #endregion
