@@ -170,14 +170,17 @@ public class SalaryBulkImportTests
         Assert.Contains("<tr><td>4</td><td>20</td><td>Specify Valid Amount</td></tr>", report);
         Assert.Contains("<tr><td>5</td><td>25</td><td>Specify Valid Amount</td></tr>", report);
         Assert.Contains("<tr><td>6</td><td>157</td><td>Specify valid date</td></tr>", report);
+        Assert.Contains("<ColName>Section 10 Amount 1</ColName>", File.ReadAllText(Path.Combine(ExcelImport, "Errors.xml")));
         Assert.Equal(0L, Site.Scalar("SELECT count(*) FROM SALARYDETAIL"));
     }
 
-    [Fact]
-    public async Task ImportWithoutAFileSaysInvalidFile()
+    [Theory]
+    [InlineData("", "")]
+    [InlineData("salary.xls", "Branch Code,Employee Code")]
+    public async Task ImportWithoutAnExcelWorkbookSaysInvalidFile(string fileName, string content)
     {
         using PageSession page = await OpenSalaryBulkImport();
-        await page.Import("", new byte[0]);
+        await page.Import(fileName, System.Text.Encoding.ASCII.GetBytes(content));
 
         Assert.Contains("Invalid file.", page.Alerts);
         Assert.Empty(Site.Query("SELECT 1 FROM DEDUCTEE"));

@@ -19,12 +19,15 @@ public partial class Customization_Import_F005 : BasePage
     #region "Excel to DataTable"
     public DataTable ConvertToDataTable(string filePath, int workSheetNo)
     {
-        FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read);
-        IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream, Excel.ReadOption.Loose);
-        DataSet result = excelReader.AsDataSet();
-        excelReader.IsFirstRowAsColumnNames = true;
-        excelReader.Close();
-        excelReader.Dispose();
+        DataSet result;
+        using (FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read))
+        {
+            IExcelDataReader excelReader = ExcelReaderFactory.CreateBinaryReader(stream, Excel.ReadOption.Loose);
+            result = excelReader.AsDataSet();
+            excelReader.IsFirstRowAsColumnNames = true;
+            excelReader.Close();
+            excelReader.Dispose();
+        }
 
         if (result.Tables.Count == 0)
         {

@@ -31,7 +31,19 @@ public partial class Customization_Import_F005 : BasePage
         bool isError = false;
 
         DataTable dtSalaryDetail = new DataTable("salaryDetails");
-        dtSalaryDetail = ConvertToDataTable(filepath, 1);
+        try
+        {
+            dtSalaryDetail = ConvertToDataTable(filepath, 1);
+        }
+        catch (Exception)
+        {
+            dtSalaryDetail = null;
+        }
+        if (dtSalaryDetail == null)
+        {
+            errorMessage = "Invalid file.";
+            return false;
+        }
 
         #region Get BranchCode
 
@@ -710,7 +722,7 @@ public partial class Customization_Import_F005 : BasePage
                             else
                             {
                                 isError = true;
-                                errors.Add(CreateError(i + no, section + 2, "Section 10 Amount " + j.ToString() + 1, "Specify Valid Amount"));
+                                errors.Add(CreateError(i + no, section + 2, "Section 10 Amount " + (j + 1).ToString(), "Specify Valid Amount"));
                             }
 
                             if (remarks.Length > 0)
